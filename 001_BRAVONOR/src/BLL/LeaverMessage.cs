@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using Model;
+namespace BLL
+{
+	/// <summary>
+	/// Left messages, looked up by an int ID. All checks throw a plain Exception.
+	/// </summary>
+	public class LeaverMessage
+	{
+		private readonly SqlServerDAL.LeaverMessage dal=new SqlServerDAL.LeaverMessage();
+		public LeaverMessage()
+		{}
+        #region  BasicMethod
+
+        /// <summary>
+        /// 增加一条数据
+        /// </summary>
+        public void Add(Model.LeaverMessage model)
+        {
+            if (model == null)
+            {
+                throw new Exception("实体参数不能为空。");
+            }
+            dal.Add(model);
+        }
+        /// <summary>
+        /// 更新一条数据
+        /// </summary>
+        /// <param name="model"></param>
+        public void Update(Model.LeaverMessage model)
+        {
+            if (model == null)
+            {
+                throw new Exception("实体参数不能为空。");
+            }
+            dal.Update(model);
+        }
+
+		/// <summary>
+		/// 删除一条数据
+		/// </summary>
+		public void Delete(int ID)
+		{
+			// ID must be positive, so 0 and negatives never reach the store.
+			if (ID <=0)
+			{
+				throw new Exception("参数不正确。");
+			}
+
+			dal.Delete(ID);
+		}
+		/// <summary>
+		/// 是否存在该记录
+		/// </summary>
+		public bool Exists(int ID)
+		{
+			if (ID <=0)
+			{
+				throw new Exception("参数不正确。");
+			}
+
+			return dal.Exists(ID);
+		}
+
+		/// <summary>
+		/// 得到一个对象实体
+		/// </summary>
+		public Model.LeaverMessage GetModel(int ID)
+		{
+			if (ID <=0)
+			{
+				throw new Exception("参数不正确。");
+			}
+
+			return dal.GetModel(ID);
+		}
+
+
+		/// <summary>
+		/// 获得数据列表
+		/// </summary>
+		public List<Model.LeaverMessage> GetList()
+		{
+			return dal.GetList();
+		}
+
+		/// <summary>
+		/// 获得记录数
+		/// </summary>
+		public int GetCount(string condition)
+		{
+			return dal.GetCount(condition);
+		}
+
+		/// <summary>
+		/// 获得前几行数据
+		/// </summary>
+		public List<Model.LeaverMessage> GetPageList(int pageSize, int pageIndex, string fldSort, bool fldDir, string condition)
+		{
+			if (pageSize <= 0)
+			{
+				throw new Exception("每页数据条数必须大于0。");
+			}
+
+			// Page numbering starts at 1.
+			if (pageIndex <= 0)
+			{
+				throw new Exception("页索引必须大于0。");
+			}
+
+			// A sort field is always required, even for default order, where the primary key is
+			// suggested.
+			if (string.IsNullOrEmpty(fldSort))
+			{
+				throw new Exception("排序字段不能为空。如果是默认排序，可以填写主键字段。");
+			}
+
+			// condition is not checked and is passed on as given.
+			return dal.GetPageList(pageSize, pageIndex, fldSort, fldDir, condition);
+		}
+		#endregion  BasicMethod
+	}
+}

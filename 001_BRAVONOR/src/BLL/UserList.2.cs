@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using Model;
+namespace BLL
+{
+	/// <summary>
+	/// UserList
+	/// </summary>
+	public class UserList
+	{
+		private readonly SqlServerDAL.UserList dal=new SqlServerDAL.UserList();
+		public UserList()
+		{}
+		#region  Method
+
+		/// <summary>
+		/// 增加一条数据
+		/// </summary>
+		public void Add(Model.UserList model)
+		{
+          if (model == null)
+                throw new Exception("实体参数不能为空。");
+			  dal.Add(model);
+		}
+		/// <summary>
+		/// 更新一条数据
+		/// </summary>
+		public void Update(Model.UserList model)
+		{
+			if (model == null)
+                throw new Exception("实体参数不能为空。");
+			 dal.Update(model);
+		}
+		/// <summary>
+		/// 删除一条数据
+		/// </summary>
+		public void Delete(int ID)
+		{
+			// Only positive IDs pass. Zero and negative values throw before the data layer is
+			// called.
+			if (ID <= 0)
+                throw new Exception("参数不正确。");
+        
+  			dal.Delete(ID);
+		}
+
+		/// <summary>
+		/// 是否存在该记录
+		/// </summary>
+		public bool Exists(int ID)
+		{
+			if (ID <= 0)
+                throw new Exception("参数不正确。");
+            return dal.Exists(ID);
+		}
+
+
+		/// <summary>
+		/// 得到一个对象实体
+		/// </summary>
+		public Model.UserList GetModel(int ID)
+		{
+			if (ID <= 0)
+                throw new Exception("参数不正确。");
+
+            return dal.GetModel(ID);
+		}
+
+		/// <summary>
+		/// 获得数据列表
+		/// </summary>
+		public List<Model.UserList> GetList()
+		{
+            return dal.GetList();
+		}
+
+        /// <summary>
+        /// 获取记录总数
+        /// </summary>
+        public int GetCount(string condition)
+        {
+            // The condition is passed on unchecked.
+            return dal.GetCount(condition);
+        }
+        /// <summary>
+        /// 获取分页数据集
+        /// </summary>
+        public List<Model.UserList> GetPageList(int pageSize, int pageIndex, string fldSort, bool fldDir, string condition)
+        {
+            // Page size and page index must both be at least 1. A value of 0 for either one
+            // throws.
+            if (pageSize <= 0)
+                throw new Exception("每页数据条数必须大于0。");
+            if (pageIndex <= 0)
+                throw new Exception("页索引必须大于0。");
+            // fldSort must name a column even for the default order. The message suggests using
+            // the primary key.
+            if (string.IsNullOrEmpty(fldSort))
+                throw new Exception("排序字段不能为空。如果是默认排序，可以填写主键字段。");
+
+            return dal.GetPageList(pageSize, pageIndex, fldSort, fldDir, condition);
+        }
+
+
+		#endregion  Method
+	}
+}

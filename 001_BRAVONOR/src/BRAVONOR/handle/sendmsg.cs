@@ -1,0 +1,148 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.Services;
+using System.Web.Script.Serialization;
+using System.Data.Common;
+using System.Configuration;
+using System.Collections.Generic;
+using DBUtility;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json.Linq;
+
+namespace BRAVONOR.handle
+{
+    /// <summary>
+    /// sendmsg 的摘要说明
+    /// </summary>
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    public class sendmsg : IHttpHandler
+    {
+
+        public void ProcessRequest(HttpContext context)
+        {
+        }
+        /// <summary>
+        /// 客服发送消息
+        /// </summary>
+        public string sendonlinemsg(HttpContext context)
+        {
+
+            string vistorid = context.Request["vistorid"].ToString();
+            string msg = context.Server.UrlDecode(context.Request["msg"].ToString());
+
+            string enterid = System.Configuration.ConfigurationManager.AppSettings["enterid"];
+            string logname = context.Request["logname"].ToString();
+
+            msg = msg.Replace("\r\n", "&lt;br&gt;");
+            msg = msg.Replace("\\", "\\\\");
+            string fontcss = "宋体|14|#0000FF";
+            string username = "";
+
+            //通过logname找到username
+            DataSet ds = CommonMethod.ExecuteDataSetnew("select name from tbl_user where logname=@logname",
+                        new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = logname ?? "" });
+            if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+            {
+                username = ds.Tables[0].Rows[0]["name"].ToString();
+            }
+            ds.Dispose();
+
+            List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
+            {
+                return s.Vistorid2 == vistorid;
+            });
+
+            string sessionid = "";
+
+            if (wodeesunior.Count > 0)
+            {
+                sessionid = wodeesunior[0].SessionID.ToString();
+            }
+            ChatMessage mycls = new ChatMessage();
+            mycls.Id = AdminPage.chatmsg.FindAll(delegate(ChatMessage s)
+            {
+                return s.Vistorid == vistorid;
+            }).Count + 1;
+            mycls.EnterID = Convert.ToInt32(enterid);
+            mycls.SessionID = sessionid.ToString();
+            mycls.Userid = username;
+            mycls.Vistorid = vistorid;
+            mycls.MsgType = 0;
+            mycls.Content = msg;
+            mycls.Fontcss = fontcss;
+            mycls.RecordState = 0;
+            mycls.Chattime = DateTime.Now.ToString();
+
+            mycls.LogDate = DateTime.Now.ToShortDateString();
+            AdminPage.chatmsg.Add(mycls);
+            if (wodeesunior.Count > 0)
+            {
+                AdminPage.wbvi.Remove(wodeesunior[0]);
+                wodeesunior[0].Num = wodeesunior[0].Num + 1;
+                wodeesunior[0].TempMsg = "";
+                AdminPage.wbvi.Add(wodeesunior[0]);
+            }
+            return "ok";
+        }
+        /// <summary>
+        /// 请求接入/协助
+        /// </summary>
+        public string sendplease(HttpContext context)
+        {
+
+            string vistorid = context.Request["vistorid"].ToString();
+            string msg = context.Server.UrlDecode(context.Request["msg"].ToString());
+            msg = msg.Replace("\r\n", "&lt;br&gt;");
+            msg = msg.Replace("\\", "\\\\");
+            string yqtype = context.Request["yqtype"].ToString();
+            string logname = context.Request["logname"].ToString();
+
+            string username = "";
+
+            //通过logname找到username
+            DataSet ds = CommonMethod.ExecuteDataSetnew("select name from tbl_user where logname=@logname",
+                        new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = logname ?? "" });
+            if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+            {
+                username = ds.Tables[0].Rows[0]["name"].ToString();
+            }
+            ds.Dispose();
+
+
+            List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
+            {
+                return s.Vistorid2 == vistorid;
+            });
+            if (yqtype == "2")
+            {
+                AdminPage.wbvi.Remove(wodeesunior[0]);
+                wodeesunior[0].State = 1;
+                wodeesunior[0].Type = 2;
+                wodeesunior[0].Userid = username;
+                wodeesunior[0].content = msg;
+                AdminPage.wbvi.Add(wodeesunior[0]);
+            }
+            else
+            {
+                AdminPage.wbvi.Remove(wodeesunior[0]);
+                wodeesunior[0].State = 100;
+                wodeesunior[0].Type = 1;
+                wodeesunior[0].Userid = username;
+                wodeesunior[0].content = msg;
+                AdminPage.wbvi.Add(wodeesunior[0]);
+            }
+            return "ok";
+        }
+
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

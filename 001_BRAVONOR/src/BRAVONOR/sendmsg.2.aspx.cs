@@ -1,0 +1,6 @@
+namespace BRAVONOR
+{
+    public partial class sendmsg : System.Web.UI.Page
+    {
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Data.Odbc;
+using System.Text;
+using System.Web;
+using System.Web.Services;
+
+namespace BRAVONOR
+{
+    /// <summary>
+    /// viewmsg 的摘要说明
+    /// </summary>
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    public class viewmsg : IHttpHandler
+    {
+
+        public void ProcessRequest(HttpContext context)
+        {
+            context.Response.ContentType = "text/plain";
+            if (context.Request["type"] == "" || context.Request["type"] == null)
+            {
+                context.Response.Write("類型不能為空");
+                context.Response.Flush();
+                HttpContext.Current.ApplicationInstance.CompleteRequest();
+                return;
+            }
+            if (context.Request["type"].ToString() == "1")
+            {
+                if (context.Request["vistorid"] == "" || context.Request["vistorid"] == null)
+                {
+                    context.Response.Write("消息计数:" + AdminPage.chatmsg.Count.ToString() + "访客记录:"
+                       + AdminPage.evaluat.Count.ToString());
+                    context.Response.Flush();
+                    HttpContext.Current.ApplicationInstance.CompleteRequest();
+                }
+                else
+                {
+                    System.Text.StringBuilder sb = new StringBuilder();
+                    System.Collections.Generic.List<ChatMessage> cagt = AdminPage.chatmsg.FindAll(a =>
+                     a.Vistorid == context.Request["vistorid"].ToString());
+                    if (cagt.Count > 0)
+                    {
+                        sb.Append("[");
+                        for (int ihhh = 0; ihhh <= cagt.Count - 1; ihhh++)
+                        {
+                            sb.AppendLine("{'Id':" + cagt[ihhh].Id.ToString() + ",");
+                            sb.Append("'EnterID':" + cagt[ihhh].EnterID.ToString() + ",");
+                            sb.Append("'SessionID':" + cagt[ihhh].SessionID.ToString() + ",");
+                            sb.Append("'Userid':'" + cagt[ihhh].Userid + "',");
+                            sb.Append("'Content':'" + cagt[ihhh].Content + "',");
+                            sb.Append("'Vistorid':'" + cagt[ihhh].Vistorid + "',");
+                            sb.Append("'Chattime':'" + cagt[ihhh].Chattime + "'");
+                            sb.Append("'MsgType':'" + cagt[ihhh].MsgType.ToString() + "'");
+                            sb.Append("'RecordState':'" + cagt[ihhh].RecordState.ToString() + "'");
+                            sb.Append("}");
+                        }
+                        sb.AppendLine("]");
+                        context.Response.Write(sb.ToString());
+                        context.Response.Flush();
+                        HttpContext.Current.ApplicationInstance.CompleteRequest();
+                    }
+                }
+            }
+            if (context.Request["type"].ToString() == "0")
+            {
+                AdminPage.wbvi.Sort((a, b) => b.FirstVistorTime.CompareTo(a.FirstVistorTime));
+                if (AdminPage.wbvi.Count > 0)
+                {
+                    System.Text.StringBuilder sb = new StringBuilder();
+                    sb.Append("[");
+                    for (int i = 0; i <= AdminPage.wbvi.Count - 1; i++)
+                    {
+                        if (i < AdminPage.wbvi.Count - 1)
+                        {
+                            sb.AppendLine("{'Id':" + AdminPage.wbvi[i].Id.ToString() + ",");
+                            sb.Append("'EnterID':" + AdminPage.wbvi[i].EnterID.ToString() + ",");
+                            sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
+                            sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
+                            sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
+                            sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
+                            sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
+                            sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
+                            sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
+                            sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
+                            sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
+                            sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
+                            sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
+                            sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "'");
+                            sb.Append("},");
+                        }
+                        else
+                        {
+                            sb.AppendLine("{'Id':" + AdminPage.wbvi[i].Id.ToString() + ",");
+                            sb.Append("'EnterID':" + AdminPage.wbvi[i].EnterID.ToString() + ",");
+                            sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
+                            sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
+                            sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
+                            sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
+                            sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
+                            sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
+                            sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
+                            sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
+                            sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
+                            sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
+                            sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
+                            sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "'");
+                            sb.Append("}");
+                        }
+                    }
+                    sb.AppendLine("]");
+                    context.Response.Write(sb.ToString());
+                    context.Response.Flush();
+                    HttpContext.Current.ApplicationInstance.CompleteRequest();
+                }
+            }
+            if (context.Request["type"].ToString() == "2")
+            {
+                System.Collections.Generic.List<tbl_evaluat> cagt = AdminPage.evaluat.FindAll(a =>
+                    a.Vistorid == context.Request["vistorid"].ToString());
+                if (cagt.Count > 0)
+                {
+                    System.Text.StringBuilder sb = new StringBuilder();
+                    for (int io = 0; io <= cagt.Count - 1; io++)
+                    {
+                        sb.AppendLine("{'Id':" + cagt[io].Id.ToString() + ",");
+                        sb.Append("'EnterID':" + cagt[io].EnterID.ToString() + ",");
+                        sb.Append("'SessionID':" + cagt[io].SessionID.ToString() + ",");
+                        sb.Append("}");
+                    }
+                    context.Response.Write(sb.ToString());
+                    context.Response.Flush();
+                    HttpContext.Current.ApplicationInstance.CompleteRequest();
+                }
+            }
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BRAVONOR
+{
+    public partial class weibomsg
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
