@@ -8,14 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using DBUtility;
 using System.Web.Script.Serialization;
-using OrganizePhoto;
-using NPOI.SS.UserModel;
-using NPOI.HSSF.UserModel;
-using NPOI.XSSF.UserModel;
 using MySql.Data.MySqlClient;
-using Jurassic;
-using BRAVONOR.webservice;
-using static BRAVONOR.Class.send_sign; 
 
 namespace BRAVONOR
 { 

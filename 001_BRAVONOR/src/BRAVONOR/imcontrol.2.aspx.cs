@@ -1,14 +1,7 @@
-using _elnoTra;
 using BRAVONOR.Common;
-using BRAVONOR.Common.LOG;
 using DBUtility;
-using CyveNor;
-using CyveNor.Bll;
-using CyveNor.Model;
-using CyveNor_IM_Lite.Common;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
-using RestSharp;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,8 +22,6 @@ using System.Web;
 using System.Web.Security;
 using System.Web.SessionState;
 using System.Web.UI;
-using static BRAVONOR.Common.WxMessageProcessing;
-using static CyveNor.MyAccess;
 
 namespace BRAVONOR
 {
@@ -96,7 +87,7 @@ namespace BRAVONOR
             }
             catch (Exception ex)
             {
-                CyveNor.MyAccess.WriteLog("转接修改分配坐席失败：", ex.ToString());
+                MyAccess.WriteLog("转接修改分配坐席失败：", ex.ToString());
             }
             return shareusers;
         }
@@ -315,7 +306,7 @@ namespace BRAVONOR
             }
             catch (Exception ex)
             {
-                CyveNor.MyAccess.WriteLog("获取微信公众号资料失败：", ex.ToString());
+                MyAccess.WriteLog("获取微信公众号资料失败：", ex.ToString());
             }
             return list;
         }
@@ -435,7 +426,7 @@ namespace BRAVONOR
             }
             catch (Exception ex)
             {
-                CyveNor.MyAccess.WriteLog("——Issendwx()异常——", "————异常原因："+ ex.ToString() + "————");
+                MyAccess.WriteLog("——Issendwx()异常——", "————异常原因："+ ex.ToString() + "————");
             }
             return id;
         }
@@ -535,7 +526,7 @@ namespace BRAVONOR
             {
                 // A read failure is logged and yields no rotation, so callers always get a usable
                 // value.
-                CyveNor.MyAccess.WriteLog("——getimgRotate()异常——", "————异常原因："+ex.ToString()+"————");
+                MyAccess.WriteLog("——getimgRotate()异常——", "————异常原因："+ex.ToString()+"————");
             }
             return type;
         }
@@ -919,7 +910,7 @@ namespace BRAVONOR
             }
             catch (Exception ex)
             {
-                CyveNor.MyAccess.WriteLog("保存聊天记录资料失败：", ex.ToString());
+                MyAccess.WriteLog("保存聊天记录资料失败：", ex.ToString());
             }
             // list is never assigned, so this always returns "".
             return list;

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Common;
 using Model;
 using System.Data.Common;
 using System.Collections.Generic;

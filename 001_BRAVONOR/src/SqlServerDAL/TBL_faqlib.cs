@@ -1,4 +1,3 @@
-using Common;
 using Model;
 using System.Data.Common;
 

@@ -28,7 +28,6 @@ using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
-using NReco.VideoConverter;
 using SuperSocket.ClientEngine;
 
 namespace BRAVONOR.Common

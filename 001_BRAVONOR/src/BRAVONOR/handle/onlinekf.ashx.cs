@@ -5,7 +5,6 @@ using System.Web.Services;
 using System.Data.SQLite;
 using System.Text;
 using System.Web.Configuration;
-using BRAVONOR.JSON;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
 using System.Management;

@@ -3,11 +3,9 @@ using System.Data;
 using System.Web;
 using DBUtility;
 using MySql.Data.MySqlClient;
-using NPOI.SS.Formula.Functions;
 using System.Data.SqlClient;
 using System.Web.Services;
 using System.Data.Common;
-using MISTravelApi.Util;
 
 namespace BRAVONOR.handle
 {
