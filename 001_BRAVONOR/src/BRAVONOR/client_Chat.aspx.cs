@@ -16,22 +16,6 @@ namespace BRAVONOR
         public string MyUserName = "", imgaddr = "", coloraddr = "6f90ca", urlreffer = "", Viewname = "", Telephone = "",
             Mobilephone = "", mEmail = "", emsn = "", qq = "", companytitle = "";
         public int enterid, isad;
-        protected HtmlIframe kh_gid;
-        protected HtmlForm form1;
-        protected HtmlGenericControl res_leaveword;
-        protected RadioButtonList ly_mode;
-        protected RadioButtonList ly_object;
-        protected HtmlInputText tel;
-        protected HtmlInputText email;
-        protected HtmlTextArea content;
-        protected HtmlInputText UserName;
-        protected HtmlInputText mailto;
-        protected HtmlInputText msn;
-        protected HtmlInputText company;
-        protected HtmlGenericControl ly_result;
-        protected HtmlGenericControl ltswd;
-        protected HtmlGenericControl card_content;
-        protected HtmlInputHidden hidKfid;
         protected void Page_Load(object sender, EventArgs e)
         {
             urlreffer = Request.Url.Host + ":" + Request.Url.Port.ToString();

@@ -287,6 +287,7 @@ namespace BRAVONOR.Common
             return System.Configuration.ConfigurationManager.AppSettings["ffmpegCmd"].ToString();
         }
 
+#if NRECO // NReco.VideoConverter is not served here: FormatConversion (called by nothing) stays out of the build
         /// <summary>
         /// ffmpeg方式获取视频静态预览图
         /// 生成视频预览图片
@@ -308,6 +309,7 @@ namespace BRAVONOR.Common
                 throw ex;
             }
         }
+#endif
 
         /// <summary>
         /// 

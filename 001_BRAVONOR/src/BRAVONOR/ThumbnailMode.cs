@@ -1,0 +1,9 @@
+/// <summary>
+/// How imcontrol.MakeThumbnail fits a picture into the asked size.
+/// </summary>
+public enum ThumbnailMode
+{
+    Width,
+    Height,
+    Cut
+}
