@@ -1,6 +1,43 @@
 -- Schema of the program (MariaDB, utf8mb4). Loaded by services.sh.
 
 -- == issue 2: build ==
+-- Messages of the SendMsgServer web service (SqlServerDAL.ChatList).
+CREATE TABLE ChatList (
+  Sender varchar(50) NOT NULL,
+  Reciver varchar(50),
+  Content text,
+  State int NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+CREATE PROCEDURE sp_ChatList_Add(IN in_Sender varchar(50), IN in_Reciver varchar(50), IN in_Content text, IN in_State int)
+BEGIN
+  INSERT INTO ChatList(Sender, Reciver, Content, State) VALUES (in_Sender, in_Reciver, in_Content, in_State);
+END //
+DELIMITER ;
+
+-- Conversations and their ratings (AdminPage, IM/PoseKfleave, vote).
+CREATE TABLE TBL_evaluat (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  SessionID varchar(50),
+  Num int,
+  Vistorid varchar(100),
+  Userid varchar(50),
+  Evaluat int,
+  Advice varchar(500),
+  Time int,
+  StartTime int,
+  EndTime int,
+  Srcurl varchar(500),
+  Webpage varchar(500),
+  IP varchar(50),
+  VistorCity varchar(150),
+  StartType int,
+  EndType int,
+  LogDate datetime,
+  deletestatus int DEFAULT 0
+);
 
 -- == issue 3: visitor side ==
 
