@@ -42,6 +42,125 @@ CREATE TABLE TBL_evaluat (
 -- == issue 3: visitor side ==
 
 -- == issue 4: visitor chat ==
+-- Agents (IM_Isonline, PowerTalk_IM_ChatResponse, IM/KhMessage; columns of every kept file that reads it).
+CREATE TABLE IF NOT EXISTS tbl_user (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  logname varchar(50),
+  name varchar(50),
+  viewname varchar(50),
+  password varchar(100),
+  rights varchar(500),
+  functions varchar(500),
+  department int,
+  Extension varchar(50),
+  state int DEFAULT 0,
+  showstate int DEFAULT 0,
+  activestate int DEFAULT 0,
+  sequence int DEFAULT 0,
+  Logintype int DEFAULT 0,
+  Telephone varchar(50),
+  Mobilephone varchar(50),
+  Email varchar(100),
+  msn varchar(100),
+  qq varchar(50),
+  ImageUrl varchar(500),
+  LinManPower varchar(50),
+  LinManPower2 varchar(50),
+  UUID varchar(100),
+  GeTuiCID varchar(100),
+  updatetime datetime
+);
+
+-- Visitors written by the idle sweep (AdminPage.FilterWeb_Vistor); read by sendacc, getdata, DORDERIO/funsub.
+CREATE TABLE IF NOT EXISTS tbl_vistor (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  Type int,
+  Vistorid varchar(100),
+  Name varchar(100),
+  Srcurl varchar(1000),
+  Keyword varchar(200),
+  IP varchar(50),
+  VistorCity varchar(150),
+  WebNum int DEFAULT 0,
+  Weblastusername varchar(50),
+  Updatetime datetime,
+  addtime datetime,
+  CustomerType varchar(10),
+  Officephone varchar(50),
+  Officephone1 varchar(50),
+  Mobilephone varchar(50),
+  Mobilephone1 varchar(50),
+  callnum int DEFAULT 0,
+  remark varchar(500)
+);
+
+-- Blacklisted visitors (IM_Isonline).
+CREATE TABLE tbl_blacklist (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  enterid int,
+  vistorid varchar(100),
+  state int DEFAULT 0,
+  endtime datetime
+);
+
+-- Chat messages written by the sweep and by IM/GetChatRecord.
+CREATE TABLE TBL_ChatList (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  SessionID varchar(50),
+  Userid varchar(50),
+  Vistorid varchar(100),
+  MsgType int,
+  Content text,
+  Fontcss varchar(100),
+  RecordState int DEFAULT 0,
+  Chattime int,
+  LogDate datetime
+);
+
+-- Pages a visitor opened, written by the sweep.
+CREATE TABLE TBL_locus (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  Enterid int,
+  Vistorid varchar(100),
+  Actime int,
+  Webpage varchar(1000)
+);
+
+-- Messages left by visitors (IM/KhMessage).
+CREATE TABLE TBL_Message (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  Enterid int,
+  Vistorid varchar(100),
+  Name varchar(100),
+  Email varchar(100),
+  Subject varchar(200),
+  Content text,
+  QQ varchar(50),
+  MSN varchar(100),
+  Company varchar(200),
+  Phone varchar(50),
+  Srcurl varchar(1000),
+  Keyword varchar(200),
+  Userid varchar(50),
+  Time int,
+  Webpage varchar(1000),
+  IP varchar(50),
+  VistorCity varchar(150),
+  ReplyMode int,
+  LyObject int,
+  logdate datetime
+);
+
+-- Typing text cleared by PowerTalk_IM_ChatResponse when the message is sent.
+CREATE TABLE web_vistor (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  Enterid int,
+  Vistorid2 varchar(100),
+  tempmsg text
+);
 
 -- == issue 5: agent console ==
 
