@@ -27,7 +27,7 @@ namespace BRAVONOR
                 if (Request["khid"] != null)
                 {
                     MyUserName = Request["khid"].ToString();
-                    if (MyEnum.DBDB.ExecuteScalar(System.Data.CommandType.Text, "select * from tbl_blacklist where enterid=@enterid and vistorid=@vistorid and state=0 and endtime=now()", new MySqlParameter("@enterid", enterid) { MySqlDbType = MySqlDbType.Int32 }, new MySqlParameter("@vistorid", MyUserName) { MySqlDbType = MySqlDbType.VarChar }) != null)
+                    if (MyEnum.DBDB.ExecuteScalar(System.Data.CommandType.Text, "select * from tbl_blacklist where enterid=@enterid and vistorid=@vistorid and state=0 and endtime>now()", new MySqlParameter("@enterid", enterid) { MySqlDbType = MySqlDbType.Int32 }, new MySqlParameter("@vistorid", MyUserName) { MySqlDbType = MySqlDbType.VarChar }) != null)
                     {
                         isblack = 0;
                     }
@@ -106,7 +106,7 @@ namespace BRAVONOR
                     else
                     {
                         AdminPage.wbvi.Remove(temp[0]);
-                        temp[0].State = 1;
+                        temp[0].State = 4;
                         temp[0].Type = 0;
                         temp[0].HeartTime = DateTime.Now.ToString();
                         AdminPage.wbvi.Add(temp[0]);
@@ -120,6 +120,14 @@ namespace BRAVONOR
                         }
                         string strmms = "编号 " + MyUserName + "与您开始对话";
                         SendIn(WebServiceAnser, MyUserName, 1, strmms);
+                        //会话评价记录: the conversation gets its own SessionID and a rating entry, which
+                        //the sweep writes to TBL_evaluat with the conversation's messages
+                        if (AdminPage.evaluat.FindAll(a => a.Vistorid == MyUserName && a.Userid == WebServiceAnser && a.SessionID == temp[0].SessionID.ToString()).Count <= 0)
+                        {
+                            temp[0].SessionID = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+                            string now = DateTime.Now.ToString();
+                            AdminPage.evaluat.Add(new tbl_evaluat { Id = AdminPage.evaluat.Count + 1, EnterID = enterid, SessionID = temp[0].SessionID.ToString(), Num = 0, Vistorid = MyUserName, Userid = WebServiceAnser, Evaluat = 0, Advice = "", Time = now, StartTime = now, EndTime = "", Srcurl = temp[0].Srcurl, Webpage = temp[0].Webpage, IP = temp[0].IP, VistorCity = temp[0].VistorCity, StartType = temp[0].StartType, EndType = 0, LogDate = now, deletestatus = 0 });
+                        }
                         Response.Write(WebServiceAnser);
                     }
                 }

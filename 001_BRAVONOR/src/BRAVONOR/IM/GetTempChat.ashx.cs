@@ -44,15 +44,15 @@ namespace BRAVONOR.im
                     {
                         strXml.Append("    <row ");
 
-                        if (visitRecord[i].TempMsg1 == null || visitRecord[i].TempMsg1 == "")
+                        if (visitRecord[i].TempMsg == null || visitRecord[i].TempMsg == "")
                         {
                             strXml.Append("tempmsg1=''");
                         }
                         else
                         {
-                            strXml.Append("tempmsg1='" + System.Security.SecurityElement.Escape(visitRecord[i].TempMsg1.ToString()) + "正在输入消息'");
+                            strXml.Append("tempmsg1='" + System.Security.SecurityElement.Escape(visitRecord[i].TempMsg.ToString()) + "正在输入消息'");
                             AdminPage.wbvi.Remove(visitRecord[i]);
-                            visitRecord[i].TempMsg1 = "";
+                            visitRecord[i].TempMsg = "";
                             AdminPage.wbvi.Add(visitRecord[i]);
                         }
 

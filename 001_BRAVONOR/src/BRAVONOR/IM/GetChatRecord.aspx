@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="BRAVONOR.IM.GetChatRecord" ContentType="text/xml" %>
