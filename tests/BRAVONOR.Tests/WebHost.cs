@@ -26,7 +26,7 @@ namespace BRAVONOR.Tests
     /// <summary>A worker request with a verb, a body and request headers; captures status, headers and bytes.</summary>
     public class TestWorkerRequest : SimpleWorkerRequest
     {
-        readonly string verb;
+        readonly string verb, page;
         readonly byte[] body;
         readonly Dictionary<string, string> headers;
         readonly MemoryStream output = new MemoryStream();
@@ -36,6 +36,7 @@ namespace BRAVONOR.Tests
         public TestWorkerRequest(string verb, string page, string query, byte[] body, Dictionary<string, string> headers)
             : base(page, query ?? "", TextWriter.Null)
         {
+            this.page = page;
             this.verb = verb;
             this.body = body ?? new byte[0];
             this.headers = new Dictionary<string, string>(headers ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
@@ -44,6 +45,13 @@ namespace BRAVONOR.Tests
         }
 
         public override string GetHttpVerbName() => verb;
+        // SimpleWorkerRequest takes what follows the first '/' of the page as path info, so a page
+        // in a folder (IM/X.aspx) would be asked for as "/IM": give the whole page path.
+        public override string GetUriPath() => "/" + page;
+        public override string GetFilePath() => "/" + page;
+        public override string GetPathInfo() => "";
+        public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, page.Replace('/', Path.DirectorySeparatorChar));
+        public override string GetRawUrl() => "/" + page + (GetQueryString().Length > 0 ? "?" + GetQueryString() : "");
         public override string GetKnownRequestHeader(int index)
             => headers.TryGetValue(GetKnownRequestHeaderName(index), out var v) ? v : null;
         public override string GetUnknownRequestHeader(string name)
