@@ -49,10 +49,10 @@ namespace BRAVONOR
                             sb.Append("'Userid':'" + cagt[ihhh].Userid + "',");
                             sb.Append("'Content':'" + cagt[ihhh].Content + "',");
                             sb.Append("'Vistorid':'" + cagt[ihhh].Vistorid + "',");
-                            sb.Append("'Chattime':'" + cagt[ihhh].Chattime + "'");
-                            sb.Append("'MsgType':'" + cagt[ihhh].MsgType.ToString() + "'");
+                            sb.Append("'Chattime':'" + cagt[ihhh].Chattime + "',");
+                            sb.Append("'MsgType':'" + cagt[ihhh].MsgType.ToString() + "',");
                             sb.Append("'RecordState':'" + cagt[ihhh].RecordState.ToString() + "'");
-                            sb.Append("}");
+                            sb.Append(ihhh < cagt.Count - 1 ? "}," : "}");
                         }
                         sb.AppendLine("]");
                         context.Response.Write(sb.ToString());

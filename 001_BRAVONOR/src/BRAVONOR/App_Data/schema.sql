@@ -44,6 +44,42 @@ CREATE TABLE TBL_evaluat (
 -- == issue 4: visitor chat ==
 
 -- == issue 5: agent console ==
+-- Agents (seats). Columns of every kept file that reads or writes tbl_user / TBL_User.
+CREATE TABLE IF NOT EXISTS tbl_user (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  logname varchar(100),
+  password varchar(100),
+  name varchar(100),
+  viewname varchar(100),
+  department int,
+  sequence int,
+  state int DEFAULT 0,
+  Logintype int DEFAULT 0,
+  ActiveState int DEFAULT 0,
+  showstate int DEFAULT 0,
+  updatetime datetime,
+  rights text,
+  functions text,
+  LinManPower text,
+  LinManPower2 text,
+  Extension varchar(50),
+  Telephone varchar(50),
+  Mobilephone varchar(50),
+  Email varchar(100),
+  msn varchar(100),
+  qq varchar(50),
+  ImageUrl varchar(500),
+  cloudlogname varchar(100),
+  UUID varchar(100),
+  GeTuiCID varchar(100)
+);
+
+-- Departments of the seat tree (node, AOFAXKF).
+CREATE TABLE IF NOT EXISTS TBL_Dept (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  deptname varchar(100)
+);
 
 -- == issue 6: files ==
 
