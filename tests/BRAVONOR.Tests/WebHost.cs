@@ -27,6 +27,7 @@ namespace BRAVONOR.Tests
     public class TestWorkerRequest : SimpleWorkerRequest
     {
         readonly string verb;
+        readonly string path;   // "/dir/page.ext"
         readonly byte[] body;
         readonly Dictionary<string, string> headers;
         readonly MemoryStream output = new MemoryStream();
@@ -37,12 +38,19 @@ namespace BRAVONOR.Tests
             : base(page, query ?? "", TextWriter.Null)
         {
             this.verb = verb;
+            this.path = "/" + page;
             this.body = body ?? new byte[0];
             this.headers = new Dictionary<string, string>(headers ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
             if (this.body.Length > 0 || verb == "POST")
                 this.headers["Content-Length"] = this.body.Length.ToString();
         }
 
+        // Mono's SimpleWorkerRequest cuts the page at its first '/' into PATH_INFO: give the whole path.
+        public override string GetUriPath() => path;
+        public override string GetFilePath() => path;
+        public override string GetPathInfo() => "";
+        public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, path.Substring(1).Replace('/', Path.DirectorySeparatorChar));
+        public override string GetRawUrl() => path + (GetQueryString() == "" ? "" : "?" + GetQueryString());
         public override string GetHttpVerbName() => verb;
         public override string GetKnownRequestHeader(int index)
             => headers.TryGetValue(GetKnownRequestHeaderName(index), out var v) ? v : null;
