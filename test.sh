@@ -6,6 +6,8 @@ FRESH_DB=1
 . ./services.sh
 export DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1 MONO_IOMAP=all
 dotnet build 001_BRAVONOR/src/BRAVONOR/BRAVONOR.csproj -nologo -v q
-dotnet test tests/BRAVONOR.Tests -nologo 2>&1 | tee "$RUN/test.log"
+status=0
+dotnet test tests/BRAVONOR.Tests -nologo 2>&1 | tee "$RUN/test.log" || status=$?
 # the result once more as a plain closing line
 sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\), Skipped: *\([0-9]*\).*/\2 passed, \1 failed, \3 skipped/p' "$RUN/test.log" | tail -1
+exit $status
