@@ -1,8 +1,10 @@
 # Sourced by test.sh and start.sh: installs what is missing, starts MariaDB and Redis
-# (reused when already running) and creates the database `bravonor`.
+# (reused when already running) and creates the database `bravonor` (another name: DB_NAME=...;
+# another checkout on this machine reuses the running servers with RUN_DIR=<that checkout>/.run).
 # Set FRESH_DB=1 before sourcing (or call db_fresh) to drop and reload the database.
 ROOT="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
-RUN="$ROOT/.run"
+RUN="${RUN_DIR:-$ROOT/.run}"
+DB="${DB_NAME:-bravonor}"
 WEBROOT="$ROOT/001_BRAVONOR/src/BRAVONOR"
 SCHEMA="$WEBROOT/App_Data/schema.sql"
 mkdir -p "$RUN"
@@ -40,18 +42,18 @@ if ! mysql_up; then
 fi
 
 db_create() {  # creates the database and its user; loads the schema when the database is new
-  if [ -z "$($SQL -N -e "SHOW DATABASES LIKE 'bravonor'")" ]; then
-    $SQL -e "CREATE DATABASE bravonor CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci"
-    $SQL bravonor <"$SCHEMA" || { $SQL -e "DROP DATABASE bravonor"; echo "schema.sql failed" >&2; return 1; }
+  if [ -z "$($SQL -N -e "SHOW DATABASES LIKE '$DB'")" ]; then
+    $SQL -e "CREATE DATABASE $DB CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci"
+    $SQL $DB <"$SCHEMA" || { $SQL -e "DROP DATABASE $DB"; echo "schema.sql failed" >&2; return 1; }
   fi
   local h
   for h in 127.0.0.1 localhost; do
     $SQL -e "CREATE USER IF NOT EXISTS 'bravonor'@'$h' IDENTIFIED BY 'bravonor';
-             GRANT ALL PRIVILEGES ON bravonor.* TO 'bravonor'@'$h';
+             GRANT ALL PRIVILEGES ON $DB.* TO 'bravonor'@'$h';
              GRANT SELECT ON mysql.proc TO 'bravonor'@'$h';"
   done
 }
-db_fresh() { $SQL -e "DROP DATABASE IF EXISTS bravonor" && db_create; }
+db_fresh() { $SQL -e "DROP DATABASE IF EXISTS $DB" && db_create; }
 if [ "${FRESH_DB:-0}" = 1 ]; then db_fresh; else db_create; fi
 
 # --- Redis, no persistence

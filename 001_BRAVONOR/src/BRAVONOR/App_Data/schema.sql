@@ -40,6 +40,29 @@ CREATE TABLE TBL_evaluat (
 );
 
 -- == issue 3: visitor side ==
+-- Visitors: written by the idle sweep (AdminPage.FilterWeb_Vistor), read by sendacc.aspx.
+CREATE TABLE IF NOT EXISTS tbl_vistor (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  Type int,
+  Vistorid varchar(100),
+  Name varchar(100),
+  Srcurl varchar(500),
+  Keyword varchar(200),
+  IP varchar(50),
+  VistorCity varchar(150),
+  webnum int DEFAULT 0,
+  Weblastusername varchar(50),
+  addtime datetime,
+  Updatetime datetime,
+  CustomerType int,
+  callnum int,
+  remark varchar(500),
+  Officephone varchar(50),
+  Officephone1 varchar(50),
+  Mobilephone varchar(50),
+  Mobilephone1 varchar(50)
+);
 
 -- == issue 4: visitor chat ==
 
