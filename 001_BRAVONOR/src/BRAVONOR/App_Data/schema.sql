@@ -46,6 +46,62 @@ CREATE TABLE TBL_evaluat (
 -- == issue 5: agent console ==
 
 -- == issue 6: files ==
+-- tbl_user: every column the kept code names (shared with other issues; identical wherever repeated).
+CREATE TABLE IF NOT EXISTS tbl_user (
+  id INT AUTO_INCREMENT PRIMARY KEY,
+  logname VARCHAR(100),
+  name VARCHAR(100),
+  password VARCHAR(100),
+  enterid INT,
+  state INT DEFAULT 0,
+  showstate INT DEFAULT 0,
+  activestate INT DEFAULT 0,
+  department INT,
+  sequence INT,
+  viewname VARCHAR(100),
+  cloudlogname VARCHAR(100),
+  updatetime DATETIME,
+  Logintype INT,
+  UUID VARCHAR(100),
+  GeTuiCID VARCHAR(100),
+  ImageUrl VARCHAR(500),
+  LinManPower VARCHAR(500),
+  LinManPower2 VARCHAR(500),
+  functions VARCHAR(500),
+  rights VARCHAR(500),
+  Extension VARCHAR(50),
+  Email VARCHAR(100),
+  Mobilephone VARCHAR(50),
+  Telephone VARCHAR(50),
+  msn VARCHAR(100),
+  qq VARCHAR(50)
+) DEFAULT CHARSET=utf8mb4;
+
+-- tbl_enterchatlist: agents' chat rows (voice and location pictures write here; funsub, imcontrol
+-- read and copy them). Every column the kept code names; shared, identical wherever repeated.
+CREATE TABLE IF NOT EXISTS tbl_enterchatlist (
+  id INT AUTO_INCREMENT PRIMARY KEY,
+  EnterID INT,
+  Type INT,
+  MsgType INT,
+  Userid VARCHAR(100),
+  Userid1 VARCHAR(100),
+  Content TEXT,
+  Fontcss VARCHAR(100),
+  Chattime DATETIME,
+  LogDate DATETIME,
+  VoiceTime DOUBLE,
+  SendTime VARCHAR(50),
+  readuser VARCHAR(500),
+  groupid VARCHAR(50),
+  status INT DEFAULT 0,
+  fromdevice VARCHAR(20),
+  cid VARCHAR(100),
+  chattimestamp BIGINT,
+  UserName VARCHAR(100),
+  ImageUrl VARCHAR(500)
+) DEFAULT CHARSET=utf8mb4;
+
 
 -- == issue 7: dial tasks and APIs ==
 

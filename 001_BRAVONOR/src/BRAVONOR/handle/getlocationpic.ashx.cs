@@ -61,7 +61,7 @@ namespace BRAVONOR.handle
 
             if (type == "0") // pc照片
             {
-                result = string.Format("http://restapi.amap.com/v3/staticmap?location={0}&zoom=17&size=750*300&markers=mid,,A:{0}&key=YOUR_AMAP_KEY", jwdstr);
+                result = string.Format(Setting("AmapStaticMapUrl", "http://restapi.amap.com/v3/staticmap") + "?location={0}&zoom=17&size=750*300&markers=mid,,A:{0}&key=YOUR_AMAP_KEY", jwdstr);
                 string[] strarry=downloadimage(result);
                 if (logname != "0" && logname1 != "0")
                 {
@@ -116,7 +116,7 @@ namespace BRAVONOR.handle
                 string[] strarray = resolvebasiclocation(mcc, mnc, lac, ci);
                 if (strarray[0].Length > 0)
                 {
-                    strresult = string.Format("http://api.map.baidu.com/staticimage/v2?ak=YOUR_BAIDU_AK&mcode=666666&center={0}&width=300&height=200&zoom=14", strarray[1] + "," + strarray[0]);
+                    strresult = string.Format(Setting("BaiduStaticMapUrl", "http://api.map.baidu.com/staticimage/v2") + "?ak=YOUR_BAIDU_AK&mcode=666666&center={0}&width=300&height=200&zoom=14", strarray[1] + "," + strarray[0]);
                     string[] strarry = downloadimage(strresult);
                     string str1 = "[IMG]" + strarry[0] + "[/IMG]";
 
@@ -160,7 +160,7 @@ namespace BRAVONOR.handle
                 string[] strarray = resolvewifilocation(mac);
                 if (strarray[0].Length > 0)
                 {
-                    strresult = string.Format("http://api.map.baidu.com/staticimage/v2?ak=YOUR_BAIDU_AK&mcode=666666&center={0}&width=300&height=200&zoom=14", strarray[1] + "," + strarray[0]);
+                    strresult = string.Format(Setting("BaiduStaticMapUrl", "http://api.map.baidu.com/staticimage/v2") + "?ak=YOUR_BAIDU_AK&mcode=666666&center={0}&width=300&height=200&zoom=14", strarray[1] + "," + strarray[0]);
                     string[] strarry = downloadimage(strresult);
                     strresult = "[IMG]" + strarry[0] + "[/IMG]";
 
@@ -259,7 +259,7 @@ namespace BRAVONOR.handle
         public string[] resolvebasiclocation(string Mcc, string Mnc, string Lac, string Ci)
         {
             string[] strarray = new string[] { "", "", "" };
-            string url = "http://api.cellocation.com:81/cell/?mcc=" + Mcc + "&mnc=" + Mnc + "&lac=" + Lac + "&ci=" + Ci + "&output=xml";
+            string url = Setting("CellocationCellUrl", "http://api.cellocation.com:81/cell/") + "?mcc=" + Mcc + "&mnc=" + Mnc + "&lac=" + Lac + "&ci=" + Ci + "&output=xml";
             string result = CommonMethod.httpgetjson(url,"utf-8");
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
@@ -282,7 +282,7 @@ namespace BRAVONOR.handle
         public string[] resolvewifilocation(string mac)
         {
             string[] strarray = new string[] { "", "", "" };
-            string url = "http://api.cellocation.com:81/wifi/?mac=" + mac + "&output=xml";
+            string url = Setting("CellocationWifiUrl", "http://api.cellocation.com:81/wifi/") + "?mac=" + mac + "&output=xml";
             string result = CommonMethod.httpgetjson(url, "utf-8");
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
@@ -297,6 +297,12 @@ namespace BRAVONOR.handle
 
         }
 
+
+        /// <summary>The appSettings value of key, or def (the service's own address) when the key is missing.</summary>
+        private static string Setting(string key, string def)
+        {
+            return System.Configuration.ConfigurationManager.AppSettings[key] ?? def;
+        }
 
         public bool IsReusable
         {
