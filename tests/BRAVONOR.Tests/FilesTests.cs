@@ -113,9 +113,9 @@ namespace BRAVONOR.Tests
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             byte[] png = Convert.FromBase64String(Png1x1);
             var r = PostMultipart("uploadimage.aspx", Multipart(null, Tuple.Create("file", "p" + tag + ".png", png)));
-            var m = Regex.Match(r.Body, "^\\{\"code\":0, \"msg\":\"successful\", \"data\":\\{\"src\":\"(.+)\"\\}\\}$");
-            Assert.True(m.Success, r.ToString());
-            string saved = m.Groups[1].Value.Replace('\\', '/');
+            var json = Newtonsoft.Json.Linq.JObject.Parse(r.Body);
+            Assert.Equal(0, (int)json["code"]);
+            string saved = ((string)json["data"]["src"]).Replace('\\', '/');
             Assert.EndsWith("_p" + tag + ".png", saved);
             Assert.Equal(png, File.ReadAllBytes(saved));
 

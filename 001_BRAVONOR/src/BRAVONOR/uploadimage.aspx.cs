@@ -37,7 +37,7 @@ namespace BRAVONOR
                 //根据路径进行存储
                 files[i].SaveAs(finallFile);
                 string str1 = "";
-                str1 = "{\"code\":0, \"msg\":\"successful\", \"data\":{\"src\":\"" + finallFile + "\"}}";
+                str1 = "{\"code\":0, \"msg\":\"successful\", \"data\":{\"src\":\"" + HttpUtility.JavaScriptStringEncode(finallFile) + "\"}}";
                 
                 Response.Clear();
                 Response.ContentEncoding = Encoding.UTF8;
