@@ -6,6 +6,7 @@ FRESH_DB=1
 . ./services.sh
 export DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1 MONO_IOMAP=all
 dotnet build 001_BRAVONOR/src/BRAVONOR/BRAVONOR.csproj -nologo -v q
+for s in stubs/*.start.sh; do [ -e "$s" ] && bash "$s"; done   # the stand-ins the tests call
 status=0
 dotnet test tests/BRAVONOR.Tests -nologo 2>&1 | tee "$RUN/test.log" || status=$?
 # the result once more as a plain closing line

@@ -27,6 +27,7 @@ namespace BRAVONOR.Tests
     public class TestWorkerRequest : SimpleWorkerRequest
     {
         readonly string verb;
+        readonly string pagePath;
         readonly byte[] body;
         readonly Dictionary<string, string> headers;
         readonly MemoryStream output = new MemoryStream();
@@ -37,11 +38,20 @@ namespace BRAVONOR.Tests
             : base(page, query ?? "", TextWriter.Null)
         {
             this.verb = verb;
+            this.pagePath = page;
             this.body = body ?? new byte[0];
             this.headers = new Dictionary<string, string>(headers ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
             if (this.body.Length > 0 || verb == "POST")
                 this.headers["Content-Length"] = this.body.Length.ToString();
         }
+
+        // Mono's SimpleWorkerRequest takes everything after the page's first '/' as path info
+        // ("handle/x.ashx" would be page "handle"): give the whole page path back.
+        public override string GetUriPath() => "/" + pagePath;
+        public override string GetFilePath() => "/" + pagePath;
+        public override string GetPathInfo() => "";
+        public override string GetFilePathTranslated()
+            => Path.Combine(HttpRuntime.AppDomainAppPath, pagePath.Replace('/', Path.DirectorySeparatorChar));
 
         public override string GetHttpVerbName() => verb;
         public override string GetKnownRequestHeader(int index)
