@@ -26,7 +26,8 @@ namespace BRAVONOR.Tests
     /// <summary>A worker request with a verb, a body and request headers; captures status, headers and bytes.</summary>
     public class TestWorkerRequest : SimpleWorkerRequest
     {
-        readonly string verb, page;
+        readonly string verb;
+        readonly string path;   // "/dir/page.ext"
         readonly byte[] body;
         readonly Dictionary<string, string> headers;
         readonly MemoryStream output = new MemoryStream();
@@ -36,22 +37,21 @@ namespace BRAVONOR.Tests
         public TestWorkerRequest(string verb, string page, string query, byte[] body, Dictionary<string, string> headers)
             : base(page, query ?? "", TextWriter.Null)
         {
-            this.page = page;
             this.verb = verb;
+            this.path = "/" + page;
             this.body = body ?? new byte[0];
             this.headers = new Dictionary<string, string>(headers ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
             if (this.body.Length > 0 || verb == "POST")
                 this.headers["Content-Length"] = this.body.Length.ToString();
         }
 
-        public override string GetHttpVerbName() => verb;
-        // SimpleWorkerRequest takes what follows the first '/' of the page as path info, so a page
-        // in a folder (IM/X.aspx) would be asked for as "/IM": give the whole page path.
-        public override string GetUriPath() => "/" + page;
-        public override string GetFilePath() => "/" + page;
+        // Mono's SimpleWorkerRequest cuts the page at its first '/' into PATH_INFO: give the whole path.
+        public override string GetUriPath() => path;
+        public override string GetFilePath() => path;
         public override string GetPathInfo() => "";
-        public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, page.Replace('/', Path.DirectorySeparatorChar));
-        public override string GetRawUrl() => "/" + page + (GetQueryString().Length > 0 ? "?" + GetQueryString() : "");
+        public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, path.Substring(1).Replace('/', Path.DirectorySeparatorChar));
+        public override string GetRawUrl() => path + (GetQueryString() == "" ? "" : "?" + GetQueryString());
+        public override string GetHttpVerbName() => verb;
         public override string GetKnownRequestHeader(int index)
             => headers.TryGetValue(GetKnownRequestHeaderName(index), out var v) ? v : null;
         public override string GetUnknownRequestHeader(string name)
