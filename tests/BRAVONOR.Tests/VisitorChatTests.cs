@@ -12,8 +12,8 @@ namespace BRAVONOR.Tests
     /// <summary>
     /// Issue 4: the visitor's chat (IM_Isonline, PowerTalk_IM_ChatResponse, IM/GetChatRecord,
     /// IM_TempChat + IM/GetTempChat, IM/KhMessage, IM/PoseKfleave, vote) and the idle sweep that
-    /// Global.asax starts. The chat lives in the site's AppDomain: it is seen through the pages and
-    /// the rows the sweep writes.
+    /// Global.asax starts. Agent lines come from the agent console (handle/sendmsg.ashx?type=0). The
+    /// chat lives in the site's AppDomain: it is seen through the pages and the rows the sweep writes.
     /// </summary>
     public class VisitorChatTests
     {
@@ -82,12 +82,16 @@ namespace BRAVONOR.Tests
         static string Connect(string v, object kfid)
             => Web.Get("IM_Isonline.aspx", $"enterid={Com}&khid={v}&kfid={kfid}&type=1").Body;
 
-        // MsgType 1 is the visitor's message; MsgType 0 is an agent's line (what the visitor polls).
-        static void Send(string v, Agent a, int msgType, string text)
+        // The visitor's message (MsgType 1)
+        static void Send(string v, Agent a, string text)
         {
-            var r = Web.Get("PowerTalk_IM_ChatResponse.aspx", $"fromuser={v}&ToUser={a.Name}&MsgType={msgType}&Content={text}&Fontcss=%E5%AE%8B%E4%BD%93%7C14%7C%23000000");
+            var r = Web.Get("PowerTalk_IM_ChatResponse.aspx", $"fromuser={v}&ToUser={a.Name}&MsgType=1&Content={text}&Fontcss=%E5%AE%8B%E4%BD%93%7C14%7C%23000000");
             Assert.True(r.Status == 200 && r.Body == "", r.ToString());
         }
+
+        // An agent's line to the visitor, from the agent console (what the visitor polls)
+        static void AgentSays(string v, Agent a, string text)
+            => Assert.Equal("ok", Web.Get("handle/sendmsg.ashx", $"type=0&vistorid={v}&msg={text}&logname={a.Logname}").Body);
 
         static XElement[] Poll(string v, string extra = "")
         {
@@ -130,8 +134,8 @@ namespace BRAVONOR.Tests
             var v = NewVisitor();
             Assert.Equal(a.Name, Connect(v, a.Id));
 
-            Send(v, a, 1, "hello");           // the visitor's own line: not in the visitor's poll
-            Send(v, a, 0, "welcome");         // an agent's line of the same conversation
+            Send(v, a, "hello");              // the visitor's own line: not in the visitor's poll
+            AgentSays(v, a, "welcome");       // an agent's line of the same conversation
             var rows = Poll(v);
 
             var row = Assert.Single(rows);
@@ -148,8 +152,8 @@ namespace BRAVONOR.Tests
             var a = NewAgent(1);
             var v = NewVisitor();
             Connect(v, a.Id);
-            Send(v, a, 0, "first");           // id 2
-            Send(v, a, 0, "second");          // id 3
+            AgentSays(v, a, "first");         // id 2
+            AgentSays(v, a, "second");        // id 3
 
             var rows = Poll(v, "&serverstate=viewstate&msgid=2");
             Assert.Equal(new[] { "second" }, rows.Select(r => (string)r.Attribute("content")));
@@ -169,7 +173,7 @@ namespace BRAVONOR.Tests
             Assert.Equal("", Typing(v));
 
             Web.Get("IM_TempChat.aspx", $"fromuser={v}&Content=bye");
-            Send(v, a, 1, "bye");
+            Send(v, a, "bye");
             Assert.Equal("", Typing(v));
         }
 
@@ -202,7 +206,7 @@ namespace BRAVONOR.Tests
             var a = NewAgent(1);
             var v = NewVisitor();
             Connect(v, a.Id);
-            Send(v, a, 0, "hi");
+            AgentSays(v, a, "hi");
             var session = (string)Poll(v).Single().Attribute("sessionid");
             Insert("insert into TBL_evaluat(EnterID,SessionID,Vistorid,Userid) values(@p0,@p1,@p2,@p3)", Com, session, v, a.Name);
 
@@ -222,10 +226,10 @@ namespace BRAVONOR.Tests
             var v = NewVisitor("http://shop.example/p1");
             Register(v, "http://shop.example/p2");
             Assert.Equal(a.Name, Connect(v, a.Id));
-            Send(v, a, 1, "q1");
-            Send(v, a, 0, "a1");
-            Send(v, a, 1, "q2");
-            Send(v, a, 0, "a2");
+            Send(v, a, "q1");
+            AgentSays(v, a, "a1");
+            Send(v, a, "q2");
+            AgentSays(v, a, "a2");
             Assert.Equal(2, Poll(v).Length);
             Web.PostForm("IM/PoseKfleave.aspx", "", $"fromuser={v}&ToUser={a.Name}&company_id={Com}");
 
