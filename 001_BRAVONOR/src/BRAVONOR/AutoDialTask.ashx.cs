@@ -245,6 +245,7 @@ namespace BRAVONOR
                     taskid = taskidobj.ToString();
 
                     // 添加外呼详细任务
+                    bool usersadded = false; // the task's users are written once, not once per number
                     for (int i = 0; i < num.Length; i++)
                     {
                         if (num[i].Length < 7) continue;
@@ -260,8 +261,9 @@ namespace BRAVONOR
                             if (dialtype == "0" || dialtype == "1" || dialtype == "9" || dialtype == "10")
                             {
                                 //是否有选择坐席
-                                if (lognamelist.Length > 0)
+                                if (lognamelist.Length > 0 && !usersadded)
                                 {
+                                    usersadded = true;
                                     string[] arrlognamelist = lognamelist.Split(',');
                                     for (int s = 0; s < arrlognamelist.Length; s++)
                                     {

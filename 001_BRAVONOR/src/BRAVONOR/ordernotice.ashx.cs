@@ -161,7 +161,6 @@ namespace BRAVONOR
                 HttpContext.Current.ApplicationInstance.CompleteRequest();
             }
             #endregion
-            context.Response.Write("Hello World");
         }
 
         public bool IsReusable

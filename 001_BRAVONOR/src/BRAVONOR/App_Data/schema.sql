@@ -11,5 +11,290 @@
 -- == issue 6: files ==
 
 -- == issue 7: dial tasks and APIs ==
+-- AutoDailTask.ashx, handle/task/*, handle/trunk/list.ashx, ordernotice.ashx, weibomsg.aspx.
+-- Dates that the code writes as culture-formatted text (DateTime.Now.ToString()) are varchar.
+
+CREATE TABLE IF NOT EXISTS tbl_enterpriseu (
+  Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Acount varchar(100),
+  local_ipcode varchar(50),
+  local_ldc varchar(50),
+  SinaNickName varchar(255)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_user (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  logname varchar(100),
+  name varchar(100),
+  password varchar(100),
+  enterid int,
+  state int DEFAULT 0,
+  showstate int DEFAULT 0,
+  activestate int DEFAULT 0,
+  department int,
+  sequence int DEFAULT 0,
+  viewname varchar(100),
+  cloudlogname varchar(100),
+  updatetime datetime,
+  Logintype int DEFAULT 0,
+  UUID varchar(100),
+  GeTuiCID varchar(100),
+  ImageUrl varchar(255),
+  LinManPower varchar(100),
+  LinManPower2 varchar(100),
+  functions int DEFAULT 0,
+  rights varchar(255),
+  Extension varchar(50),
+  Email varchar(100),
+  Mobilephone varchar(50),
+  Telephone varchar(50),
+  msn varchar(100),
+  qq varchar(50)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_autodialtask (
+  Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  TaskName varchar(255),
+  startTime varchar(20),
+  endtime varchar(20),
+  ReDialQty int DEFAULT 0,
+  IntervalTime int DEFAULT 0,
+  ChannelQty int DEFAULT 0,
+  AllowVirtual int DEFAULT 0,
+  Trunks varchar(500) DEFAULT '',
+  RoamTrunks varchar(500) DEFAULT '',
+  Voicepath varchar(500) DEFAULT '',
+  NoVoc int DEFAULT 0,
+  PickSet int DEFAULT 0,
+  NoIdleSet int DEFAULT 0,
+  WaitVocPath varchar(500) DEFAULT '',
+  ContentVocPath varchar(500) DEFAULT '',
+  Picksort int DEFAULT 0,
+  Priority int DEFAULT 0,
+  SubmitType int DEFAULT 0,
+  Workstatus int DEFAULT 0,
+  UserID varchar(100),
+  Addtime varchar(50),
+  LogDate datetime,
+  Rowid varchar(64),
+  answermode int DEFAULT 0,
+  Percent int DEFAULT 0,
+  Upperlimit int DEFAULT 0,
+  Resettime int DEFAULT 0,
+  PlayTimes int DEFAULT 0,
+  CallPeriodStartTime varchar(20) DEFAULT '',
+  CallPeriodStartTime2 varchar(20) DEFAULT '',
+  CallPeriodStartTime3 varchar(20) DEFAULT '',
+  CallPeriodEndTime varchar(20) DEFAULT '',
+  CallPeriodEndTime2 varchar(20) DEFAULT '',
+  CallPeriodEndTime3 varchar(20) DEFAULT '',
+  stopKeyValueStr varchar(255) DEFAULT '',
+  limitChannelRestart int DEFAULT 0,
+  outIVRProcessId int DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+-- the dialer engine moves finished tasks here, keeping their ids
+CREATE TABLE IF NOT EXISTS tbl_autodialtask_history (
+  Id int NOT NULL PRIMARY KEY,
+  EnterID int,
+  TaskName varchar(255),
+  startTime varchar(20),
+  endtime varchar(20),
+  ReDialQty int DEFAULT 0,
+  IntervalTime int DEFAULT 0,
+  ChannelQty int DEFAULT 0,
+  AllowVirtual int DEFAULT 0,
+  Trunks varchar(500) DEFAULT '',
+  RoamTrunks varchar(500) DEFAULT '',
+  Voicepath varchar(500) DEFAULT '',
+  NoVoc int DEFAULT 0,
+  PickSet int DEFAULT 0,
+  NoIdleSet int DEFAULT 0,
+  WaitVocPath varchar(500) DEFAULT '',
+  ContentVocPath varchar(500) DEFAULT '',
+  Picksort int DEFAULT 0,
+  Priority int DEFAULT 0,
+  SubmitType int DEFAULT 0,
+  Workstatus int DEFAULT 0,
+  UserID varchar(100),
+  Addtime varchar(50),
+  LogDate datetime,
+  Rowid varchar(64),
+  answermode int DEFAULT 0,
+  Percent int DEFAULT 0,
+  Upperlimit int DEFAULT 0,
+  Resettime int DEFAULT 0,
+  PlayTimes int DEFAULT 0,
+  CallPeriodStartTime varchar(20) DEFAULT '',
+  CallPeriodStartTime2 varchar(20) DEFAULT '',
+  CallPeriodStartTime3 varchar(20) DEFAULT '',
+  CallPeriodEndTime varchar(20) DEFAULT '',
+  CallPeriodEndTime2 varchar(20) DEFAULT '',
+  CallPeriodEndTime3 varchar(20) DEFAULT '',
+  stopKeyValueStr varchar(255) DEFAULT '',
+  limitChannelRestart int DEFAULT 0,
+  outIVRProcessId int DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_autodialtaskdetail (
+  Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  TaskID int,
+  Vistorid varchar(100) DEFAULT '',
+  Khname varchar(255) DEFAULT '',
+  Kharea varchar(100) DEFAULT '',
+  Phone varchar(50),
+  UserID varchar(100),
+  Status int DEFAULT 0,
+  LogDate datetime,
+  Rowid varchar(64),
+  NeedRecallDialtime int DEFAULT 0,
+  KEY TaskID (TaskID)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_autodialtaskdetail_history (
+  Id int NOT NULL PRIMARY KEY,
+  EnterID int,
+  TaskID int,
+  Vistorid varchar(100) DEFAULT '',
+  Khname varchar(255) DEFAULT '',
+  Kharea varchar(100) DEFAULT '',
+  Phone varchar(50),
+  UserID varchar(100),
+  Status int DEFAULT 0,
+  LogDate datetime,
+  Rowid varchar(64),
+  NeedRecallDialtime int DEFAULT 0,
+  KEY TaskID (TaskID)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_autodialuser (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  TaskID int,
+  UserID varchar(100),
+  sortNo int DEFAULT 0,
+  LogDate datetime,
+  IvrKey varchar(50)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_autodialuser_history (
+  id int NOT NULL PRIMARY KEY,
+  EnterID int,
+  TaskID int,
+  UserID varchar(100),
+  sortNo int DEFAULT 0,
+  LogDate datetime,
+  IvrKey varchar(50)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_autodialkey (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  TaskID int,
+  `Key` int,
+  Path varchar(500),
+  Sort int
+) DEFAULT CHARSET=utf8mb4;
+
+-- read by the SMS sender (state 2 = to send)
+CREATE TABLE IF NOT EXISTS tbl_sendsms (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  enterid int,
+  content text,
+  phone text,
+  khname varchar(255),
+  kharea varchar(255),
+  sendtime varchar(50),
+  state int DEFAULT 0,
+  resendnum int DEFAULT 0,
+  type int DEFAULT 0,
+  deletestatus int DEFAULT 0,
+  logdate varchar(50),
+  adduserid varchar(100),
+  messageid varchar(100),
+  xh int
+) DEFAULT CHARSET=utf8mb4;
+
+-- written by the dialer engine; Calltime is the call's length in seconds
+CREATE TABLE IF NOT EXISTS tbl_callrecord (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  AutodialTaskDetailid int,
+  Calltime int DEFAULT 0,
+  VoiceName varchar(500),
+  phone varchar(50),
+  Kharea varchar(100),
+  khname varchar(255),
+  extension varchar(50),
+  seatid int,
+  VistorId varchar(100),
+  EnterID int,
+  UserID varchar(100)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS call_status (
+  no int NOT NULL PRIMARY KEY,
+  channelType int DEFAULT 0,
+  phonum varchar(50),
+  username varchar(100),
+  phone varchar(50),
+  Kharea varchar(100),
+  eventid2 varchar(100),
+  VistorName varchar(255)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_channelbind (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Userid varchar(100),
+  no int,
+  TrunksType int,
+  username varchar(500)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_userpicksort (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  channel int,
+  UserID varchar(100),
+  Extension varchar(50),
+  EnterID int
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_ordernotice (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  enterid int,
+  orderno varchar(100),
+  url varchar(500),
+  `describe` text,
+  `status` int DEFAULT 0
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_weibo_friend (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  idstr varchar(64),
+  screen_name varchar(255),
+  logname varchar(100)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_onduty (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  IsActive int DEFAULT 0,
+  Userid varchar(100)
+) DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tbl_weibochatlist (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  msgtype varchar(50),
+  receiver_id varchar(64),
+  receiver_name varchar(255),
+  sender_id varchar(64),
+  sender_name varchar(255),
+  content text,
+  contentdetail text,
+  logname varchar(100),
+  logdate varchar(50),
+  fontcss varchar(100)
+) DEFAULT CHARSET=utf8mb4;
 
 -- == issue 8: IM ==
