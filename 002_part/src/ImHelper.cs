@@ -8,6 +8,12 @@ using FreeRedis;
 /// </summary>
 public static class ImHelper
 {
+    public const string PathMatch = "/ws";
+    /// <summary>Key prefix of the client's Redis keys ("wsim_ws"), as ImClient builds it from PathMatch.</summary>
+    public static readonly string RedisPrefix = "wsim" + PathMatch.Replace('/', '_');
+
+    private static readonly object _sync = new object();
+    private static RedisClient _redis;
     private static ImClient _client;
 
     public static ImClient Instance
@@ -20,18 +26,34 @@ public static class ImHelper
         }
     }
 
+    /// <summary>The Redis connection the client uses (one for the program).</summary>
+    public static RedisClient Redis
+    {
+        get
+        {
+            if (_client == null)
+                Initialization("");
+            return _redis;
+        }
+    }
+
     /// <summary>servers: comma-separated host:port list; empty takes Im_ServersUrl.</summary>
     public static void Initialization(string servers)
     {
         if (string.IsNullOrEmpty(servers))
             servers = ConfigurationManager.AppSettings["Im_ServersUrl"];
-        _client = new ImClient(new ImClientOptions
+        lock (_sync)
         {
-            Redis = new RedisClient(ConfigurationManager.AppSettings["Redis"]),
-            Servers = servers.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries),
-            PathMatch = "/ws",
-            AuthServer = ConfigurationManager.AppSettings["Adminbackstage"] + ":" + ConfigurationManager.AppSettings["Adminport"]
-        });
+            if (_redis == null)
+                _redis = new RedisClient(ConfigurationManager.AppSettings["Redis"]);
+            _client = new ImClient(new ImClientOptions
+            {
+                Redis = _redis,
+                Servers = servers.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries),
+                PathMatch = PathMatch,
+                AuthServer = ConfigurationManager.AppSettings["Adminbackstage"] + ":" + ConfigurationManager.AppSettings["Adminport"]
+            });
+        }
     }
 
     public static string SendMemberMessage(string SenderUserID, string toUserID, object message, bool isReceipt, string fromdevice, string opetype)

@@ -40,6 +40,102 @@ namespace BRAVONOR
         //图片显示高度
         private int ImageHeight;
 
+        /// <summary>
+        /// IM commands (sendmsg.aspx posts them): ?cmd=Initialization|setredis|getUserInfo|joinChan|send-privatemsg,
+        /// the body is raw JSON (sent as form-urlencoded).
+        /// </summary>
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            string cmd = Request.QueryString["cmd"];
+            string result = "fail";
+            try
+            {
+                Request.InputStream.Position = 0;
+                string body = new System.IO.StreamReader(Request.InputStream, System.Text.Encoding.UTF8).ReadToEnd();
+                JObject req = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+                string userid = (string)req["userid"];
+                string fromdevice = (string)req["fromdevice"];
+                switch (cmd)
+                {
+                    case "Initialization":
+                        ImHelper.Initialization((string)req["ServersUrl"]);
+                        result = "success";
+                        break;
+                    case "setredis":
+                        {
+                            // A new client id for this device; the IM server learns it from the token.
+                            Guid clientId = Guid.NewGuid();
+                            ImClient im = ImHelper.Instance;
+                            ImHelper.Redis.HSet(ImHelper.RedisPrefix + "MemberList" + userid + "-" + fromdevice, "clientID", clientId.ToString());
+                            string tokeninto;
+                            string server = im.PrevConnectServer(clientId, userid, out tokeninto);
+                            result = JsonConvert.SerializeObject(new { websocketId = clientId.ToString(), server = server });
+                        }
+                        break;
+                    case "getUserInfo":
+                        {
+                            result = "";
+                            System.Data.DataSet ds = MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text,
+                                "select logname,name,department,ImageUrl from tbl_user where logname=@logname",
+                                new MySqlParameter("@logname", userid));
+                            if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+                            {
+                                System.Data.DataRow row = ds.Tables[0].Rows[0];
+                                result = JsonConvert.SerializeObject(new
+                                {
+                                    id = row["logname"].ToString(),
+                                    username = row["name"].ToString(),
+                                    department = row["department"].ToString(),
+                                    sign = "",
+                                    avatar = row["ImageUrl"].ToString(),
+                                    usertype = "EP",
+                                    belonguserid = ""
+                                });
+                                ImHelper.Instance.InitMember(result, fromdevice);
+                            }
+                        }
+                        break;
+                    case "joinChan":
+                        {
+                            System.Data.DataSet ds = MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text,
+                                "select GroupID from tbl_groupuser where userID=@userid",
+                                new MySqlParameter("@userid", userid));
+                            foreach (System.Data.DataRow row in ds.Tables[0].Rows)
+                                ImHelper.Instance.JoinChan(userid, row["GroupID"].ToString(), fromdevice);
+                            result = "success";
+                        }
+                        break;
+                    case "send-privatemsg":
+                        {
+                            string senderUserID = (string)req["SenderUserID"];
+                            JToken message = req["message"];
+                            string cid = message == null ? null : (string)message["cid"];
+                            string cidKey = string.IsNullOrEmpty(cid) ? "" : senderUserID + "|" + cid;
+                            // The same sender+cid within 30 minutes was sent already.
+                            if (QfIsRecentCid(cidKey))
+                            {
+                                result = "success";
+                                break;
+                            }
+                            result = ImHelper.SendMemberMessage(senderUserID, (string)req["ToUserID"],
+                                message == null ? null : message.ToString(Newtonsoft.Json.Formatting.None),
+                                false, fromdevice, (string)req["opetype"]);
+                            if (result == "success")
+                                QfRememberCid(cidKey);
+                        }
+                        break;
+                    default:
+                        result = "";
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                MyAccess.WriteLog("imcontrol.aspx-->" + cmd + "-->Exception:", ex.ToString());
+            }
+            Response.Write(result);
+        }
+
         // 发送端 cid 去重（30 分钟内同一 sender+cid 只发一次，防止误触重发）
         private static bool QfIsRecentCid(string key)
         {
