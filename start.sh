@@ -13,7 +13,8 @@ for port in 8080 9000; do
 done
 
 groups=()   # every child runs in its own session: stopping kills its whole process group
-stop() { trap - EXIT INT TERM; for g in "${groups[@]}"; do kill -- -"$g" 2>/dev/null || true; done; services_stop; }
+stop() { trap - EXIT INT TERM; for g in "${groups[@]}"; do kill -- -"$g" 2>/dev/null || true; done
+        pkill -f "$ROOT/stubs/" || true; services_stop; }   # the stand-ins run in sessions of their own
 trap stop EXIT
 trap 'exit 130' INT TERM
 
