@@ -57,7 +57,7 @@ namespace BRAVONOR
             }
             else
             {
-                if (Request.Url.AbsolutePath.Substring(0, 6) == "/RENROVEL" && Request.Url.AbsolutePath.Split('/')[1] == "AOFAXKF.aspx")
+                if (Request.Url.AbsolutePath.Substring(0, 6) == "/AOFAX" && Request.Url.AbsolutePath.Split('/')[1] == "AOFAXKF.aspx")
                 {
                     hostaddr = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/";
                 }

@@ -45,7 +45,7 @@ public class AOFAXKF1 : System.Web.UI.Page
 
             hostaddr1 = "http://www.vendor.example/";
         }
-        else if (Request.Url.AbsolutePath.Substring(0, 6) == "/RENROVEL" && Request.Url.AbsolutePath.Split('/')[1] == "AOFAXKF1.aspx")
+        else if (Request.Url.AbsolutePath.Substring(0, 6) == "/AOFAX" && Request.Url.AbsolutePath.Split('/')[1] == "AOFAXKF1.aspx")
             hostaddr1 = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/";
         else
             hostaddr1 = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/" + Request.Url.AbsolutePath.Split('/')[1] + "/";

@@ -39,9 +39,6 @@ namespace BRAVONOR
                 else if (imgaddr == "1") { coloraddr = "5085C0"; imgaddr = "kf.renrovel.example/im/img/lightblue"; }
                 else if (imgaddr == "2") { coloraddr = "F7752F"; imgaddr = "kf.renrovel.example/im/img/autumn"; }
                 else if (imgaddr == "3") { coloraddr = "40A2A3"; imgaddr = "kf.renrovel.example/im/img/green"; }
-                enterid = 65;
-                imgaddr = "kf.renrovel.example/im/img/blue";
-                kh_gid.InnerHtml = "7792573482";
                 isad = ReadRegistryKey.GetAD(enterid, out isad);
                 if (Request.QueryString["kfid"] != null)
                 {

@@ -40,6 +40,140 @@ CREATE TABLE TBL_evaluat (
 );
 
 -- == issue 3: visitor side ==
+-- Agents (all columns that the kept files use).
+CREATE TABLE IF NOT EXISTS tbl_user (
+  Id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  logname varchar(50),
+  password varchar(100),
+  name varchar(50),
+  viewname varchar(50),
+  department int,
+  Extension varchar(50),
+  state int DEFAULT 0,
+  showstate int DEFAULT 0,
+  activestate int DEFAULT 0,
+  sequence int DEFAULT 0,
+  Logintype int DEFAULT 0,
+  Telephone varchar(50),
+  Mobilephone varchar(50),
+  Email varchar(100),
+  msn varchar(100),
+  qq varchar(50),
+  ImageUrl varchar(500),
+  rights varchar(500),
+  functions varchar(50),
+  LinManPower varchar(50),
+  LinManPower2 varchar(50),
+  UUID varchar(100),
+  GeTuiCID varchar(100),
+  cloudlogname varchar(100),
+  updatetime datetime
+);
+
+-- Visitors, written by AdminPage's sweep; read by sendacc, getdata and DORDERIO.funsub.
+CREATE TABLE IF NOT EXISTS tbl_vistor (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  Type int,
+  Vistorid varchar(100),
+  Name varchar(200),
+  Srcurl varchar(1000),
+  Keyword varchar(500),
+  IP varchar(50),
+  VistorCity varchar(150),
+  webnum int DEFAULT 0,
+  Weblastusername varchar(50),
+  addtime datetime,
+  Updatetime datetime,
+  CustomerType int,
+  Officephone varchar(50),
+  Officephone1 varchar(50),
+  Mobilephone varchar(50),
+  Mobilephone1 varchar(50),
+  callnum int,
+  remark varchar(1000)
+);
+
+-- Pages a visitor saw (AdminPage's sweep).
+CREATE TABLE IF NOT EXISTS TBL_locus (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  Enterid int,
+  Vistorid varchar(100),
+  Actime int,
+  Webpage varchar(1000)
+);
+
+CREATE TABLE IF NOT EXISTS TBL_Dept (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  deptname varchar(100)
+);
+
+-- Widget header image of a company (AOFAXKF, InviteBox).
+CREATE TABLE IF NOT EXISTS tbl_vistorui (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  enterid int,
+  titleimage varchar(200)
+);
+
+-- Online/offline icons of a company (AOFAXKF).
+CREATE TABLE IF NOT EXISTS TBL_kficon (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  Onlineicon varchar(200),
+  Officon varchar(200)
+);
+
+-- Call-back widget hours (AOFAXKF1) and seat rotation (getdata).
+CREATE TABLE IF NOT EXISTS tbl_pagecallset (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  isactive int,
+  day int,
+  today int,
+  amtime varchar(10),
+  amtotime varchar(10),
+  pmtime varchar(10),
+  pmtotime varchar(10),
+  day1 int,
+  today1 int,
+  amtime1 varchar(10),
+  amtotime1 varchar(10),
+  pmtime1 varchar(10),
+  pmtotime1 varchar(10),
+  holidayfrom datetime,
+  holidayto datetime,
+  framestyle varchar(50),
+  callintype varchar(10),
+  userset varchar(500),
+  currentseat varchar(50)
+);
+
+-- Invite popup style and title (InviteBox).
+CREATE TABLE IF NOT EXISTS TBL_Invitebox (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  enterid int,
+  stylesrc varchar(100),
+  Title varchar(200)
+);
+
+-- Company title of the chat window (client_Chat).
+CREATE TABLE IF NOT EXISTS tbl_vistorad (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  EnterID int,
+  company varchar(200),
+  companyintro text
+);
+
+-- Bottom ad bar (zdy_dbgg2).
+CREATE TABLE IF NOT EXISTS tbl_vistorbottomad (
+  id int AUTO_INCREMENT PRIMARY KEY,
+  enterid int,
+  content varchar(500),
+  adlinkurl varchar(500),
+  dbgtype int,
+  adtype int DEFAULT 0,
+  sequence int DEFAULT 0
+);
 
 -- == issue 4: visitor chat ==
 
