@@ -200,15 +200,6 @@ CREATE TABLE TBL_ChatList (
   LogDate datetime
 );
 
--- Pages a visitor opened, written by the sweep.
-CREATE TABLE TBL_locus (
-  id int AUTO_INCREMENT PRIMARY KEY,
-  Enterid int,
-  Vistorid varchar(100),
-  Actime int,
-  Webpage varchar(1000)
-);
-
 -- Messages left by visitors (IM/KhMessage).
 CREATE TABLE TBL_Message (
   id int AUTO_INCREMENT PRIMARY KEY,
