@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
 using System.Xml.Linq;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -166,7 +165,7 @@ namespace BRAVONOR.Tests
 
             string body = Get("InviteBox.aspx", "arg=ia" + Run);
             Assert.Contains("border:1px solid #FF6699", body);
-            Assert.Contains(">" + HttpUtility.UrlEncode("欢迎光临") + "</span>", body);
+            Assert.Contains(">" + Uri.EscapeDataString("欢迎光临").ToLowerInvariant() + "</span>", body);
             Assert.Contains("var allline = 1;", body);
             Assert.Contains("&comid=" + c + "&imgaddr=1\"", body);
             Assert.Contains("function refusedwindow()", body);
@@ -266,7 +265,7 @@ namespace BRAVONOR.Tests
             Assert.Equal("var a = {'project':[{'name':'2'},{'name':'Npa" + Run + "'}]};", Yq(v));
             Assert.Equal(NoInvite, Yq(v));
 
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=1&yqtype=1&vistorid=" + v + "&msg=" + HttpUtility.UrlEncode("请稍候") + "&logname=pa" + Run));
+            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=1&yqtype=1&vistorid=" + v + "&msg=" + Uri.EscapeDataString("请稍候") + "&logname=pa" + Run));
             Assert.Equal("var a = {'project':[{'name':'1'},{'name':'" + CoderUtils.string2ASCII("请稍候") + "'}]};", Yq(v));
 
             Assert.Equal(NoInvite, Yq("never" + Run));

@@ -8,6 +8,9 @@ using System.Web.Hosting;
 using Xunit;
 
 // Tests share one ASP.NET AppDomain, one database and one Redis: run them one at a time.
+// The tests read the site's Web.config as their own config (MyEnum.DBDB works here too). Mono's
+// System.Web (HttpUtility, HttpRuntime...) used in this domain swaps that config for a web one and
+// the connection string is gone: tests encode with Uri/WebUtility.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BRAVONOR.Tests
