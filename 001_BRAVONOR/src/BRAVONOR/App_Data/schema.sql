@@ -234,75 +234,7 @@ CREATE TABLE web_vistor (
 );
 
 -- == issue 5: agent console ==
--- Agents (seats). Columns of every kept file that reads or writes tbl_user / TBL_User.
-CREATE TABLE IF NOT EXISTS tbl_user (
-  id int AUTO_INCREMENT PRIMARY KEY,
-  EnterID int,
-  logname varchar(100),
-  password varchar(100),
-  name varchar(100),
-  viewname varchar(100),
-  department int,
-  sequence int,
-  state int DEFAULT 0,
-  Logintype int DEFAULT 0,
-  ActiveState int DEFAULT 0,
-  showstate int DEFAULT 0,
-  updatetime datetime,
-  rights text,
-  functions text,
-  LinManPower text,
-  LinManPower2 text,
-  Extension varchar(50),
-  Telephone varchar(50),
-  Mobilephone varchar(50),
-  Email varchar(100),
-  msn varchar(100),
-  qq varchar(50),
-  ImageUrl varchar(500),
-  cloudlogname varchar(100),
-  UUID varchar(100),
-  GeTuiCID varchar(100)
-);
-
--- Departments of the seat tree (node, AOFAXKF).
-CREATE TABLE IF NOT EXISTS TBL_Dept (
-  id int AUTO_INCREMENT PRIMARY KEY,
-  deptname varchar(100)
-);
-
 -- == issue 6: files ==
--- tbl_user: every column the kept code names (shared with other issues; identical wherever repeated).
-CREATE TABLE IF NOT EXISTS tbl_user (
-  id INT AUTO_INCREMENT PRIMARY KEY,
-  logname VARCHAR(100),
-  name VARCHAR(100),
-  password VARCHAR(100),
-  enterid INT,
-  state INT DEFAULT 0,
-  showstate INT DEFAULT 0,
-  activestate INT DEFAULT 0,
-  department INT,
-  sequence INT,
-  viewname VARCHAR(100),
-  cloudlogname VARCHAR(100),
-  updatetime DATETIME,
-  Logintype INT,
-  UUID VARCHAR(100),
-  GeTuiCID VARCHAR(100),
-  ImageUrl VARCHAR(500),
-  LinManPower VARCHAR(500),
-  LinManPower2 VARCHAR(500),
-  functions VARCHAR(500),
-  rights VARCHAR(500),
-  Extension VARCHAR(50),
-  Email VARCHAR(100),
-  Mobilephone VARCHAR(50),
-  Telephone VARCHAR(50),
-  msn VARCHAR(100),
-  qq VARCHAR(50)
-) DEFAULT CHARSET=utf8mb4;
-
 -- tbl_enterchatlist: agents' chat rows (voice and location pictures write here; funsub, imcontrol
 -- read and copy them). Every column the kept code names; shared, identical wherever repeated.
 CREATE TABLE IF NOT EXISTS tbl_enterchatlist (
@@ -339,36 +271,6 @@ CREATE TABLE IF NOT EXISTS tbl_enterpriseu (
   local_ipcode varchar(50),
   local_ldc varchar(50),
   SinaNickName varchar(255)
-) DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS tbl_user (
-  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  logname varchar(100),
-  name varchar(100),
-  password varchar(100),
-  enterid int,
-  state int DEFAULT 0,
-  showstate int DEFAULT 0,
-  activestate int DEFAULT 0,
-  department int,
-  sequence int DEFAULT 0,
-  viewname varchar(100),
-  cloudlogname varchar(100),
-  updatetime datetime,
-  Logintype int DEFAULT 0,
-  UUID varchar(100),
-  GeTuiCID varchar(100),
-  ImageUrl varchar(255),
-  LinManPower varchar(100),
-  LinManPower2 varchar(100),
-  functions int DEFAULT 0,
-  rights varchar(255),
-  Extension varchar(50),
-  Email varchar(100),
-  Mobilephone varchar(50),
-  Telephone varchar(50),
-  msn varchar(100),
-  qq varchar(50)
 ) DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS tbl_autodialtask (
@@ -617,37 +519,6 @@ CREATE TABLE IF NOT EXISTS tbl_weibochatlist (
 ) DEFAULT CHARSET=utf8mb4;
 
 -- == issue 8: IM ==
--- tbl_user: every column the kept code names (shared with other issues; identical wherever repeated).
-CREATE TABLE IF NOT EXISTS tbl_user (
-  id INT AUTO_INCREMENT PRIMARY KEY,
-  logname VARCHAR(100),
-  name VARCHAR(100),
-  password VARCHAR(100),
-  enterid INT,
-  state INT DEFAULT 0,
-  showstate INT DEFAULT 0,
-  activestate INT DEFAULT 0,
-  department INT,
-  sequence INT,
-  viewname VARCHAR(100),
-  cloudlogname VARCHAR(100),
-  updatetime DATETIME,
-  Logintype INT,
-  UUID VARCHAR(100),
-  GeTuiCID VARCHAR(100),
-  ImageUrl VARCHAR(500),
-  LinManPower VARCHAR(500),
-  LinManPower2 VARCHAR(500),
-  functions VARCHAR(500),
-  rights VARCHAR(500),
-  Extension VARCHAR(50),
-  Email VARCHAR(100),
-  Mobilephone VARCHAR(50),
-  Telephone VARCHAR(50),
-  msn VARCHAR(100),
-  qq VARCHAR(50)
-) DEFAULT CHARSET=utf8mb4;
-
 -- tbl_groupuser: an agent's groups (imcontrol joinChan joins one IM channel per GroupID).
 CREATE TABLE IF NOT EXISTS tbl_groupuser (
   id INT AUTO_INCREMENT PRIMARY KEY,
