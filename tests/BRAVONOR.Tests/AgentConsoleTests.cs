@@ -1,8 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
-using System.Xml.Linq;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace BRAVONOR.Tests
@@ -16,24 +12,11 @@ namespace BRAVONOR.Tests
     {
         static readonly string Run = DateTime.Now.Ticks.ToString("x");
 
-        static object Sql(string sql, params object[] args)
-        {
-            string conn = XDocument.Load(Path.Combine(Web.Root, "Web.config")).Descendants("add")
-                .First(e => (string)e.Attribute("name") == "MariaDB").Attribute("connectionString").Value;
-            using (var c = new MySqlConnection(conn))
-            using (var cmd = new MySqlCommand(sql, c))
-            {
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-                c.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
         /// <summary>An agent of company enterid; returns its logname (its name is "N" + logname).</summary>
         static string Agent(string tag, int enterid = 1, int active = 0, int dept = 0)
         {
             string logname = tag + Run;
-            Sql("insert into tbl_user(EnterID,logname,name,department,ActiveState) values(@p0,@p1,@p2,@p3,@p4)",
+            Db.Execute("insert into tbl_user(EnterID,logname,name,department,ActiveState) values(@p0,@p1,@p2,@p3,@p4)",
                 enterid, logname, "N" + logname, dept, active);
             return logname;
         }
@@ -41,21 +24,9 @@ namespace BRAVONOR.Tests
         static string Visitor(string tag, string page = "p1")
         {
             string id = tag + Run;
-            var r = Web.Get("sendacc.aspx", "khid=" + id + "&comid=1&name=guest&srcurl=http%3A%2F%2Fs.example%2F&webpage=" + page);
-            Assert.True(r.Status == 200, r.ToString());
+            Web.GetBody("sendacc.aspx", "khid=" + id + "&comid=1&name=guest&srcurl=http%3A%2F%2Fs.example%2F&webpage=" + page);
             return id;
         }
-
-        static string Get(string page, string query)
-        {
-            var r = Web.Get(page, query);
-            Assert.True(r.Status == 200, r.ToString());
-            return r.Body;
-        }
-
-        /// <summary>The record of visitor id in a list of single-quoted records.</summary>
-        static string Record(string body, string id)
-            => body.Split(new[] { "{'Id':" }, StringSplitOptions.None).Single(s => s.Contains("'Vistorid2':'" + id + "'"));
 
         [Fact]
         public void PollListsVisitorsThenThisAgentsMessages()
@@ -63,19 +34,19 @@ namespace BRAVONOR.Tests
             string a = Agent("pa"), b = Agent("pb");
             string v1 = Visitor("pv1"), v2 = Visitor("pv2");
             Visitor("pv1", "p2");
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=0&vistorid=" + v1 + "&msg=hello&logname=" + a));
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=0&vistorid=" + v2 + "&msg=other&logname=" + b));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=0&vistorid=" + v1 + "&msg=hello&logname=" + a));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=0&vistorid=" + v2 + "&msg=other&logname=" + b));
 
-            string body = Get("handle/onlinekf.ashx", "logname=" + a + "&userid=N" + a);
+            string body = Web.GetBody("handle/onlinekf.ashx", "logname=" + a + "&userid=N" + a);
 
             string[] parts = body.Split(new[] { "`" }, StringSplitOptions.None);
             Assert.Equal(2, parts.Length);
-            Assert.Contains("'vistorpage':'2','unreadcount':'1'", Record(parts[0], v1));
-            Assert.Contains("'vistorpage':'1','unreadcount':'0'", Record(parts[0], v2));
+            Assert.Contains("'vistorpage':'2','unreadcount':'1'", VisitorList.Record(parts[0], v1));
+            Assert.Contains("'vistorpage':'1','unreadcount':'0'", VisitorList.Record(parts[0], v2));
             Assert.Contains("'content':'hello','userid':'N" + a + "','fontcss':'宋体|14|#0000FF','vistorid':'" + v1 + "'", parts[1]);
             Assert.DoesNotContain("'content':'other'", parts[1]);
-            Assert.NotEqual(DBNull.Value, Sql("select updatetime from tbl_user where logname=@p0", a));
-            Assert.Equal(DBNull.Value, Sql("select updatetime from tbl_user where logname=@p0", b));
+            Assert.NotEqual(DBNull.Value, Db.Scalar("select updatetime from tbl_user where logname=@p0", a));
+            Assert.Equal(DBNull.Value, Db.Scalar("select updatetime from tbl_user where logname=@p0", b));
         }
 
         [Fact]
@@ -83,17 +54,16 @@ namespace BRAVONOR.Tests
         {
             string a = Agent("ma"), b = Agent("mb");
             string v = Visitor("mv");
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=0&vistorid=" + v + "&msg=one&logname=" + a));
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=0&vistorid=" + v + "&msg=two&logname=" + b));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=0&vistorid=" + v + "&msg=one&logname=" + a));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=0&vistorid=" + v + "&msg=two&logname=" + b));
 
-            string body = Get("viewmsg.ashx", "type=1&vistorid=" + v).Replace("\r", "").Replace("\n", "");
+            string body = Web.GetBody("viewmsg.ashx", "type=1&vistorid=" + v).Replace("\r", "").Replace("\n", "");
 
             string rec = "\\{'Id':{0},'EnterID':1,'SessionID':0,'Userid':'N{1}','Content':'{2}','Vistorid':'" + v
                 + "','Chattime':'[^']+','MsgType':'0','RecordState':'0'\\}";
             Assert.Matches("^\\[" + rec.Replace("{0}", "1").Replace("{1}", a).Replace("{2}", "one") + ","
                 + rec.Replace("{0}", "2").Replace("{1}", b).Replace("{2}", "two") + "\\]$", body);
-            Assert.Contains("'Num':2,", Get("viewmsg.ashx", "type=0").Split(new[] { "{'Id':" }, StringSplitOptions.None)
-                .Single(s => s.Contains("'Vistorid2':'" + v + "'")));
+            Assert.Contains("'Num':2,", VisitorList.Record(Web.GetBody("viewmsg.ashx", "type=0"), v));
         }
 
         [Fact]
@@ -102,70 +72,70 @@ namespace BRAVONOR.Tests
             string a = Agent("ia");
             string v1 = Visitor("iv1"), v2 = Visitor("iv2");
 
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=1&yqtype=2&vistorid=" + v1 + "&msg=hi&logname=" + a));
-            Assert.Equal("ok", Get("handle/sendmsg.ashx", "type=1&yqtype=1&vistorid=" + v2 + "&msg=come&logname=" + a));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=1&yqtype=2&vistorid=" + v1 + "&msg=hi&logname=" + a));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=1&yqtype=1&vistorid=" + v2 + "&msg=come&logname=" + a));
 
-            string body = Get("handle/onlinekf.ashx", "logname=" + a + "&userid=N" + a);
-            Assert.Contains("'Userid':'N" + a + "'", Record(body, v1));
-            Assert.Contains("'State':'1'", Record(body, v1));
-            Assert.Contains("'State':'100'", Record(body, v2));
+            string body = Web.GetBody("handle/onlinekf.ashx", "logname=" + a + "&userid=N" + a);
+            Assert.Contains("'Userid':'N" + a + "'", VisitorList.Record(body, v1));
+            Assert.Contains("'State':'1'", VisitorList.Record(body, v1));
+            Assert.Contains("'State':'100'", VisitorList.Record(body, v2));
         }
 
         [Fact]
         public void DumpAnswersEachType()
         {
             string v = Visitor("dv");
-            Assert.Equal("類型不能為空", Get("viewmsg.ashx", ""));
-            Assert.Matches("^消息计数:\\d+访客记录:\\d+$", Get("viewmsg.ashx", "type=1"));
-            Assert.Contains("'Vistorid2':'" + v + "','Name':'guest','Srcurl':'http://s.example/'", Get("viewmsg.ashx", "type=0"));
-            Assert.Equal("", Get("viewmsg.ashx", "type=2&vistorid=" + v));
+            Assert.Equal("類型不能為空", Web.GetBody("viewmsg.ashx", ""));
+            Assert.Matches("^消息计数:\\d+访客记录:\\d+$", Web.GetBody("viewmsg.ashx", "type=1"));
+            Assert.Contains("'Vistorid2':'" + v + "','Name':'guest','Srcurl':'http://s.example/'", Web.GetBody("viewmsg.ashx", "type=0"));
+            Assert.Equal("", Web.GetBody("viewmsg.ashx", "type=2&vistorid=" + v));
         }
 
         [Fact]
         public void SeatTreeListsActiveSeatsOfTheCompany()
         {
             int enterid = 100000 + (int)(DateTime.Now.Ticks % 800000000);
-            int d1 = Convert.ToInt32(Sql("insert into TBL_Dept(deptname) values('d1'); select last_insert_id()"));
-            int d2 = Convert.ToInt32(Sql("insert into TBL_Dept(deptname) values('d2'); select last_insert_id()"));
+            int d1 = Convert.ToInt32(Db.Scalar("insert into TBL_Dept(deptname) values('d1'); select last_insert_id()"));
+            int d2 = Convert.ToInt32(Db.Scalar("insert into TBL_Dept(deptname) values('d2'); select last_insert_id()"));
             string s2 = Agent("s2", enterid, 0, d2), s1 = Agent("s1", enterid, 0, d1);
             Agent("s3", enterid, 1);
-            object id1 = Sql("select id from tbl_user where logname=@p0", s1), id2 = Sql("select id from tbl_user where logname=@p0", s2);
+            object id1 = Db.Scalar("select id from tbl_user where logname=@p0", s1), id2 = Db.Scalar("select id from tbl_user where logname=@p0", s2);
 
             Assert.Equal("[{id:0, name:\"全体工号\",ename:\"nodes\", open:false, nodes:["
                 + "{ id:" + id1 + ", name:\"N" + s1 + "\",ename:\"worker_" + id1 + "_N" + s1 + "\"},"
                 + "{ id:" + id2 + ", name:\"N" + s2 + "\",ename:\"worker_" + id2 + "_N" + s2 + "\"}]}]",
-                Get("node.aspx", "dwid=" + enterid));
-            Assert.Equal("", Get("node.aspx", ""));
-            Assert.Equal("", Get("node.aspx", "dwid=" + (enterid + 1)));
+                Web.GetBody("node.aspx", "dwid=" + enterid));
+            Assert.Equal("", Web.GetBody("node.aspx", ""));
+            Assert.Equal("", Web.GetBody("node.aspx", "dwid=" + (enterid + 1)));
         }
 
         [Fact]
         public void StateIsSetThenRead()
         {
             string a = Agent("sa"), b = Agent("sb");
-            Assert.Equal("OK", Get("handle/state.ashx", "type=0&logname=" + a + "&state=2"));
-            Assert.Equal("2", Get("handle/state.ashx", "type=1&logname=" + a));
-            Assert.Equal("OK", Get("handle/setstate.ashx", "type=0&logname=" + b));
-            Assert.Equal("1", Get("handle/setstate.ashx", "type=1&logname=" + b));
+            Assert.Equal("OK", Web.GetBody("handle/state.ashx", "type=0&logname=" + a + "&state=2"));
+            Assert.Equal("2", Web.GetBody("handle/state.ashx", "type=1&logname=" + a));
+            Assert.Equal("OK", Web.GetBody("handle/setstate.ashx", "type=0&logname=" + b));
+            Assert.Equal("1", Web.GetBody("handle/setstate.ashx", "type=1&logname=" + b));
         }
 
         [Fact]
         public void StateAnswersMissingAndUnknown()
         {
             string nobody = "no" + Run;
-            Assert.Equal("type undefined", Get("handle/state.ashx", "logname=" + nobody));
-            Assert.Equal("logname undefined", Get("handle/setstate.ashx", "type=0"));
-            Assert.Equal("NG", Get("handle/state.ashx", "type=0&logname=" + nobody));
-            Assert.Equal("-1", Get("handle/state.ashx", "type=1&logname=" + nobody));
-            Assert.Equal("-2", Get("handle/setstate.ashx", "type=0&logname=" + nobody));
+            Assert.Equal("type undefined", Web.GetBody("handle/state.ashx", "logname=" + nobody));
+            Assert.Equal("logname undefined", Web.GetBody("handle/setstate.ashx", "type=0"));
+            Assert.Equal("NG", Web.GetBody("handle/state.ashx", "type=0&logname=" + nobody));
+            Assert.Equal("-1", Web.GetBody("handle/state.ashx", "type=1&logname=" + nobody));
+            Assert.Equal("-2", Web.GetBody("handle/setstate.ashx", "type=0&logname=" + nobody));
         }
 
         [Fact]
         public void LoginTypeIsSetThenRead()
         {
             string a = Agent("ta");
-            Assert.Equal("OK", Get("handle/trip.ashx", "type=0&logname=" + a + "&state=1"));
-            Assert.Equal("1", Get("handle/trip.ashx", "type=1&logname=" + a));
+            Assert.Equal("OK", Web.GetBody("handle/trip.ashx", "type=0&logname=" + a + "&state=1"));
+            Assert.Equal("1", Web.GetBody("handle/trip.ashx", "type=1&logname=" + a));
         }
     }
 }

@@ -2,14 +2,13 @@ using System.Data;
 using System.Data.Odbc;
 using MySql.Data.MySqlClient;
 using Xunit;
+using static BRAVONOR.Tests.Names;
 
 namespace BRAVONOR.Tests
 {
     /// <summary>The database helpers, the text conversions and vote.aspx (issue 2).</summary>
     public class BuildTests
     {
-        static string Unique(string prefix) => prefix + System.Guid.NewGuid().ToString("N").Substring(0, 10);
-
         [Fact]
         public void DBHelperBindsPositionalOdbcAndNamedMySqlParameters()
         {

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
-using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -19,41 +17,17 @@ namespace BRAVONOR.Tests
         static int seq;
         static string Uniq(string prefix) => prefix + Run + (++seq);
 
-        // ---- database of the site (the connection string of Web.config)
-        static readonly string ConnStr = XDocument.Load(Path.Combine(Web.Root, "Web.config")).Descendants("add")
-            .First(e => (string)e.Attribute("name") == "MariaDB").Attribute("connectionString").Value;
-
-        static DataTable Rows(string sql, params object[] args)
-        {
-            using (var c = new MySqlConnection(ConnStr))
-            using (var cmd = new MySqlCommand(sql, c))
-            {
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-                var t = new DataTable();
-                new MySqlDataAdapter(cmd).Fill(t);
-                return t;
-            }
-        }
-
-        static object Scalar(string sql, params object[] args)
-        {
-            var t = Rows(sql, args);
-            return t.Rows.Count > 0 && t.Columns.Count > 0 ? t.Rows[0][0] : null;
-        }
-
-        static void Exec(string sql, params object[] args) => Rows(sql, args);
-
         /// <summary>AutoDailTask takes only the enterprise that `select id from tbl_enterpriseu` gives.</summary>
         static string EnterId()
         {
-            Exec("INSERT INTO tbl_enterpriseu(Acount) SELECT 'i7' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM tbl_enterpriseu)");
-            return Scalar("select id from tbl_enterpriseu").ToString();
+            Db.Execute("INSERT INTO tbl_enterpriseu(Acount) SELECT 'i7' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM tbl_enterpriseu)");
+            return Db.Scalar("select id from tbl_enterpriseu").ToString();
         }
 
         static string NewUser(string password = "pw")
         {
             var logname = Uniq("u7_");
-            Exec("INSERT INTO tbl_user(logname,name,password,enterid) VALUES(@p0,@p0,@p1,1)", logname, password);
+            Db.Execute("INSERT INTO tbl_user(logname,name,password,enterid) VALUES(@p0,@p0,@p1,1)", logname, password);
             return logname;
         }
 
@@ -90,13 +64,13 @@ namespace BRAVONOR.Tests
             Assert.Equal(200, r.Status);
             var ids = r.Body.Split(',');
             Assert.True(ids.Length == 3 && ids[0] == "0", r.Body);
-            var details = Rows("select Id,TaskID,Phone,UserID,Status from tbl_autodialtaskdetail where Id in (@p0,@p1) order by Id", ids[1], ids[2]);
+            var details = Db.Rows("select Id,TaskID,Phone,UserID,Status from tbl_autodialtaskdetail where Id in (@p0,@p1) order by Id", ids[1], ids[2]);
             Assert.Equal(new[] { p1, p2 }, details.Rows.Cast<DataRow>().Select(d => d["Phone"].ToString()));
             Assert.All(details.Rows.Cast<DataRow>(), d => Assert.Equal(agent, d["UserID"].ToString()));
             var taskId = details.Rows[0]["TaskID"];
             Assert.Equal(taskId, details.Rows[1]["TaskID"]);
 
-            var task = Rows("select * from tbl_autodialtask where Id=@p0", taskId).Rows[0];
+            var task = Db.Rows("select * from tbl_autodialtask where Id=@p0", taskId).Rows[0];
             Assert.Equal("HTTP_Dial", task["TaskName"]);
             Assert.Equal(9, task["PickSet"]);
             Assert.Equal(3, task["Priority"]);
@@ -105,10 +79,10 @@ namespace BRAVONOR.Tests
             Assert.Equal(1, task["answermode"]);
             Assert.Equal(0, task["Workstatus"]);
             // each chosen agent once, however many numbers the task has
-            var users = Rows("select UserID from tbl_autodialuser where TaskID=@p0 order by id", taskId);
+            var users = Db.Rows("select UserID from tbl_autodialuser where TaskID=@p0 order by id", taskId);
             Assert.Equal(new[] { agent, other }, users.Rows.Cast<DataRow>().Select(u => u["UserID"].ToString()));
             // only keys whose voice is a .wav
-            var keys = Rows("select `Key`,Path,Sort from tbl_autodialkey where TaskID=@p0 order by Sort", taskId);
+            var keys = Db.Rows("select `Key`,Path,Sort from tbl_autodialkey where TaskID=@p0 order by Sort", taskId);
             Assert.Equal(new[] { "1:/voc/one.wav:1", "3:/voc/three.wav:3" },
                 keys.Rows.Cast<DataRow>().Select(k => k["Key"] + ":" + k["Path"] + ":" + k["Sort"]));
         }
@@ -136,14 +110,14 @@ namespace BRAVONOR.Tests
 
             var item = First(r.Body);
             Assert.Equal(phone, (string)item["phonenumber"]);
-            var voc = Scalar("select t.Voicepath from tbl_autodialtask t join tbl_autodialtaskdetail d on d.TaskID=t.Id where d.Id=@p0",
+            var voc = Db.Scalar("select t.Voicepath from tbl_autodialtask t join tbl_autodialtaskdetail d on d.TaskID=t.Id where d.Id=@p0",
                 (string)item["taskdetailid"]).ToString();
             // the text-to-speech service (stubs/autoport.py) answered the path of a real .wav
             Assert.EndsWith(".wav", voc);
             var wav = File.ReadAllBytes(voc);
             Assert.True(wav.Length > 1000 && System.Text.Encoding.ASCII.GetString(wav, 8, 4) == "WAVE", voc);
 
-            var sms = Rows("select content,state,type from tbl_sendsms where phone=@p0", phone);
+            var sms = Db.Rows("select content,state,type from tbl_sendsms where phone=@p0", phone);
             Assert.Single(sms.Rows);
             Assert.Equal(words, sms.Rows[0]["content"]);
             Assert.Equal(2, sms.Rows[0]["state"]);     // waiting for the SMS sender
@@ -153,7 +127,7 @@ namespace BRAVONOR.Tests
         public void DialTask_FetchRecording()
         {
             int detailId = 800000000 + int.Parse(Run) / 10 + (++seq) * 2;
-            Exec("INSERT INTO tbl_callrecord(AutodialTaskDetailid,Calltime,VoiceName) VALUES(@p0,35,'/rec/i7.wav')", detailId);
+            Db.Execute("INSERT INTO tbl_callrecord(AutodialTaskDetailid,Calltime,VoiceName) VALUES(@p0,35,'/rec/i7.wav')", detailId);
             Assert.Equal("0,35,/rec/i7.wav", Web.Get("AutoDailTask.ashx", "recordID=" + detailId).Body);
             Assert.Equal("-1", Web.Get("AutoDailTask.ashx", "recordID=" + (detailId + 1)).Body);
         }
@@ -175,12 +149,12 @@ namespace BRAVONOR.Tests
             Assert.Equal("0", (string)t["errno"]);
             Assert.Equal("HTTP_Dial", (string)t["data"][0]["taskname"]);
             Assert.Equal("1", (string)t["data"][0]["dialtype"]);
-            Assert.Equal(Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", id).ToString(), (string)t["data"][0]["taskid"]);
+            Assert.Equal(Db.Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", id).ToString(), (string)t["data"][0]["taskid"]);
 
             // a task the dialer has moved to the history tables
             int hid = 900000000 + int.Parse(Run) / 10 + (++seq) * 2000;
-            Exec("INSERT INTO tbl_autodialtask_history(Id,EnterID,TaskName,Workstatus,PickSet) VALUES(@p0,1,@p1,1,4)", hid, MyCode.gb2312_iso8859("历史任务"));
-            Exec("INSERT INTO tbl_autodialtaskdetail_history(Id,EnterID,TaskID,Phone,UserID,Status) VALUES(@p0,1,@p0,@p1,@p2,2)", hid, phone, agent);
+            Db.Execute("INSERT INTO tbl_autodialtask_history(Id,EnterID,TaskName,Workstatus,PickSet) VALUES(@p0,1,@p1,1,4)", hid, MyCode.gb2312_iso8859("历史任务"));
+            Db.Execute("INSERT INTO tbl_autodialtaskdetail_history(Id,EnterID,TaskID,Phone,UserID,Status) VALUES(@p0,1,@p0,@p1,@p2,2)", hid, phone, agent);
             d = First(Web.Get("handle/task/DetailTaskstate.ashx", "taskdetailid=" + hid).Body);
             Assert.Equal("2", (string)d["data"][0]["state"]);
             t = First(Web.Get("handle/task/taskstate.ashx", "taskdetailid=" + hid).Body);
@@ -198,28 +172,28 @@ namespace BRAVONOR.Tests
         {
             string agent = NewUser(), p1 = Phone(), p2 = Phone();
             var ids = NewTask(agent, p1, p2);
-            var oldTask = Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", ids[0]);
+            var oldTask = Db.Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", ids[0]);
 
             var r = First(Web.Get("handle/task/resubmitTask.ashx", "taskdetailid=" + ids[1] + "&logname=" + agent + "&taskname=" + Q("重发一次")).Body);
             Assert.Equal("0", (string)r["errno"]);
             var copies = ((JArray)r["data"]).Select(x => (string)x["phone"]).ToArray();
             Assert.Equal(new[] { p1, p2 }, copies);
             var newId = (string)r["data"][0]["taskdetailid"];
-            var newTask = Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", newId);
+            var newTask = Db.Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", newId);
             Assert.NotEqual(oldTask, newTask);
-            Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from tbl_autodialuser where TaskID=@p0 and UserID=@p1", newTask, agent)));
+            Assert.Equal(1L, Convert.ToInt64(Db.Scalar("select count(*) from tbl_autodialuser where TaskID=@p0 and UserID=@p1", newTask, agent)));
             // the new task's name round-trips through taskstate
             Assert.Equal("重发一次", (string)First(Web.Get("handle/task/taskstate.ashx", "taskdetailid=" + newId).Body)["data"][0]["taskname"]);
 
             // without a name the copy is called <name>-RP<n>
             r = First(Web.Get("handle/task/resubmitTask.ashx", "taskdetailid=" + ids[0] + "&logname=" + agent).Body);
-            var name = Scalar("select t.TaskName from tbl_autodialtask t join tbl_autodialtaskdetail d on d.TaskID=t.Id where d.Id=@p0",
+            var name = Db.Scalar("select t.TaskName from tbl_autodialtask t join tbl_autodialtaskdetail d on d.TaskID=t.Id where d.Id=@p0",
                 (string)r["data"][0]["taskdetailid"]).ToString();
             Assert.Matches("^HTTP_Dial-RP[0-9]+$", name);
 
             // an unknown agent, and a task that is no longer waiting
             Assert.Equal("-1", (string)First(Web.Get("handle/task/resubmitTask.ashx", "taskdetailid=" + ids[0] + "&logname=" + Uniq("nobody")).Body)["errno"]);
-            Exec("UPDATE tbl_autodialtask SET Workstatus=2 WHERE Id=@p0", oldTask);
+            Db.Execute("UPDATE tbl_autodialtask SET Workstatus=2 WHERE Id=@p0", oldTask);
             Assert.Equal("-1", (string)First(Web.Get("handle/task/resubmitTask.ashx", "taskdetailid=" + ids[0] + "&logname=" + agent).Body)["errno"]);
         }
 
@@ -227,15 +201,15 @@ namespace BRAVONOR.Tests
         public void UpdateTaskState_EachAllowedStatus()
         {
             var id = NewTask(NewUser(), Phone())[0];
-            var taskId = Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", id);
+            var taskId = Db.Scalar("select TaskID from tbl_autodialtaskdetail where Id=@p0", id);
             foreach (var w in new[] { 2, 3, 4, 0 })
             {
                 Assert.Equal("[{\"errno\":\"0\",\"data\":[]}]", Web.Get("handle/task/updateTaskState.ashx", "taskdetailid=" + id + "&workstatus=" + w).Body);
-                Assert.Equal(w, Scalar("select Workstatus from tbl_autodialtask where Id=@p0", taskId));
+                Assert.Equal(w, Db.Scalar("select Workstatus from tbl_autodialtask where Id=@p0", taskId));
             }
             foreach (var q in new[] { "workstatus=1", "workstatus=x", "" })
                 Assert.Equal("-1", (string)First(Web.Get("handle/task/updateTaskState.ashx", "taskdetailid=" + id + "&" + q).Body)["errno"]);
-            Assert.Equal(0, Scalar("select Workstatus from tbl_autodialtask where Id=@p0", taskId));
+            Assert.Equal(0, Db.Scalar("select Workstatus from tbl_autodialtask where Id=@p0", taskId));
         }
 
         // ---- 3. handle/trunk/list.ashx
@@ -245,9 +219,9 @@ namespace BRAVONOR.Tests
         {
             int no = 100000000 + int.Parse(Run) + (++seq) * 3;
             string seats = NewUser() + "," + NewUser(), picker = NewUser();
-            Exec("INSERT INTO call_status(no,channelType,phonum) VALUES(@p0,0,'0755100'),(@p1,0,'0755101'),(@p2,2,'0755102')", no, no + 1, no + 2);
-            Exec("INSERT INTO tbl_channelbind(Userid,no,TrunksType,username) VALUES(@p1,@p0,0,@p2),(@p1,@p3,1,'')", no, picker, seats, no + 1);
-            Exec("INSERT INTO tbl_userpicksort(channel,UserID,Extension,EnterID) VALUES(@p0,@p1,'8102',400)", no + 2, picker);
+            Db.Execute("INSERT INTO call_status(no,channelType,phonum) VALUES(@p0,0,'0755100'),(@p1,0,'0755101'),(@p2,2,'0755102')", no, no + 1, no + 2);
+            Db.Execute("INSERT INTO tbl_channelbind(Userid,no,TrunksType,username) VALUES(@p1,@p0,0,@p2),(@p1,@p3,1,'')", no, picker, seats, no + 1);
+            Db.Execute("INSERT INTO tbl_userpicksort(channel,UserID,Extension,EnterID) VALUES(@p0,@p1,'8102',400)", no + 2, picker);
 
             var c = First(Web.Get("handle/trunk/list.ashx", "type=0&no=" + no).Body)["data"][0];
             Assert.Equal("0755100", (string)c["trunknumber"]);
@@ -271,7 +245,7 @@ namespace BRAVONOR.Tests
         public void OrderNotice_ChecksThenStores()
         {
             string account = Uniq("acc"), agent = NewUser("secret7"), orderno = Uniq("WO");
-            Exec("INSERT INTO tbl_enterpriseu(Acount) VALUES(@p0)", account);
+            Db.Execute("INSERT INTO tbl_enterpriseu(Acount) VALUES(@p0)", account);
             string form = "entername=" + account + "&logname=" + agent + "&orderno=" + orderno + "&url1=" + Q("http://files.example/a.png");
 
             Assert.Equal("error:password not be empty", Web.PostForm("ordernotice.ashx", "", form + "&describe=x").Body);
@@ -279,10 +253,10 @@ namespace BRAVONOR.Tests
             Assert.Equal("error:renrovel number isn't current",
                 Web.PostForm("ordernotice.ashx", "", form.Replace(account, account + "x") + "&password=secret7&describe=x").Body);
             Assert.Equal("error:username or password isn't current", Web.PostForm("ordernotice.ashx", "", form + "&password=wrong&describe=x").Body);
-            Assert.Equal(0L, Convert.ToInt64(Scalar("select count(*) from tbl_ordernotice where orderno=@p0", orderno)));
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("select count(*) from tbl_ordernotice where orderno=@p0", orderno)));
 
             Assert.Equal("[{'state':'OK'}]", Web.PostForm("ordernotice.ashx", "", form + "&password=secret7&describe=" + Q("打印机卡纸")).Body);
-            var row = Rows("select o.url,o.`describe`,o.status,e.Acount from tbl_ordernotice o join tbl_enterpriseu e on e.Id=o.enterid where o.orderno=@p0", orderno).Rows[0];
+            var row = Db.Rows("select o.url,o.`describe`,o.status,e.Acount from tbl_ordernotice o join tbl_enterpriseu e on e.Id=o.enterid where o.orderno=@p0", orderno).Rows[0];
             Assert.Equal(account, row["Acount"]);
             Assert.Equal("http://files.example/a.png", row["url"]);
             Assert.Equal("打印机卡纸", row["describe"]);
@@ -295,16 +269,16 @@ namespace BRAVONOR.Tests
         public void WeiboWebhook_StoresMessageForTheAgent()
         {
             string friend = Uniq("9"), stranger = Uniq("8"), agent = NewUser();
-            Exec("INSERT INTO tbl_weibo_friend(idstr,screen_name,logname) VALUES(@p0,'粉丝甲',@p1)", friend, agent);
-            Exec("INSERT INTO tbl_onduty(IsActive,Userid) VALUES(1,@p0)", NewUser());
-            var onduty = Scalar("select Userid from tbl_onduty where IsActive=1 order by id asc").ToString();
+            Db.Execute("INSERT INTO tbl_weibo_friend(idstr,screen_name,logname) VALUES(@p0,'粉丝甲',@p1)", friend, agent);
+            Db.Execute("INSERT INTO tbl_onduty(IsActive,Userid) VALUES(1,@p0)", NewUser());
+            var onduty = Db.Scalar("select Userid from tbl_onduty where IsActive=1 order by id asc").ToString();
 
             string Msg(string sender, string text) => "{\"type\":\"text\",\"receiver_id\":1900000001,\"sender_id\":" + sender
                 + ",\"created_at\":\"Sun Dec 13 21:45:07 +0800 2026\",\"text\":\"" + text + "\",\"data\":\"\"}";
             Assert.Equal(200, Web.PostJson("weibomsg.aspx", "", Msg(friend, "你好，在吗")).Status);
             Assert.Equal(200, Web.PostJson("weibomsg.aspx", "", Msg(stranger, "it's me")).Status);
 
-            var a = Rows("select * from tbl_weibochatlist where sender_id=@p0", friend).Rows[0];
+            var a = Db.Rows("select * from tbl_weibochatlist where sender_id=@p0", friend).Rows[0];
             Assert.Equal("你好，在吗", a["content"]);
             Assert.Equal("粉丝甲", a["sender_name"]);
             Assert.Equal(agent, a["logname"]);            // the friend's agent
@@ -312,7 +286,7 @@ namespace BRAVONOR.Tests
             Assert.Equal("text", a["msgtype"]);
             Assert.Equal(DateTimeOffset.Parse("2026-12-13T21:45:07+08:00").LocalDateTime,
                 DateTime.Parse(a["logdate"].ToString(), System.Globalization.CultureInfo.GetCultureInfo("zh-CN")));
-            var b = Rows("select * from tbl_weibochatlist where sender_id=@p0", stranger).Rows[0];
+            var b = Db.Rows("select * from tbl_weibochatlist where sender_id=@p0", stranger).Rows[0];
             Assert.Equal("it's me", b["content"]);
             Assert.Equal(onduty, b["logname"]);           // nobody's friend: the agent on duty
         }

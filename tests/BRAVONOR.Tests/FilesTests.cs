@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Xml;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace BRAVONOR.Tests
@@ -51,37 +50,16 @@ namespace BRAVONOR.Tests
 
         static string WebFile(string webPath) => Path.Combine(Web.Root, webPath.TrimStart('/'));
 
-        static string ConnectionString()
-        {
-            var doc = new XmlDocument();
-            doc.Load(Path.Combine(Web.Root, "Web.config"));
-            return doc.SelectSingleNode("/configuration/connectionStrings/add[@name='MariaDB']/@connectionString").Value;
-        }
-
-        static List<object[]> Sql(string sql, params object[] args)
-        {
-            using (var c = new MySqlConnection(ConnectionString()))
-            using (var cmd = new MySqlCommand(sql, c))
-            {
-                c.Open();
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-                var rows = new List<object[]>();
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read()) { var row = new object[r.FieldCount]; r.GetValues(row); rows.Add(row); }
-                return rows;
-            }
-        }
-
         /// <summary>An agent of company enterid, with a unique logname.</summary>
         static string NewAgent(int enterid)
         {
-            string logname = "f6_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            Sql("insert into tbl_user(logname,name,enterid) values(@p0,@p0,@p1)", logname, enterid);
+            string logname = Names.Unique("f6_");
+            Db.Execute("insert into tbl_user(logname,name,enterid) values(@p0,@p0,@p1)", logname, enterid);
             return logname;
         }
 
-        static List<object[]> ChatRows(string logname)
-            => Sql("select EnterID, Userid1, Content, Fontcss, VoiceTime from tbl_enterchatlist where Userid=@p0", logname);
+        static List<DataRow> ChatRows(string logname)
+            => Db.Rows("select EnterID, Userid1, Content, Fontcss, VoiceTime from tbl_enterchatlist where Userid=@p0", logname).Rows.Cast<DataRow>().ToList();
 
         [Fact]
         public void UploadThenDownloadGivesTheSameBytes()

@@ -9,6 +9,7 @@ using FreeRedis;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static BRAVONOR.Tests.Names;
 
 namespace BRAVONOR.Tests
 {
@@ -17,7 +18,6 @@ namespace BRAVONOR.Tests
     {
         const string P = "wsim_ws";   // ImClient's key prefix for PathMatch "/ws"
         static readonly RedisClient Redis = new RedisClient(ConfigurationManager.AppSettings["Redis"]);
-        static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
 
         /// <summary>POSTs a command as sendmsg.aspx does: raw JSON in a form-urlencoded request.</summary>
         static string Cmd(string cmd, object body)

@@ -1,11 +1,10 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
-using MySql.Data.MySqlClient;
 using Xunit;
+using static BRAVONOR.Tests.Names;
 
 namespace BRAVONOR.Tests
 {
@@ -19,65 +18,26 @@ namespace BRAVONOR.Tests
     {
         const int Com = 4;
 
-        // ---- database (the site's connection string, read from its Web.config)
-        static readonly string Conn = XDocument.Load(Path.Combine(Web.Root, "Web.config"))
-            .Descendants("add").First(e => (string)e.Attribute("name") == "MariaDB")
-            .Attribute("connectionString").Value;
-
-        static DataTable Query(string sql, params object[] args)
-        {
-            using (var c = new MySqlConnection(Conn))
-            using (var cmd = Command(c, sql, args))
-            using (var da = new MySqlDataAdapter(cmd))
-            {
-                var t = new DataTable();
-                da.Fill(t);
-                return t;
-            }
-        }
-
-        static long Insert(string sql, params object[] args)
-        {
-            using (var c = new MySqlConnection(Conn))
-            using (var cmd = Command(c, sql, args))
-            {
-                cmd.ExecuteNonQuery();
-                return cmd.LastInsertedId;
-            }
-        }
-
-        static MySqlCommand Command(MySqlConnection c, string sql, object[] args)
-        {
-            c.Open();
-            var cmd = new MySqlCommand(sql, c);
-            for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-            return cmd;
-        }
-
-        static string U() => Guid.NewGuid().ToString("N").Substring(0, 10);
-
         // ---- the steps of a conversation, through the pages
         class Agent { public long Id; public string Name, Logname; }
 
         static Agent NewAgent(int state)
         {
-            var a = new Agent { Name = "agent" + U(), Logname = "kf" + U() };
-            a.Id = Insert("insert into tbl_user(EnterID,logname,name,state) values(@p0,@p1,@p2,@p3)", Com, a.Logname, a.Name, state);
+            var a = new Agent { Name = Unique("agent"), Logname = Unique("kf") };
+            a.Id = Convert.ToInt64(Db.Scalar("insert into tbl_user(EnterID,logname,name,state) values(@p0,@p1,@p2,@p3); select last_insert_id()",
+                Com, a.Logname, a.Name, state));
             return a;
         }
 
         static string NewVisitor(string page = "http://shop.example/p1")
         {
-            var v = "v" + U();
+            var v = Unique("v");
             Register(v, page);
             return v;
         }
 
         static void Register(string v, string page)
-        {
-            var r = Web.Get("sendacc.aspx", $"khid={v}&comid={Com}&name=guest&srcurl=http%3A%2F%2Fsearch.example%2F&keyword=fax&webpage={Uri.EscapeDataString(page)}&vistorcity=Shenzhen");
-            Assert.True(r.Status == 200, r.ToString());
-        }
+            => Web.GetBody("sendacc.aspx", $"khid={v}&comid={Com}&name=guest&srcurl=http%3A%2F%2Fsearch.example%2F&keyword=fax&webpage={Uri.EscapeDataString(page)}&vistorcity=Shenzhen");
 
         static string Connect(string v, object kfid)
             => Web.Get("IM_Isonline.aspx", $"enterid={Com}&khid={v}&kfid={kfid}&type=1").Body;
@@ -118,11 +78,11 @@ namespace BRAVONOR.Tests
 
             Assert.Equal("2", Connect(v, offline.Id));          // agent not online
             Assert.Equal("3", Connect(v, "null"));              // no agent id
-            Assert.Equal("3", Connect("v" + U(), online.Id));   // visitor never registered
+            Assert.Equal("3", Connect(Unique("v"), online.Id));   // visitor never registered
             Assert.Equal(online.Name, Connect(v, online.Id));
 
             var black = NewVisitor();
-            Insert("insert into tbl_blacklist(enterid,vistorid,state,endtime) values(@p0,@p1,0,now() + interval 1 day)", Com, black);
+            Db.Execute("insert into tbl_blacklist(enterid,vistorid,state,endtime) values(@p0,@p1,0,now() + interval 1 day)", Com, black);
             Assert.Equal("4", Connect(black, online.Id));
         }
 
@@ -191,7 +151,7 @@ namespace BRAVONOR.Tests
             Assert.Equal("content", Leave("555", "a@b.example", ""));
             Assert.Equal("yes", Leave("555", "a@b.example", "call me"));
 
-            var row = Assert.Single(Query("select * from TBL_Message where Vistorid=@p0", v).Rows.Cast<DataRow>());
+            var row = Assert.Single(Db.Rows("select * from TBL_Message where Vistorid=@p0", v).Rows.Cast<DataRow>());
             Assert.Equal(a.Logname, row["Userid"]);
             Assert.Equal("call me", row["Content"]);
             Assert.Equal("555", row["Phone"]);
@@ -208,12 +168,12 @@ namespace BRAVONOR.Tests
             Connect(v, a.Id);
             AgentSays(v, a, "hi");
             var session = (string)Poll(v).Single().Attribute("sessionid");
-            Insert("insert into TBL_evaluat(EnterID,SessionID,Vistorid,Userid) values(@p0,@p1,@p2,@p3)", Com, session, v, a.Name);
+            Db.Execute("insert into TBL_evaluat(EnterID,SessionID,Vistorid,Userid) values(@p0,@p1,@p2,@p3)", Com, session, v, a.Name);
 
             var r = Web.PostForm("IM/PoseKfleave.aspx", "", $"fromuser={v}&ToUser={a.Name}&company_id={Com}");
             Assert.True(r.Status == 200 && r.Body == "", r.ToString());
 
-            var row = Query("select Num,EndTime from TBL_evaluat where Vistorid=@p0", v).Rows[0];
+            var row = Db.Rows("select Num,EndTime from TBL_evaluat where Vistorid=@p0", v).Rows[0];
             Assert.NotEqual(DBNull.Value, row["Num"]);
             Assert.NotEqual(DBNull.Value, row["EndTime"]);
         }
@@ -235,31 +195,31 @@ namespace BRAVONOR.Tests
 
             // idle from here: the threshold is 41 s and the timer runs every 5 s
             var deadline = DateTime.Now.AddSeconds(65);
-            while (Query("select id from TBL_evaluat where Vistorid=@p0", v).Rows.Count == 0 && DateTime.Now < deadline)
+            while (Db.Rows("select id from TBL_evaluat where Vistorid=@p0", v).Rows.Count == 0 && DateTime.Now < deadline)
                 Thread.Sleep(1000);
 
-            var ev = Assert.Single(Query("select * from TBL_evaluat where Vistorid=@p0", v).Rows.Cast<DataRow>());
+            var ev = Assert.Single(Db.Rows("select * from TBL_evaluat where Vistorid=@p0", v).Rows.Cast<DataRow>());
             Assert.Equal(a.Name, ev["Userid"]);
             Assert.Equal(4, Convert.ToInt32(ev["Num"]));             // q1 a1 q2 a2; not the system lines
             Assert.Equal(1, Convert.ToInt32(ev["StartType"]));       // type=1 at connect
             Assert.Equal("http://shop.example/p2", ev["Webpage"]);
             Assert.NotEqual(DBNull.Value, ev["StartTime"]);
 
-            var chat = Query("select Content,SessionID from TBL_ChatList where Vistorid=@p0 order by id", v).Rows.Cast<DataRow>().ToList();
+            var chat = Db.Rows("select Content,SessionID from TBL_ChatList where Vistorid=@p0 order by id", v).Rows.Cast<DataRow>().ToList();
             Assert.Equal(6, chat.Count);
             Assert.Equal(new[] { "a1", "a2", "q1", "q2" }, chat.Where(c => (string)c["SessionID"] == (string)ev["SessionID"]).Select(c => (string)c["Content"]).OrderBy(c => c));
             Assert.Contains(chat, c => ((string)c["Content"]).EndsWith("与您开始对话"));
             Assert.Contains(chat, c => (string)c["Content"] == "您与编号" + v + "的对话已经结束{afd#35#}");
 
-            var vis = Assert.Single(Query("select * from tbl_vistor where Vistorid=@p0", v).Rows.Cast<DataRow>());
+            var vis = Assert.Single(Db.Rows("select * from tbl_vistor where Vistorid=@p0", v).Rows.Cast<DataRow>());
             Assert.Equal(a.Name, vis["Weblastusername"]);
             Assert.Equal(Com, Convert.ToInt32(vis["EnterID"]));
-            Assert.Equal(2, Query("select Webpage from TBL_locus where Vistorid=@p0", v).Rows.Count);
+            Assert.Equal(2, Db.Rows("select Webpage from TBL_locus where Vistorid=@p0", v).Rows.Count);
             Assert.Equal("3", Connect(v, a.Id));                       // no longer in the visitor list
 
             var r = Web.Get("vote.aspx", $"vote=5&note=good&guest_id={v}&kfname={a.Name}");
             Assert.Equal(200, r.Status);
-            ev = Query("select Evaluat,Advice,Time from TBL_evaluat where Vistorid=@p0", v).Rows[0];
+            ev = Db.Rows("select Evaluat,Advice,Time from TBL_evaluat where Vistorid=@p0", v).Rows[0];
             Assert.Equal(5, Convert.ToInt32(ev["Evaluat"]));
             Assert.Equal("good", ev["Advice"]);
             Assert.NotEqual(DBNull.Value, ev["Time"]);

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Web;
 using System.Web.Hosting;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 // Tests share one ASP.NET AppDomain, one database and one Redis: run them one at a time.
@@ -179,6 +183,14 @@ namespace BRAVONOR.Tests
         public static WebResponse Get(string page, string query = "", Dictionary<string, string> headers = null)
             => Send("GET", page, query, null, null, headers);
 
+        /// <summary>GET that must answer 200: gives the body.</summary>
+        public static string GetBody(string page, string query = "")
+        {
+            var r = Get(page, query);
+            Assert.True(r.Status == 200, page + "?" + query + "\n" + r);
+            return r.Body;
+        }
+
         /// <summary>POST raw bytes (multipart: build the body and pass its content type with the boundary).</summary>
         public static WebResponse Post(string page, string query, string contentType, byte[] body,
                                        Dictionary<string, string> headers = null)
@@ -189,5 +201,55 @@ namespace BRAVONOR.Tests
 
         public static WebResponse PostJson(string page, string query, string json)
             => Post(page, query, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(json ?? ""));
+    }
+
+    /// <summary>
+    /// The site's database for test setup and checks: the "MariaDB" connection string of the tests' config
+    /// (the site's Web.config) on a plain MySqlConnection, not the code under test (MyEnum.DBDB).
+    /// The values of args are bound in order to @p0, @p1, ...
+    /// </summary>
+    public static class Db
+    {
+        static readonly string ConnectionString = ConfigurationManager.ConnectionStrings["MariaDB"].ConnectionString;
+
+        /// <summary>The first column of the first row (null without rows, DBNull.Value for a null).</summary>
+        public static object Scalar(string sql, params object[] args) => WithCommand(sql, args, command => command.ExecuteScalar());
+
+        public static DataTable Rows(string sql, params object[] args)
+            => WithCommand(sql, args, command =>
+            {
+                var table = new DataTable();
+                using (var adapter = new MySqlDataAdapter(command)) adapter.Fill(table);
+                return table;
+            });
+
+        /// <summary>Statements without rows (insert, update, delete): the number of rows they changed.</summary>
+        public static int Execute(string sql, params object[] args) => WithCommand(sql, args, command => command.ExecuteNonQuery());
+
+        static T WithCommand<T>(string sql, object[] args, Func<MySqlCommand, T> use)
+        {
+            using (var connection = new MySqlConnection(ConnectionString))
+            using (var command = new MySqlCommand(sql, connection))
+            {
+                for (int i = 0; i < args.Length; i++) command.Parameters.AddWithValue("@p" + i, args[i]);
+                connection.Open();
+                return use(command);
+            }
+        }
+    }
+
+    /// <summary>Names that no other test or run uses.</summary>
+    public static class Names
+    {
+        /// <summary>prefix and 10 random hex digits.</summary>
+        public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
+    }
+
+    /// <summary>The visitor list of the agent console (handle/onlinekf.ashx, viewmsg.ashx?type=0): single-quoted records.</summary>
+    public static class VisitorList
+    {
+        /// <summary>The one record of visitor visitorId in list.</summary>
+        public static string Record(string list, string visitorId)
+            => list.Split(new[] { "{'Id':" }, StringSplitOptions.None).Single(s => s.Contains("'Vistorid2':'" + visitorId + "'"));
     }
 }
