@@ -178,11 +178,12 @@ namespace BRAVONOR.Tests
             Assert.NotEqual(DBNull.Value, row["EndTime"]);
         }
 
-        // ---- 7 and 8. a whole conversation, then the idle sweep writes it; then the rating
+        // ---- 7 and 8. a whole conversation rated as it ends, and a visitor's two conversations; then the idle sweep writes them
         [Fact]
-        public void Sweep_WritesTheIdleConversation_ThenVoteRatesIt()
+        public void Sweep_WritesTheIdleConversationsWithTheirRating()
         {
             var a = NewAgent(1);
+            var b = NewAgent(1);
             var v = NewVisitor("http://shop.example/p1");
             Register(v, "http://shop.example/p2");
             Assert.Equal(a.Name, Connect(v, a.Id));
@@ -192,10 +193,21 @@ namespace BRAVONOR.Tests
             AgentSays(v, a, "a2");
             Assert.Equal(2, Poll(v).Length);
             Web.PostForm("IM/PoseKfleave.aspx", "", $"fromuser={v}&ToUser={a.Name}&company_id={Com}");
+            Assert.Equal(200, Web.Get("vote.aspx", $"vote=5&note=good&guest_id={v}&kfname={a.Name}").Status);   // before the sweep
+
+            var w = NewVisitor();
+            Assert.Equal(a.Name, Connect(w, a.Id));
+            Send(w, a, "q1");
+            AgentSays(w, a, "a1");
+            Thread.Sleep(1100);                                     // a conversation's SessionID is its start second
+            Assert.Equal(b.Name, Connect(w, b.Id));
+            Send(w, b, "q2");
+            AgentSays(w, b, "b2");
+            Send(w, b, "q3");
 
             // idle from here: the threshold is 41 s and the timer runs every 5 s
             var deadline = DateTime.Now.AddSeconds(65);
-            while (Db.Rows("select id from TBL_evaluat where Vistorid=@p0", v).Rows.Count == 0 && DateTime.Now < deadline)
+            while (Db.Rows("select id from TBL_evaluat where Vistorid in (@p0,@p1)", v, w).Rows.Count < 3 && DateTime.Now < deadline)
                 Thread.Sleep(1000);
 
             var ev = Assert.Single(Db.Rows("select * from TBL_evaluat where Vistorid=@p0", v).Rows.Cast<DataRow>());
@@ -204,6 +216,9 @@ namespace BRAVONOR.Tests
             Assert.Equal(1, Convert.ToInt32(ev["StartType"]));       // type=1 at connect
             Assert.Equal("http://shop.example/p2", ev["Webpage"]);
             Assert.NotEqual(DBNull.Value, ev["StartTime"]);
+            Assert.Equal(5, Convert.ToInt32(ev["Evaluat"]));
+            Assert.Equal("good", ev["Advice"]);
+            Assert.NotEqual(DBNull.Value, ev["Time"]);
 
             var chat = Db.Rows("select Content,SessionID from TBL_ChatList where Vistorid=@p0 order by id", v).Rows.Cast<DataRow>().ToList();
             Assert.Equal(6, chat.Count);
@@ -217,12 +232,8 @@ namespace BRAVONOR.Tests
             Assert.Equal(2, Db.Rows("select Webpage from TBL_locus where Vistorid=@p0", v).Rows.Count);
             Assert.Equal("3", Connect(v, a.Id));                       // no longer in the visitor list
 
-            var r = Web.Get("vote.aspx", $"vote=5&note=good&guest_id={v}&kfname={a.Name}");
-            Assert.Equal(200, r.Status);
-            ev = Db.Rows("select Evaluat,Advice,Time from TBL_evaluat where Vistorid=@p0", v).Rows[0];
-            Assert.Equal(5, Convert.ToInt32(ev["Evaluat"]));
-            Assert.Equal("good", ev["Advice"]);
-            Assert.NotEqual(DBNull.Value, ev["Time"]);
+            var two = Db.Rows("select Userid,Num from TBL_evaluat where Vistorid=@p0 order by id", w).Rows.Cast<DataRow>();
+            Assert.Equal(new[] { a.Name + " 2", b.Name + " 3" }, two.Select(row => row["Userid"] + " " + row["Num"]));
         }
     }
 }

@@ -213,15 +213,17 @@ namespace BRAVONOR
                 // visitor with no rating stay in chatmsg.
                 if (evaut.Count > 0)
                 {
+                    // Each rating's two counts are taken before any message is removed below.
+                    int[] sessionCounts = new int[evaut.Count], sendCounts = new int[evaut.Count];
+                    for (int i = 0; i <= evaut.Count - 1; i++)
+                    {
+                        sessionCounts[i] = chatmsg.FindAll(delegate(ChatMessage c) { return c.Vistorid == evaut[i].Vistorid && c.SessionID == evaut[i].SessionID; }).Count;
+                        sendCounts[i] = chatmsg.FindAll(delegate(ChatMessage y) { return y.Vistorid == evaut[i].Vistorid && y.SessionID != "0" && !y.Content.Contains("对话已经结束{afd#35#}") && !y.Content.Contains("与您开始对话") && !y.Content.Contains("您被转接给坐席") && y.SessionID == evaut[i].SessionID.ToString(); }).Count;
+                    }
                     for (int i = 0; i <= evaut.Count - 1; i++)//循环评价信息
                     {
-                        // Both counts are taken before the loop below removes the messages they
-                        // count.
-                        int sessionCount = chatmsg.FindAll(delegate(ChatMessage c) { return c.Vistorid == evaut[i].Vistorid && c.SessionID == evaut[i].SessionID; }).Count;
-                        int sendCount = chatmsg.FindAll(delegate(ChatMessage y) { return y.Vistorid == evaut[i].Vistorid && y.SessionID != "0" && !y.Content.Contains("对话已经结束{afd#35#}") && !y.Content.Contains("与您开始对话") && !y.Content.Contains("您被转接给坐席") && y.SessionID == evaut[i].SessionID.ToString(); }).Count;
                         // Matches every message of the visitor regardless of SessionID, so the
-                        // first rating writes them all and later ratings of the same visitor find
-                        // none.
+                        // first rating writes them all.
                         List<ChatMessage> chatlist = chatmsg.FindAll(delegate(ChatMessage b) { return b.Vistorid == evaut[i].Vistorid; });//找出与这位访客的消息记录
                         for (int j = 0; j <= chatlist.Count - 1; j++)                                //先将消息记录入库
                         {
@@ -235,14 +237,14 @@ namespace BRAVONOR
                             chatmsg.Remove(chatlist[j]);//入库一条删除一条
                         }
 
-                        if (sessionCount > 0)
+                        if (sessionCounts[i] > 0)
                         {//如果在消息记录中还有该记录，说明访客关闭了网页，而服务器没有主动关闭会话记录,则代表该访客还有会话信息也入库
                             // Num leaves out messages with SessionID "0" and the system lines
                             // announcing that a conversation ended, started or was transferred to
                             // an agent. EndTime is the time of writing.
                             MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "insert into TBL_evaluat(EnterID,SessionID,Num,Vistorid,Userid,Evaluat,Advice,Time,StartTime,EndTime,Srcurl,Webpage,IP,VistorCity,StartType,EndType,LogDate,deletestatus)values(@EnterID,@SessionID,@Num,@Vistorid,@Userid,@Evaluat,@Advice,UNIX_TIMESTAMP(@Time),UNIX_TIMESTAMP(@StartTime),UNIX_TIMESTAMP(),@Srcurl,@Webpage,@IP,@VistorCity,@StartType,@EndType,@LogDate,0)",
                                 new MySqlParameter("@EnterID", evaut[i].EnterID.ToString()), new MySqlParameter("@SessionID", evaut[i].SessionID),
-                                new MySqlParameter("@Num", sendCount.ToString()),
+                                new MySqlParameter("@Num", sendCounts[i].ToString()),
                                 new MySqlParameter("@Vistorid", evaut[i].Vistorid), new MySqlParameter("@Userid", evaut[i].Userid),
                                 new MySqlParameter("@Evaluat", evaut[i].Evaluat.ToString()), new MySqlParameter("@Advice", evaut[i].Advice),
                                 new MySqlParameter("@Time", evaut[i].Time.ToString()), new MySqlParameter("@StartTime", evaut[i].StartTime.ToString()),

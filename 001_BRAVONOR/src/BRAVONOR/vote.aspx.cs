@@ -32,6 +32,9 @@ namespace BRAVONOR
                          new MySqlParameter("@advice", note) { MySqlDbType = MySqlDbType.VarChar },
                          new MySqlParameter("@userid", kfnameStr) { MySqlDbType = MySqlDbType.VarChar },
                          new MySqlParameter("@vistorid", guest_id) { MySqlDbType = MySqlDbType.VarChar });
+                    // Before the sweep the row does not exist yet: the sweep writes it from this rating entry.
+                    tbl_evaluat ev = AdminPage.evaluat.FindLast(a => a.Vistorid == guest_id && a.Userid == kfnameStr);
+                    if (ev != null) { ev.Evaluat = Convert.ToInt32(vote); ev.Advice = note; ev.Time = DateTime.Now.ToString(); }
                 }
                 catch (Exception ex)
                 {
