@@ -1,6 +1,6 @@
 #!/bin/bash
 # Starts the site: MariaDB, Redis, the stand-ins (stubs/*.start.sh), fastcgi-mono-server4 and
-# nginx on http://127.0.0.1:8080/ ; stays in the foreground, Ctrl-C stops what it started.
+# nginx on http://127.0.0.1:8080/ (and :8081, voice links); stays in the foreground, Ctrl-C stops what it started.
 set -e
 cd "$(dirname "$0")"
 . ./services.sh
@@ -8,7 +8,7 @@ export DOTNET_NOLOGO=1 DOTNET_CLI_TELEMETRY_OPTOUT=1 MONO_IOMAP=all
 dotnet build 001_BRAVONOR/src/BRAVONOR/BRAVONOR.csproj -nologo -v q
 rm -f "$WEBROOT"/bin/BRAVONOR.Tests.* "$WEBROOT"/bin/xunit.core.dll "$WEBROOT"/bin/xunit.abstractions.dll
 
-for port in 8080 9000; do
+for port in 8080 8081 9000; do
   if (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; then echo "port $port is already in use" >&2; exit 1; fi
 done
 

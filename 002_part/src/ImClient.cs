@@ -777,7 +777,7 @@ public class ImClient
             unReadCounts = 10;
             //获取目的用户信息
             var userenterid = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "EnterID");
-            var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "nick");
+            var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
             var useravatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
             var userdept = _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "department");
             if (((JToken)(jObj["thirdpartyType"])).ToString() == "wechat")
@@ -1348,7 +1348,7 @@ public class ImClient
             unReadCounts = 10;
             //获取目的用户信息
             var userenterid = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "EnterID");
-            var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "nick");
+            var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
             var useravatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
             var userdept = _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "department");
             if (((JToken)(jObj["thirdpartyType"])).ToString() == "wechat")

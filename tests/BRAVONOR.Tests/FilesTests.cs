@@ -138,10 +138,13 @@ namespace BRAVONOR.Tests
             Assert.Equal(61, Convert.ToInt32(row[0]));
             Assert.Equal(to, row[1]);
             Assert.Equal(2.5, Convert.ToDouble(row[4]));
-            var m = Regex.Match((string)row[2], @"^\[VOC\]http://[^/]+:8081(/upfiles/\d{8}/\d{10})\.mp3\[/VOC\]$");
+            var m = Regex.Match((string)row[2], @"^\[VOC\](http://[^/]+:8081(/upfiles/\d{8}/\d{10})\.mp3)\[/VOC\]$");
             Assert.True(m.Success, (string)row[2]);
-            Assert.Equal(Amr(), File.ReadAllBytes(WebFile(m.Groups[1].Value + ".amr")));
-            Assert.True(new FileInfo(WebFile(m.Groups[1].Value + ".mp3")).Length > 0, "no mp3");
+            Assert.Equal(Amr(), File.ReadAllBytes(WebFile(m.Groups[2].Value + ".amr")));
+            byte[] mp3 = File.ReadAllBytes(WebFile(m.Groups[2].Value + ".mp3"));
+            Assert.True(mp3.Length > 0, "no mp3");
+            using (var wc = new System.Net.WebClient())
+                Assert.Equal(mp3, wc.DownloadData(m.Groups[1].Value));   // the link that the chat shows (nginx, test.sh)
         }
 
         static void AssertMapPicture(WebResponse r, string logname, int width, int height)

@@ -115,6 +115,7 @@ namespace BRAVONOR.Tests
                 Assert.Equal(2, Redis.HGet<int>(P + "MemberList" + a + "-" + device, "unreadprivate" + b));
             }
             Assert.Equal(cids.OrderBy(c => c), Archived(a, b).Select(m => (string)m["cid"]).OrderBy(c => c));
+            Assert.All(Archived(a), m => Assert.Equal("李四", (string)m["TouserNick"]));   // the recipient's name
         }
 
         [Fact]

@@ -62,6 +62,11 @@ namespace BRAVONOR.Tests
             Assert.Contains("'Name':'guest','Srcurl':'http://s.example/','Keyword':'kw','Userid':'0'", rec);
             Assert.Contains("'VistorCity':'SZ'", rec);
             Assert.Contains("'vistorpage':'2'", rec);
+            // a later view that carries only the page keeps the details the earlier ones brought
+            Web.GetBody("sendacc.aspx", "khid=sn" + Run + "&comid=" + Com + "&webpage=http%3A%2F%2Fs.example%2F3");
+            rec = Record("sn" + Run);
+            Assert.Contains("'Name':'guest','Srcurl':'http://s.example/','Keyword':'kw','Userid':'0'", rec);
+            Assert.Contains("'VistorCity':'SZ'", rec);
             Assert.Contains("'WebNum':5,'lastusername':'kfA'", Record(known));
 
             // no visitor id: nothing is registered
@@ -143,6 +148,7 @@ namespace BRAVONOR.Tests
             Assert.Contains(">" + Uri.EscapeDataString("欢迎光临").ToLowerInvariant() + "</span>", body);
             Assert.Contains("var allline = 1;", body);
             Assert.Contains("&comid=" + c + "&imgaddr=1\"", body);
+            Assert.Contains("&comid=" + c + "&imgaddr=1\"", Web.GetBody("InviteBox.aspx", "arg=ia" + Run + ",1"));   // the agent before ','
             Assert.Contains("function refusedwindow()", body);
 
             string plain = Web.GetBody("InviteBox.aspx", "arg=ib" + Run);

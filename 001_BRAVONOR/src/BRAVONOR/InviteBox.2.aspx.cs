@@ -55,7 +55,7 @@ namespace BRAVONOR
                     {
                         arg = arg.Split(',')[0];
                     }
-                    enterid = Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select EnterID,state from tbl_user where LOWER(logname)=?", new OdbcParameter("@logname", myarg.ToString().ToLower())).Tables[0].Rows[0]["EnterID"]);
+                    enterid = Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select EnterID,state from tbl_user where LOWER(logname)=?", new OdbcParameter("@logname", arg.ToLower())).Tables[0].Rows[0]["EnterID"]);
                     #region 邀请框 title --MY INFO--
 
                     imgaddr = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select titleimage from tbl_vistorui where enterid=" + enterid).Tables[0].Rows[0]["titleimage"].ToString();

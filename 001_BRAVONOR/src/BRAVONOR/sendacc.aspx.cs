@@ -48,12 +48,12 @@ namespace BRAVONOR
                 AdminPage.wbvi.Add(vistor);
             }
             vistor.Time = vistor.HeartTime = now;
-            vistor.Name = Name;
-            vistor.Srcurl = Srcurl;
-            vistor.Keyword = Keyword;
+            vistor.Name = Name != "" ? Name : vistor.Name ?? "";   // a later view without it keeps the first one's
+            vistor.Srcurl = Srcurl != "" ? Srcurl : vistor.Srcurl ?? "";
+            vistor.Keyword = Keyword != "" ? Keyword : vistor.Keyword ?? "";
             vistor.Webpage = Webpage;
             vistor.IP = IP;
-            vistor.VistorCity = VistorCity;
+            vistor.VistorCity = VistorCity != "" ? VistorCity : vistor.VistorCity ?? "";
             vistor.ie = ie;
             vistor.os = os;
             vistor.WebNum = webnum;
