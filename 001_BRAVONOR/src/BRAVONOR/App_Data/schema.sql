@@ -316,47 +316,8 @@ CREATE TABLE IF NOT EXISTS tbl_autodialtask (
 ) DEFAULT CHARSET=utf8mb4;
 
 -- the dialer engine moves finished tasks here, keeping their ids
-CREATE TABLE IF NOT EXISTS tbl_autodialtask_history (
-  Id int NOT NULL PRIMARY KEY,
-  EnterID int,
-  TaskName varchar(255),
-  startTime varchar(20),
-  endtime varchar(20),
-  ReDialQty int DEFAULT 0,
-  IntervalTime int DEFAULT 0,
-  ChannelQty int DEFAULT 0,
-  AllowVirtual int DEFAULT 0,
-  Trunks varchar(500) DEFAULT '',
-  RoamTrunks varchar(500) DEFAULT '',
-  Voicepath varchar(500) DEFAULT '',
-  NoVoc int DEFAULT 0,
-  PickSet int DEFAULT 0,
-  NoIdleSet int DEFAULT 0,
-  WaitVocPath varchar(500) DEFAULT '',
-  ContentVocPath varchar(500) DEFAULT '',
-  Picksort int DEFAULT 0,
-  Priority int DEFAULT 0,
-  SubmitType int DEFAULT 0,
-  Workstatus int DEFAULT 0,
-  UserID varchar(100),
-  Addtime varchar(50),
-  LogDate datetime,
-  Rowid varchar(64),
-  answermode int DEFAULT 0,
-  Percent int DEFAULT 0,
-  Upperlimit int DEFAULT 0,
-  Resettime int DEFAULT 0,
-  PlayTimes int DEFAULT 0,
-  CallPeriodStartTime varchar(20) DEFAULT '',
-  CallPeriodStartTime2 varchar(20) DEFAULT '',
-  CallPeriodStartTime3 varchar(20) DEFAULT '',
-  CallPeriodEndTime varchar(20) DEFAULT '',
-  CallPeriodEndTime2 varchar(20) DEFAULT '',
-  CallPeriodEndTime3 varchar(20) DEFAULT '',
-  stopKeyValueStr varchar(255) DEFAULT '',
-  limitChannelRestart int DEFAULT 0,
-  outIVRProcessId int DEFAULT 0
-) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS tbl_autodialtask_history LIKE tbl_autodialtask;
+ALTER TABLE tbl_autodialtask_history MODIFY Id int NOT NULL;   -- no AUTO_INCREMENT
 
 CREATE TABLE IF NOT EXISTS tbl_autodialtaskdetail (
   Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -374,21 +335,8 @@ CREATE TABLE IF NOT EXISTS tbl_autodialtaskdetail (
   KEY TaskID (TaskID)
 ) DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS tbl_autodialtaskdetail_history (
-  Id int NOT NULL PRIMARY KEY,
-  EnterID int,
-  TaskID int,
-  Vistorid varchar(100) DEFAULT '',
-  Khname varchar(255) DEFAULT '',
-  Kharea varchar(100) DEFAULT '',
-  Phone varchar(50),
-  UserID varchar(100),
-  Status int DEFAULT 0,
-  LogDate datetime,
-  Rowid varchar(64),
-  NeedRecallDialtime int DEFAULT 0,
-  KEY TaskID (TaskID)
-) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS tbl_autodialtaskdetail_history LIKE tbl_autodialtaskdetail;
+ALTER TABLE tbl_autodialtaskdetail_history MODIFY Id int NOT NULL;   -- no AUTO_INCREMENT
 
 CREATE TABLE IF NOT EXISTS tbl_autodialuser (
   id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -400,15 +348,8 @@ CREATE TABLE IF NOT EXISTS tbl_autodialuser (
   IvrKey varchar(50)
 ) DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE IF NOT EXISTS tbl_autodialuser_history (
-  id int NOT NULL PRIMARY KEY,
-  EnterID int,
-  TaskID int,
-  UserID varchar(100),
-  sortNo int DEFAULT 0,
-  LogDate datetime,
-  IvrKey varchar(50)
-) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE IF NOT EXISTS tbl_autodialuser_history LIKE tbl_autodialuser;
+ALTER TABLE tbl_autodialuser_history MODIFY id int NOT NULL;   -- no AUTO_INCREMENT
 
 CREATE TABLE IF NOT EXISTS tbl_autodialkey (
   id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
