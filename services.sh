@@ -8,6 +8,7 @@ DB="${DB_NAME:-bravonor}"
 WEBROOT="$ROOT/001_BRAVONOR/src/BRAVONOR"
 SCHEMA="$WEBROOT/App_Data/schema.sql"
 mkdir -p "$RUN"
+port_up() { (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/null; }   # something answers on 127.0.0.1:$1
 
 # --- packages: "command package" pairs, installed only when the command is missing
 missing=""

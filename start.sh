@@ -9,7 +9,7 @@ dotnet build 001_BRAVONOR/src/BRAVONOR/BRAVONOR.csproj -nologo -v q
 rm -f "$WEBROOT"/bin/BRAVONOR.Tests.* "$WEBROOT"/bin/xunit.core.dll "$WEBROOT"/bin/xunit.abstractions.dll
 
 for port in 8080 8081 9000; do
-  if (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; then echo "port $port is already in use" >&2; exit 1; fi
+  if port_up $port; then echo "port $port is already in use" >&2; exit 1; fi
 done
 
 groups=()   # every child runs in its own session: stopping kills its whole process group
@@ -28,6 +28,6 @@ setsid fastcgi-mono-server4 /applications=/:"$WEBROOT" /socket=tcp:127.0.0.1:900
   /logfile="$RUN/fastcgi.log" /loglevels=Standard </dev/null >"$RUN/fastcgi.out" 2>&1 & fcgi=$!; groups+=($fcgi)
 setsid nginx -p "$ROOT/" -c nginx.conf -e .run/nginx-error.log -g 'daemon off;' </dev/null & web=$!; groups+=($web)
 
-for i in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/9000) 2>/dev/null && break; sleep 1; done
+for i in $(seq 30); do port_up 9000 && break; sleep 1; done
 echo "BRAVONOR is served at http://127.0.0.1:8080/ (logs in .run/; Ctrl-C stops)"
 wait -n $fcgi $web   # ends when either server stops
