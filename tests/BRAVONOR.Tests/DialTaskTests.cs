@@ -88,6 +88,25 @@ namespace BRAVONOR.Tests
         }
 
         [Fact]
+        public void DialTask_ConcurrentRequests_EachGetsItsOwnTaskAndDetail()
+        {
+            string agent = NewUser(), enter = EnterId();
+            var phones = Enumerable.Range(0, 8).Select(i => Phone()).ToArray();
+            var bodies = new string[phones.Length];
+            var threads = phones.Select((p, i) => new System.Threading.Thread(() => bodies[i] = Web.Get("AutoDailTask.ashx",
+                "enterid=" + enter + "&logname=" + agent + "&phone=" + p + "&dialtype=1&priority=" + i).Body)).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            for (int i = 0; i < phones.Length; i++)
+            {
+                Assert.StartsWith("0,", bodies[i]);
+                var d = Db.Rows("select d.Phone,t.Priority from tbl_autodialtaskdetail d join tbl_autodialtask t on t.Id=d.TaskID where d.Id=@p0",
+                    bodies[i].Substring(2)).Rows[0];
+                Assert.Equal(phones[i] + ":" + i, d["Phone"] + ":" + d["Priority"]);
+            }
+        }
+
+        [Fact]
         public void DialTask_Refusals()
         {
             string agent = NewUser(), enter = EnterId();
@@ -121,6 +140,14 @@ namespace BRAVONOR.Tests
             Assert.Single(sms.Rows);
             Assert.Equal(words, sms.Rows[0]["content"]);
             Assert.Equal(2, sms.Rows[0]["state"]);     // waiting for the SMS sender
+
+            // dial type 5 speaks the words as the content voice
+            item = First(Web.PostForm("AutoDailTask.ashx", "", "enterid=" + EnterId() + "&logname=" + agent + "&phone=" + Phone()
+                + "&dialtype=5&words=" + Q(words) + "&datatype=json").Body);
+            var task = Db.Rows("select t.Voicepath,t.ContentVocPath from tbl_autodialtask t join tbl_autodialtaskdetail d on d.TaskID=t.Id where d.Id=@p0",
+                (string)item["taskdetailid"]).Rows[0];
+            Assert.Equal("", task["Voicepath"]);
+            Assert.EndsWith(".wav", task["ContentVocPath"].ToString());
         }
 
         [Fact]

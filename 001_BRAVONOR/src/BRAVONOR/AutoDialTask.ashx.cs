@@ -133,7 +133,8 @@ namespace BRAVONOR
                         if (context.Request["sendmsg"] == "1")//发送短信
                         {
                             string sql3 = "insert into tbl_sendsms(enterid,content,phone,khname,kharea,sendtime,state,resendnum,type,deletestatus,logdate,adduserid,messageid,xh) values('" + enterID + "',?,?,'','','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',2,0,1,0,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','','',null)";
-                            MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql3, new OdbcParameter[] { new OdbcParameter("@content", context.Request["words"] ?? ""), new OdbcParameter("@phone", phone) });
+                            string phonekey = System.Configuration.ConfigurationSettings.AppSettings["phonekey"];
+                            MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql3, new OdbcParameter[] { new OdbcParameter("@content", context.Request["words"] ?? ""), new OdbcParameter("@phone", phonekey.Length > 0 ? DesDecrypt(Regex.Replace(phone, " ", "+"), GetKeyMd5Hash(phonekey)) : phone) });
                         }
                     }
                 }
@@ -209,8 +210,8 @@ namespace BRAVONOR
                         return "2";
                 }
 
-                //清空录音路径外呼方式不等于3
-                if (!dialtype.Equals("3"))
+                //清空录音路径外呼方式不等于3或5
+                if (!dialtype.Equals("3") && !dialtype.Equals("5"))
                     ContentVocPath = "";
 
                 // 语音形式外呼
@@ -219,7 +220,8 @@ namespace BRAVONOR
                 + "ChannelQty , Voicepath, NoVoc, PickSet, NoIdleSet, WaitVocPath,ContentVocPath,Picksort,Priority,SubmitType,Workstatus,UserID, Addtime, LogDate,Trunks,answermode) values("
                 + enterID + ",'HTTP_Dial','00:00','23:59',0,1,1,?,?,?,0,'',?,0," + priority + "," + (dialtype.Equals("9") ? "2" : "0") + ",0,?,'" + DateTime.Now.ToString() + "','" + DateTime.Now.ToString("yyyy-MM-dd") + "',?," + (dialtype.Equals("9") ? "1" : "0") + ")";
 
-                MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql, new OdbcParameter[] {
+                // 获取添加的任务ID
+                object taskidobj = MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql + ";select LAST_INSERT_ID() taskid", new OdbcParameter[] {
                     new OdbcParameter("@Voicepath", voc.Replace(",", "")),
                     new OdbcParameter("@NoVoc", novoc),
                     new OdbcParameter("@PickSet", dialtype),
@@ -230,9 +232,6 @@ namespace BRAVONOR
                 string taskid = "";
                 string taskdetailid = "";
                 string sql1 = "";
-
-                // 获取添加的任务ID
-                object taskidobj = MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select max(id) taskid from tbl_autodialtask");
 
                 string callList = "";
                 if (datatype.Equals("json"))
@@ -251,9 +250,7 @@ namespace BRAVONOR
                         if (num[i].Length < 7) continue;
                         sql1 = "insert into tbl_autodialtaskdetail(`EnterID`, `TaskID`, `Phone`, `UserID`, `Status`,  `LogDate`) values(" + enterID + "," + taskid + ",?,?,0,'" + DateTime.Now.ToString("yyyy-MM-dd") + "')";
 
-                        MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql1, new OdbcParameter[] { new OdbcParameter("@Phone", num[i]), new OdbcParameter("@UserID", logname) });
-
-                        object taskdetailidobj = MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select max(id) id from tbl_autodialtaskdetail");
+                        object taskdetailidobj = MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql1 + ";select LAST_INSERT_ID() id", new OdbcParameter[] { new OdbcParameter("@Phone", num[i]), new OdbcParameter("@UserID", logname) });
                         if (taskdetailidobj != null)
                         {
                             taskdetailid = taskdetailidobj.ToString();
