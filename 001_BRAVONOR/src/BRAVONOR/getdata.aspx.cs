@@ -169,8 +169,8 @@ namespace BRAVONOR
 
                 
 
-                string sql55555 = "update tbl_autodialtaskdetail set Khname=FROM_BASE64(Khname) where FROM_BASE64(Khname)!=''";
-                MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql55555);
+                string sql55555 = "update tbl_autodialtaskdetail set Khname=FROM_BASE64(Khname) where Rowid=@strguid and Khname=@khname and FROM_BASE64(Khname)!=''";
+                MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql55555, new MySqlParameter("@strguid", strguid), new MySqlParameter("@khname", khname));
             }
             return true;
         }
@@ -282,17 +282,17 @@ namespace BRAVONOR
                     {
                         if (c < dt.Columns.Count - 1)
                         {
-                            // Each value goes through MyCode.iso8859_gb2312 and then Regex.Escape
-                            // before it is quoted.
-                            jsonString += "\"" + jsonCol[c] + "\":\"" + System.Text.RegularExpressions.Regex.Escape(MyCode.iso8859_gb2312(dt.Rows[r][c].ToString())) + "\",\n";
+                            // Each value goes through MyCode.iso8859_gb2312 and then
+                            // HttpUtility.JavaScriptStringEncode before it is quoted.
+                            jsonString += "\"" + jsonCol[c] + "\":\"" + HttpUtility.JavaScriptStringEncode(MyCode.iso8859_gb2312(dt.Rows[r][c].ToString())) + "\",\n";
                         }
                         else if (c == dt.Columns.Count - 1 && r < dt.Rows.Count - 1)
                         {
-                            jsonString += "\"" + jsonCol[c] + "\":\"" + System.Text.RegularExpressions.Regex.Escape(MyCode.iso8859_gb2312(dt.Rows[r][c].ToString())) + "\"},\n";
+                            jsonString += "\"" + jsonCol[c] + "\":\"" + HttpUtility.JavaScriptStringEncode(MyCode.iso8859_gb2312(dt.Rows[r][c].ToString())) + "\"},\n";
                         }
                         else
                         {
-                            jsonString += "\"" + jsonCol[c] + "\":\"" + System.Text.RegularExpressions.Regex.Escape(MyCode.iso8859_gb2312(dt.Rows[r][c].ToString())) + "\"}\n";
+                            jsonString += "\"" + jsonCol[c] + "\":\"" + HttpUtility.JavaScriptStringEncode(MyCode.iso8859_gb2312(dt.Rows[r][c].ToString())) + "\"}\n";
                         }
                     }
                 }
@@ -322,7 +322,8 @@ namespace BRAVONOR
                 string logdate = System.DateTime.Now.ToShortDateString();//送短信时的日期
                 string[] phonestr = phone.Split(',');
                 // Each number's first seven characters are looked up in tbl_telsource to find its
-                // city. Cities are collected comma-separated in the order of the numbers.
+                // city. Cities are collected comma-separated in the order of the numbers, an
+                // empty one for a number without a city.
                 for (int i = 0; i < phonestr.Length; i++)
                 {
                     string phonePrefix = phonestr[i].Substring(0, 7);
@@ -331,6 +332,10 @@ namespace BRAVONOR
                     if (dsKhArea != null && dsKhArea.Tables.Count > 0 && dsKhArea.Tables[0].Rows.Count > 0)
                     {
                         khArea += MyCode.iso8859_gb2312(dsKhArea.Tables[0].Rows[0]["city"].ToString()) + ",";
+                    }
+                    else
+                    {
+                        khArea += ",";
                     }
                     dsKhArea.Dispose();
                 }
@@ -690,7 +695,7 @@ namespace BRAVONOR
                     {
                         // Bit 4 of the functions value blocks both editing (name given) and adding
                         // (no name).
-                        if ((Convert.ToInt32(functionsinfo) & 4) > 0)
+                        if ((Convert.ToInt32(functionsinfo == "" ? "0" : functionsinfo) & 4) > 0)
                         {
                             json = "你没有编辑的权限";
                             return json;
@@ -698,7 +703,7 @@ namespace BRAVONOR
                     }
                     else//添加按钮  没有添加权限
                     {
-                        if ((Convert.ToInt32(functionsinfo) & 4) > 0)
+                        if ((Convert.ToInt32(functionsinfo == "" ? "0" : functionsinfo) & 4) > 0)
                         {
                             json = "你没有添加的权限";
                             return json;
@@ -771,7 +776,7 @@ namespace BRAVONOR
         public static string DataTable2Json(DataTable dt)
         {
             StringBuilder jsonBuilder = new StringBuilder();
-            // Wraps the rows as {"data":[...]}, and each value is written as a quoted string.
+            // Wraps the rows as {"data":[...]}, and each value is written as an escaped quoted string.
             jsonBuilder.Append("{\"");
             jsonBuilder.Append("data");
             jsonBuilder.Append("\":[");
@@ -783,7 +788,7 @@ namespace BRAVONOR
                     jsonBuilder.Append("\"");
                     jsonBuilder.Append(dt.Columns[j].ColumnName);
                     jsonBuilder.Append("\":\"");
-                    jsonBuilder.Append(dt.Rows[i][j].ToString());
+                    jsonBuilder.Append(HttpUtility.JavaScriptStringEncode(dt.Rows[i][j].ToString()));
                     jsonBuilder.Append("\",");
                 }
                 // Removes the comma after the row's last field.
@@ -791,7 +796,8 @@ namespace BRAVONOR
                 jsonBuilder.Append("},");
             }
             // Removes the comma after the last row.
-            jsonBuilder.Remove(jsonBuilder.Length - 1, 1);
+            if (dt.Rows.Count > 0)
+                jsonBuilder.Remove(jsonBuilder.Length - 1, 1);
             jsonBuilder.Append("]");
             jsonBuilder.Append("}");
             return jsonBuilder.ToString();
