@@ -54,8 +54,8 @@ namespace DORDERIO
                 string r = "";
                 for (int i = 0; i < str.Length; i++)
                 {
-                    byte[] byte1 = System.Text.Encoding.Default.GetBytes(r);
-                    if (byte1.Length < len)
+                    byte[] byte1 = System.Text.Encoding.Default.GetBytes(r + str.Substring(i, 1));
+                    if (byte1.Length <= len)
                         r += str.Substring(i, 1);
                     else
                         break;
@@ -629,7 +629,7 @@ namespace DORDERIO
                     }
                     else//短号前面加地区编码也能查到地区
                     {
-                        if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])) != null)
+                        if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])) != null && MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@ldc", new OdbcParameter("ldc", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])).Tables[0].Rows[0]["local_ldc"].ToString())) != null)
                         {
                             cityname = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@ldc", new OdbcParameter("ldc", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])).Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Region"].ToString() + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@ldc", new OdbcParameter("ldc", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])).Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Cityname"].ToString();//这是固话的地区
                         }
@@ -744,13 +744,13 @@ namespace DORDERIO
                 sql += ") order by chattime asc";
             }
 
-            // A failed query is swallowed and leaves ds null. It is then handled like an empty
-            // result: times moves to the current time and null is returned.
+            // A failed query returns null and leaves times as it was, so the next poll fetches
+            // from the same point.
             try
             {
                 ds = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql, paras.ToArray()) as DataSet;
             }
-            catch { }
+            catch { return null; }
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 // Rows are ordered by chattime ascending, so the last row is the newest. The value

@@ -48,9 +48,9 @@ namespace DORDERIO
         }
 
         /// <summary>
-        /// Trims, then cuts by byte count in Encoding.Default, the server's ANSI code page. The
-        /// length check runs before each append, so the result can pass len by one character.
-        /// Example: with len 2 and a two-byte code page, "a中文" gives "a中" (3 bytes).
+        /// Trims, then cuts by byte count in Encoding.Default, the server's ANSI code page. A
+        /// character is appended only while the result stays within len bytes.
+        /// Example: with len 2 and a two-byte code page, "a中文" gives "a".
         /// </summary>
         public static string CutString(string str, int len)
         {
@@ -60,7 +60,7 @@ namespace DORDERIO
                 string stmp = String.Empty;
                 for (int i = 0; i < str.Length; i++)
                 {
-                    if (System.Text.Encoding.Default.GetBytes(stmp).Length >= len)
+                    if (System.Text.Encoding.Default.GetBytes(stmp + str.Substring(i, 1)).Length > len)
                     {
                         break;
                     }
@@ -638,8 +638,9 @@ namespace DORDERIO
                 else//分机号码
                 {
                     // Shorter numbers with no leading 0 take the region of the enterprise's own
-                    // local_ldc.
-                    if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "") != null)
+                    // local_ldc; without the enterprise row or its area code they stay "未知区域".
+                    if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "") != null
+                        && MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())) != null)
                     {
                         string tmpn = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Region"].ToString();
                         outvalue = tmpn + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Cityname"].ToString();
@@ -743,15 +744,15 @@ namespace DORDERIO
             {
                 sqlstr += ") order by chattime asc";
             }
-            // A failed query is swallowed and leaves ds null, which the caller sees as no new
-            // messages.
+            // A failed query returns null and leaves times as it was, so the next poll fetches
+            // from the same point.
             try
             {
                 ds = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sqlstr, paras.ToArray());
             }
             catch
             {
-
+                return null;
             }
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
