@@ -43,9 +43,10 @@ namespace BRAVONOR
                 Response.ContentEncoding = Encoding.UTF8;
                 Response.ContentType = "application/json";
                 Response.Write(str1);
-                Response.Flush();
                 HttpContext.Current.ApplicationInstance.CompleteRequest();
             }
+            // Once, after the loop: a flush inside it sent each picture's answer, which the next Response.Clear cannot take back
+            Response.Flush();
         }
     }
 }
