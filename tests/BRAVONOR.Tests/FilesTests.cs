@@ -83,6 +83,13 @@ namespace BRAVONOR.Tests
                 Assert.Equal(content, down.Bytes);
                 Assert.Contains("attachment", down.Headers["Content-Disposition"]);
             }
+
+            // upfiles is served: a page that ASP.NET would run is refused and not stored.
+            string aspx = "x" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".aspx";
+            var refused = PostMultipart("upload.aspx", Multipart(Fields("__VIEWSTATE", viewState, "btnUpload", "上传"),
+                Tuple.Create("uploadFile", aspx, Encoding.UTF8.GetBytes("<%@ Page Language=\"C#\" %>"))));
+            Assert.True(refused.Status == 500 && !refused.Body.Contains("UploadComplete"), refused.ToString());   // fails as the page fails
+            Assert.Empty(Directory.GetFiles(Web.Root, "*_" + aspx, SearchOption.AllDirectories));   // upfiles or upFiles (MONO_IOMAP)
         }
 
         [Fact]
@@ -96,6 +103,12 @@ namespace BRAVONOR.Tests
             string saved = ((string)json["data"]["src"]).Replace('\\', '/');
             Assert.EndsWith("_p" + tag + ".png", saved);
             Assert.Equal(png, File.ReadAllBytes(saved));
+
+            // Two pictures in one request: both are saved, and the answer (one JSON object) names the last.
+            r = PostMultipart("uploadimage.aspx", Multipart(null, Tuple.Create("file", "a" + tag + ".png", png), Tuple.Create("file", "b" + tag + ".png", png)));
+            json = Newtonsoft.Json.Linq.JObject.Parse(r.Body);
+            Assert.EndsWith("_b" + tag + ".png", (string)json["data"]["src"]);
+            Assert.Single(Directory.GetFiles(Path.GetDirectoryName(saved), "*_a" + tag + ".png"));
 
             r = PostMultipart("uploadimage.aspx", Multipart(null, Tuple.Create("file", "t" + tag + ".txt", Encoding.UTF8.GetBytes("text"))));
             Assert.Equal("", r.Body);
