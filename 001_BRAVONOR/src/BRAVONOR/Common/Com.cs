@@ -151,7 +151,7 @@ namespace BRAVONOR.Common
                         if (dataTable.Columns.Count == 0)
                             foreach (string key in dictionary.Keys)
                             {
-                                dataTable.Columns.Add(key, dictionary[key].GetType());
+                                dataTable.Columns.Add(key, typeof(object));   // a value may be null, or of another type in a later row
                             }
                         //Value
                         DataRow dataRow = dataTable.NewRow();
@@ -198,7 +198,7 @@ namespace BRAVONOR.Common
                             {
                                 if (curmsgkey != "data")
                                 {
-                                    dataTable.Columns.Add(curmsgkey, dictionary[curmsgkey].GetType());
+                                    dataTable.Columns.Add(curmsgkey, typeof(object));
                                 }
                                 else
                                 {
@@ -206,7 +206,7 @@ namespace BRAVONOR.Common
                                     {
                                         foreach (string key in jsonitem.Keys)
                                         {
-                                            dataTable.Columns.Add(key, jsonitem[key].GetType());
+                                            dataTable.Columns.Add(key, typeof(object));
                                         }
                                         break;
                                     }
@@ -382,22 +382,34 @@ namespace BRAVONOR.Common
         {
             try
             {
-                ImageFormat file_format = Image.FromFile(sFile).RawFormat;
-                Bitmap origBitmap = new Bitmap(sFile);
-                int originWidth = origBitmap.Width;
-                int originHeigh = origBitmap.Height;
-                int newWidth = targetWidth;
-                int newHeight = (int)(targetWidth * ((double)originHeigh / (double)originWidth));
+                ImageFormat file_format;
+                using (Image img = Image.FromFile(sFile))
+                {
+                    file_format = img.RawFormat;
+                }
+                Bitmap newBitmap;
+                // The source is released before the save, which may write over it (sFile == dFile)
+                using (Bitmap origBitmap = new Bitmap(sFile))
+                {
+                    int originWidth = origBitmap.Width;
+                    int originHeigh = origBitmap.Height;
+                    int newWidth = targetWidth;
+                    int newHeight = (int)(targetWidth * ((double)originHeigh / (double)originWidth));
 
-                //此处方法为实现图片的等比缩放
-                Bitmap newBitmap = new Bitmap(newWidth, newHeight);
-                Graphics g = Graphics.FromImage(newBitmap);
-                g.DrawImage(origBitmap, 0, 0, newWidth, newHeight);
+                    //此处方法为实现图片的等比缩放
+                    newBitmap = new Bitmap(newWidth, newHeight);
+                    using (Graphics g = Graphics.FromImage(newBitmap))
+                    {
+                        g.DrawImage(origBitmap, 0, 0, newWidth, newHeight);
+                    }
+                }
+                using (newBitmap)
+                {
+                    RotateFlipType rft = getimgRotate(sFile);
+                    newBitmap.RotateFlip(rft);
 
-                RotateFlipType rft = getimgRotate(sFile);
-                newBitmap.RotateFlip(rft);
-
-                newBitmap.Save(dFile, file_format);
+                    newBitmap.Save(dFile, file_format);
+                }
             }
             catch (Exception ex)
             {
@@ -623,7 +635,7 @@ namespace BRAVONOR.Common
             try
             {
                 string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
-                string IN_paramater = "{\"content\":\"" + strcontent + "\"}";
+                string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
                 string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "EncryptWithAes", IN_paramater, 10000);
                 JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
                 redata = ValueTypeJobject1["data"].ToString();
@@ -646,7 +658,7 @@ namespace BRAVONOR.Common
             try
             {
                 string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
-                string IN_paramater = "{\"content\":\"" + strcontent + "\"}";
+                string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
                 string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "DecryptWithAes", IN_paramater, 10000);
                 JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
                 redata = ValueTypeJobject1["data"].ToString();
@@ -669,7 +681,7 @@ namespace BRAVONOR.Common
             try
             {
                 string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
-                string IN_paramater = "{\"content\":\"" + strcontent + "\"}";
+                string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
                 string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "BEncryptWithAes", IN_paramater, 10000);
                 JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
                 redata = ValueTypeJobject1["data"].ToString();
@@ -692,7 +704,7 @@ namespace BRAVONOR.Common
             try
             {
                 string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
-                string IN_paramater = "{\"content\":\"" + strcontent + "\"}";
+                string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
                 string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "BDecryptWithAes", IN_paramater, 10000);
                 JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
                 redata = ValueTypeJobject1["data"].ToString();
