@@ -25,10 +25,11 @@ namespace BRAVONOR.Common
         private static string AppSecret = "YOUR_GETUI_APP_SECRET";
         private static string MasterSecret = "YOUR_GETUI_MASTER_SECRET";
         /// <summary>
-        /// Process-wide retry counter for GeTuioPush token refreshes. It is shared by every caller
-        /// and thread.
+        /// Retry counter for GeTuioPush token refreshes, one per thread (a retry runs on the thread
+        /// of the push that it repeats). GeTuioPush sets it back to 0 when its push ends.
         /// </summary>
-        private static int num = 0;
+        [ThreadStatic]
+        private static int num;
 
         /// <summary>
         /// 获取个推token
@@ -420,18 +421,18 @@ namespace BRAVONOR.Common
                 }
                 // A 401 surfaces here only as the exception text that GeTuiPost returns, so this
                 // match depends on the wording of the WebException message. The method refreshes
-                // the token and calls itself again with the values it has already rewritten.
+                // the token and calls itself again with the original text (oldbody), in which the
+                // mentions are looked for; title was rewritten, and each branch sets it again.
                 if (result.Contains("(401) 未经授权"))
                 {
-                    // num is static and is never reset in the code shown. Across the whole process
-                    // at most three refreshes trigger a retry, shared by the 401 branch and the
-                    // 10001 branch.
+                    // At most three refreshes trigger a retry within one push, shared by the 401
+                    // branch and the 10001 branch; num is set back to 0 when the push ends.
                     num = num + 1;
                     appSendToken = "";
                     if (num < 4)
                     {
                         GetAppGeTuioken();
-                        GeTuioPush(touserid, title, body, gourl, type, logname, afmsgtype);
+                        GeTuioPush(touserid, title, oldbody, gourl, type, logname, afmsgtype);
                     }
 
                 }
@@ -447,7 +448,7 @@ namespace BRAVONOR.Common
                         if (num < 4)
                         {
                             GetAppGeTuioken();
-                            GeTuioPush(touserid, title, body, gourl, type, logname, afmsgtype);
+                            GeTuioPush(touserid, title, oldbody, gourl, type, logname, afmsgtype);
                         }
 
                     }
@@ -456,6 +457,7 @@ namespace BRAVONOR.Common
             catch (Exception ex)
             {
             }
+            num = 0;
 
             return result;
         }
