@@ -85,7 +85,7 @@ namespace BRAVONOR.Common
             var data = JsonConvert.DeserializeObject<IDictionary<string, object>>(postContent);
             foreach (var item in data)
             {
-                SetValue(item.Key.ToLower(), item.Value.ToString());
+                SetValue(item.Key.ToLower(), item.Value?.ToString());   // a null field stays out of the sign (StringSum skips it)
             }
             string sgin;
             switch (signmethod)
