@@ -452,17 +452,20 @@ namespace BRAVONOR
         {
             try
             {
-                System.Drawing.Image MyImage = System.Drawing.Image.FromFile(ImageFileName);
-                System.Drawing.Image.GetThumbnailImageAbort Callback = new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
-                // Convert.ToInt32 rounds half to even. For example, 0.5 of 1200x800 gives 600x400.
-                ImageWidth = Convert.ToInt32(MyImage.Width * Percent);
-                ImageHeight = Convert.ToInt32(MyImage.Height * Percent);
-                System.Drawing.Image MyCreatedImage = MyImage.GetThumbnailImage(ImageWidth, ImageHeight, Callback, System.IntPtr.Zero);
-                var getimgRotate1 = getimgRotate(ImageFileName);
-                MyCreatedImage.RotateFlip(getimgRotate1);
-                // The result is always saved as JPEG, whatever the source format.
-                MyCreatedImage.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
-                MyCreatedImage.Dispose();
+                using (System.Drawing.Image MyImage = System.Drawing.Image.FromFile(ImageFileName))
+                {
+                    System.Drawing.Image.GetThumbnailImageAbort Callback = new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
+                    // Convert.ToInt32 rounds half to even. For example, 0.5 of 1200x800 gives 600x400.
+                    ImageWidth = Convert.ToInt32(MyImage.Width * Percent);
+                    ImageHeight = Convert.ToInt32(MyImage.Height * Percent);
+                    using (System.Drawing.Image MyCreatedImage = MyImage.GetThumbnailImage(ImageWidth, ImageHeight, Callback, System.IntPtr.Zero))
+                    {
+                        var getimgRotate1 = getimgRotate(ImageFileName);
+                        MyCreatedImage.RotateFlip(getimgRotate1);
+                        // The result is always saved as JPEG, whatever the source format.
+                        MyCreatedImage.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
+                }
                 return true;
             }
             catch (Exception ex)
