@@ -397,7 +397,7 @@ namespace BRAVONOR
 
                 string requestframesurl = "http://" + this.Request.Url.Host + ":" + this.Request.Url.Port + "/imcontrol.aspx?cmd=setredis&fromdevicetype=2 ";
 
-                string parame = "{\"userid\":\"" + appSendLogname + "\",\"fromdevice\":\"" + fromdevice + "\"}";
+                string parame = "{\"userid\":\"" + HttpUtility.JavaScriptStringEncode(appSendLogname) + "\",\"fromdevice\":\"" + fromdevice + "\"}";
                 result = HttpUtils.HttpUtils.Post(requestframesurl, parame, 10000);
             }
             catch (Exception e)
@@ -439,7 +439,7 @@ namespace BRAVONOR
 
                 string requestframesurl = "http://" + host + ":" + port + "/imcontrol.aspx?cmd=joinChan&fromdevicetype=2";
 
-                string parame = "{\"userid\":\"" + appSendLogname + "\",\"fromdevice\":\"1\",\"websocketId\":\"" + websocketId + "\"}";
+                string parame = "{\"userid\":\"" + HttpUtility.JavaScriptStringEncode(appSendLogname) + "\",\"fromdevice\":\"1\",\"websocketId\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\"}";
 
                 return HttpUtils.HttpUtils.Post(requestframesurl, parame, 10000) ?? "";
             }
@@ -538,12 +538,12 @@ namespace BRAVONOR
                     string parame = "";
                     if (type == "")
                     {
-                        parame = "{\"SenderUserID\":\"" + ff + "\",\"ToUserID\":\"" + toUserID + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + websocketId + "\",\"SenderUserID\":\"" + ff + "\",\"senderNick\":\"" + senduserid + "\",\"ToUserID\":\"" + toUserID + "\",\"chan\":\"" + chan + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + content + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + newcid + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
+                        parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senduserid) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
 
                     }
                     else if (type == "seat")
                     {
-                        parame = "{\"SenderUserID\":\"" + ff + "\",\"ToUserID\":\"" + toUserID + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + websocketId + "\",\"SenderUserID\":\"" + ff + "\",\"senderNick\":\"" + senduserid + "\",\"ToUserID\":\"" + toUserID + "\",\"chan\":\"" + chan + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + content + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + newcid + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
+                        parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senduserid) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
 
                     }
                     MyAccess.WriteLog("sendmsg.aspx-->sendprivatemsg-->parame:", parame, "Client");
@@ -603,7 +603,7 @@ namespace BRAVONOR
                 {
                     string parame = "";
 
-                    parame = "{\"SenderUserID\":\"" + ff + "\",\"ToUserID\":\"" + toUserID + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + websocketId + "\",\"SenderUserID\":\"" + ff + "\",\"senderNick\":\"" + senduserid + "\",\"ToUserID\":\"" + toUserID + "\",\"chan\":\"" + chan + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + content + "\"},\"cid\":\"" + newcid + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
+                    parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senduserid) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
 
 
                     result = HttpUtils.HttpUtils.Post(strUrl, parame, 10000);
@@ -704,6 +704,7 @@ namespace BRAVONOR
             int number1 = 0;//到期天数
             int number2 = 20; ;
             int number3 = 20;
+            int number4 = 0;//移动端到期天数
 
             ImHelper.Initialization("");
 
@@ -713,7 +714,7 @@ namespace BRAVONOR
             {
                 number1 = Convert.ToInt32(ds3.Tables[0].Rows[0]["day_pc"].ToString());
                 number2 = Convert.ToInt32(ds3.Tables[0].Rows[0]["number_pc"].ToString());
-                Convert.ToInt32(ds3.Tables[0].Rows[0]["day_app"].ToString());
+                number4 = Convert.ToInt32(ds3.Tables[0].Rows[0]["day_app"].ToString());
                 number3 = Convert.ToInt32(ds3.Tables[0].Rows[0]["number_app"].ToString());
             }
             string sql4 = "select id,logname,EnterID,state from tbl_user order by id asc";
@@ -732,7 +733,7 @@ namespace BRAVONOR
                         if (!String.IsNullOrEmpty(sessionname))
                         {
                             ImHelper.DeleteRedisExpireData(sessionname.Trim(), "1", number1, number2);//删除pc端
-                            ImHelper.DeleteRedisExpireData(sessionname.Trim(), "2", number1, number3);//删除移动端
+                            ImHelper.DeleteRedisExpireData(sessionname.Trim(), "2", number4, number3);//删除移动端
                         }
                     }
                 }
@@ -760,15 +761,15 @@ namespace BRAVONOR
                     {
                         if (m < dt.Columns.Count - 1)
                         {
-                            jsonStr += "\"" + name[m] + "\":\"" + Regex.Escape(MyCode.iso8859_gb2312(dt.Rows[i][m].ToString())) + "\",\n";
+                            jsonStr += "\"" + name[m] + "\":\"" + HttpUtility.JavaScriptStringEncode(MyCode.iso8859_gb2312(dt.Rows[i][m].ToString())) + "\",\n";
                         }
                         else if (i < dt.Rows.Count - 1)
                         {
-                            jsonStr += "\"" + name[m] + "\":\"" + Regex.Escape(MyCode.iso8859_gb2312(dt.Rows[i][m].ToString())) + "\"},\n";
+                            jsonStr += "\"" + name[m] + "\":\"" + HttpUtility.JavaScriptStringEncode(MyCode.iso8859_gb2312(dt.Rows[i][m].ToString())) + "\"},\n";
                         }
                         else
                         {
-                            jsonStr += "\"" + name[m] + "\":\"" + Regex.Escape(MyCode.iso8859_gb2312(dt.Rows[i][m].ToString())) + "\"}\n";
+                            jsonStr += "\"" + name[m] + "\":\"" + HttpUtility.JavaScriptStringEncode(MyCode.iso8859_gb2312(dt.Rows[i][m].ToString())) + "\"}\n";
                         }
                     }
                 }
