@@ -94,9 +94,9 @@ namespace BRAVONOR
                 string cid = System.Guid.NewGuid().ToString();
                 string opetype = "add";
 
-                string ImMsgstr = "{\"type\":\"" + type + "\",\"sender\":\"" + sender + "\",\"SenderUserID\":\"" + SenderUserID + "\",\"senderNick\":\"" + senderNick + "\",\"";
+                string ImMsgstr = "{\"type\":\"" + type + "\",\"sender\":\"" + sender + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(SenderUserID) + "\",\"senderNick\":\"" + senderNick + "\",\"";
                 ImMsgstr += "ToUserID\":\"" + ToUserID + "\",\"chan\":\"" + chan + "\",\"timestamp\":" + Time + ",\"fromdevice\":\"" + fromdevice + "\",";
-                ImMsgstr += "msg\":{\"type\":\"text\",\"content\":\"" + Content + "\"},\"cid\":\"" + cid + "\",\"opetype\":\"" + opetype + "\"}";
+                ImMsgstr += "msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(Content) + "\"},\"cid\":\"" + cid + "\",\"opetype\":\"" + opetype + "\"}";
 
                 ImHelper.SendMemberMessage(FromUserName, ToUserID, ImMsgstr, false, fromdevice, opetype);
             }
