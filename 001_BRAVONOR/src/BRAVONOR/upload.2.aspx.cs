@@ -22,8 +22,8 @@ namespace BRAVONOR
         {
             filename = uploadFile.PostedFile.FileName;//获取客户端的文件名
             filename = System.IO.Path.GetFileName(filename);//得到文件名
-            // upfiles is served by the site: a file that ASP.NET would compile and run (or take as code or settings) is not stored
-            if (Array.IndexOf(new[] { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".master", ".soap", ".svc", ".xoml", ".xamlx", ".cs", ".vb", ".config" }, System.IO.Path.GetExtension(filename).ToLowerInvariant()) >= 0)
+            // upfiles is served by the site: a file that ASP.NET would compile and run on request is not stored
+            if (Array.IndexOf(new[] { ".aspx", ".ashx", ".asmx", ".rem", ".soap", ".svc", ".xoml", ".xamlx" }, System.IO.Path.GetExtension(filename).ToLowerInvariant()) >= 0)
             {
                 throw new HttpException("不允许上传此类型的文件");
             }
