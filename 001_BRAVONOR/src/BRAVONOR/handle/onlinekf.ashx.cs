@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Management;
 using System.ServiceModel;
 using Newtonsoft.Json;
+using MySql.Data.MySqlClient;
 namespace BRAVONOR.handle
 {
     /// <summary>
@@ -33,8 +34,8 @@ namespace BRAVONOR.handle
             string userid = System.Web.HttpContext.Current.Server.UrlDecode(context.Request.QueryString["userid"].ToString());
 
             //修改当前的操作人员的操作时间
-            string userupdatesql = string.Format("update tbl_user set updatetime=now() where logname='{0}' ", logname.Replace("'", "''"));
-            CommonMethod.EexcuteSql(userupdatesql); 
+            string userupdatesql = "update tbl_user set updatetime=now() where logname=@logname";
+            MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, userupdatesql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = logname });
 
             if (AdminPage.wbvi != null && AdminPage.wbvi.Count > 0)
             {

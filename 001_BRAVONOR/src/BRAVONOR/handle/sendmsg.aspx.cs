@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Configuration;
+using MySql.Data.MySqlClient;
 
 namespace BRAVONOR.handle
 {
@@ -42,8 +43,8 @@ namespace BRAVONOR.handle
             string style = "宋体|14|#0000FF";
             //从数据库获取名字
             string name = "";
-            string sql = string.Format("select name from tbl_user where logname='{0}' ", username.Replace("'", "''"));
-            System.Data.DataSet ds = CommonMethod.ExecuteDataSet(sql);
+            string sql = "select name from tbl_user where logname=@logname";
+            System.Data.DataSet ds = CommonMethod.ExecuteDataSetnew(sql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = username });
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 name = ds.Tables[0].Rows[0]["name"].ToString();
@@ -94,8 +95,8 @@ namespace BRAVONOR.handle
             string username = context.Request["logname"].ToString();
             //从数据库获取名字
             string name = "";
-            string sql = string.Format("select name from tbl_user where logname='{0}' ", username.Replace("'", "''"));
-            System.Data.DataSet ds = CommonMethod.ExecuteDataSet(sql);
+            string sql = "select name from tbl_user where logname=@logname";
+            System.Data.DataSet ds = CommonMethod.ExecuteDataSetnew(sql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = username });
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 name = ds.Tables[0].Rows[0]["name"].ToString();
