@@ -50,11 +50,11 @@ namespace BRAVONOR
                         {
                             if (dsdb.Tables[0].Rows.Count == j + 1)
                             {
-                                dwNodes = dwNodes + "{ id:" + dr2["id"].ToString() + ", name:\"" + dr2["name"].ToString() + "\",ename:\"worker_" + dr2["id"].ToString() + "_" + dr2["name"].ToString() + "\"}";
+                                dwNodes = dwNodes + "{ id:" + dr2["id"].ToString() + ", name:\"" + HttpUtility.JavaScriptStringEncode(dr2["name"].ToString()) + "\",ename:\"worker_" + dr2["id"].ToString() + "_" + HttpUtility.JavaScriptStringEncode(dr2["name"].ToString()) + "\"}";
                             }
                             else
                             {
-                                dwNodes = dwNodes + "{ id:" + dr2["id"].ToString() + ", name:\"" + dr2["name"].ToString() + "\",ename:\"worker_" + dr2["id"].ToString() + "_" + dr2["name"].ToString() + "\"},";
+                                dwNodes = dwNodes + "{ id:" + dr2["id"].ToString() + ", name:\"" + HttpUtility.JavaScriptStringEncode(dr2["name"].ToString()) + "\",ename:\"worker_" + dr2["id"].ToString() + "_" + HttpUtility.JavaScriptStringEncode(dr2["name"].ToString()) + "\"},";
                                 j++;
                             }
                         }

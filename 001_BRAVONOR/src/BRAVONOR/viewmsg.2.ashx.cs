@@ -37,10 +37,10 @@ namespace BRAVONOR
 			                    sb.AppendLine("{'Id':" + n[i].Id.ToString() + ",");
 			                    sb.Append("'EnterID':" + n[i].EnterID.ToString() + ",");
 			                    sb.Append("'SessionID':" + n[i].SessionID.ToString() + ",");
-			                    sb.Append("'Userid':'" + n[i].Userid + "',");
-			                    sb.Append("'Content':'" + n[i].Content + "',");
-			                    sb.Append("'Vistorid':'" + n[i].Vistorid + "',");
-			                    sb.Append("'Chattime':'" + n[i].Chattime + "',");
+			                    sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(n[i].Userid) + "',");
+			                    sb.Append("'Content':'" + HttpUtility.JavaScriptStringEncode(n[i].Content) + "',");
+			                    sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(n[i].Vistorid) + "',");
+			                    sb.Append("'Chattime':'" + HttpUtility.JavaScriptStringEncode(n[i].Chattime) + "',");
 			                    sb.Append("'MsgType':'" + n[i].MsgType.ToString() + "',");
 			                    sb.Append("'RecordState':'" + n[i].RecordState.ToString() + "'");
 			                    sb.Append(i < n.Count - 1 ? "}," : "}");
@@ -67,15 +67,15 @@ namespace BRAVONOR
 			                    sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
 			                    sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
 			                    sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
-			                    sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
-			                    sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
-			                    sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
-			                    sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
-			                    sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
-			                    sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
-			                    sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
-			                    sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
-			                    sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "'");
+			                    sb.Append("'lastusername':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].lastusername) + "',");
+			                    sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid) + "',");
+			                    sb.Append("'Vistorid2':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid2) + "',");
+			                    sb.Append("'Name':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Name) + "',");
+			                    sb.Append("'Srcurl':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Srcurl) + "',");
+			                    sb.Append("'Keyword':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Keyword) + "',");
+			                    sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Userid) + "',");
+			                    sb.Append("'Time':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Time) + "',");
+			                    sb.Append("'HeartTime':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].HeartTime) + "'");
 			                    sb.Append("},");
 			                }
 			                else
@@ -85,15 +85,15 @@ namespace BRAVONOR
 			                    sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
 			                    sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
 			                    sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
-			                    sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
-			                    sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
-			                    sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
-			                    sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
-			                    sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
-			                    sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
-			                    sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
-			                    sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
-			                    sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "'");
+			                    sb.Append("'lastusername':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].lastusername) + "',");
+			                    sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid) + "',");
+			                    sb.Append("'Vistorid2':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid2) + "',");
+			                    sb.Append("'Name':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Name) + "',");
+			                    sb.Append("'Srcurl':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Srcurl) + "',");
+			                    sb.Append("'Keyword':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Keyword) + "',");
+			                    sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Userid) + "',");
+			                    sb.Append("'Time':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Time) + "',");
+			                    sb.Append("'HeartTime':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].HeartTime) + "'");
 			                    sb.Append("}");
 			                }
 			            }

@@ -46,10 +46,10 @@ namespace BRAVONOR
                             sb.AppendLine("{'Id':" + cagt[ihhh].Id.ToString() + ",");
                             sb.Append("'EnterID':" + cagt[ihhh].EnterID.ToString() + ",");
                             sb.Append("'SessionID':" + cagt[ihhh].SessionID.ToString() + ",");
-                            sb.Append("'Userid':'" + cagt[ihhh].Userid + "',");
-                            sb.Append("'Content':'" + cagt[ihhh].Content + "',");
-                            sb.Append("'Vistorid':'" + cagt[ihhh].Vistorid + "',");
-                            sb.Append("'Chattime':'" + cagt[ihhh].Chattime + "',");
+                            sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Userid) + "',");
+                            sb.Append("'Content':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Content) + "',");
+                            sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Vistorid) + "',");
+                            sb.Append("'Chattime':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Chattime) + "',");
                             sb.Append("'MsgType':'" + cagt[ihhh].MsgType.ToString() + "',");
                             sb.Append("'RecordState':'" + cagt[ihhh].RecordState.ToString() + "'");
                             sb.Append(ihhh < cagt.Count - 1 ? "}," : "}");
@@ -77,15 +77,15 @@ namespace BRAVONOR
                             sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
                             sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
                             sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
-                            sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
-                            sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
-                            sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
-                            sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
-                            sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
-                            sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
-                            sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
-                            sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
-                            sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "'");
+                            sb.Append("'lastusername':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].lastusername) + "',");
+                            sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid) + "',");
+                            sb.Append("'Vistorid2':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid2) + "',");
+                            sb.Append("'Name':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Name) + "',");
+                            sb.Append("'Srcurl':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Srcurl) + "',");
+                            sb.Append("'Keyword':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Keyword) + "',");
+                            sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Userid) + "',");
+                            sb.Append("'Time':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Time) + "',");
+                            sb.Append("'HeartTime':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].HeartTime) + "'");
                             sb.Append("},");
                         }
                         else
@@ -95,15 +95,15 @@ namespace BRAVONOR
                             sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
                             sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
                             sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
-                            sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
-                            sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
-                            sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
-                            sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
-                            sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
-                            sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
-                            sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
-                            sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
-                            sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "'");
+                            sb.Append("'lastusername':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].lastusername) + "',");
+                            sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid) + "',");
+                            sb.Append("'Vistorid2':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid2) + "',");
+                            sb.Append("'Name':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Name) + "',");
+                            sb.Append("'Srcurl':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Srcurl) + "',");
+                            sb.Append("'Keyword':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Keyword) + "',");
+                            sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Userid) + "',");
+                            sb.Append("'Time':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Time) + "',");
+                            sb.Append("'HeartTime':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].HeartTime) + "'");
                             sb.Append("}");
                         }
                     }

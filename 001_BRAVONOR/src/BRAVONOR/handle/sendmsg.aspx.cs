@@ -39,7 +39,6 @@ namespace BRAVONOR.handle
             string username = context.Request["logname"].ToString();
             //替换转义字符
             content = content.Replace("\r\n", "&lt;br&gt;");
-            content = content.Replace("\\", "\\\\");
             string style = "宋体|14|#0000FF";
             //从数据库获取名字
             string name = "";
@@ -88,7 +87,6 @@ namespace BRAVONOR.handle
             string content = context.Server.UrlDecode(context.Request["msg"].ToString());
             //替换转义字符
             content = content.Replace("\r\n", "&lt;br&gt;");
-            content = content.Replace("\\", "\\\\");
             string yqtype = context.Request["yqtype"].ToString();
             //判断发送类型0邀请聊天，1安排服务，邀请提示（聊天界面），2回复邀请提示（消息框）
 

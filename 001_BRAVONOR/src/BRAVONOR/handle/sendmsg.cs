@@ -36,7 +36,6 @@ namespace BRAVONOR.handle
             string logname = context.Request["logname"].ToString();
 
             msg = msg.Replace("\r\n", "&lt;br&gt;");
-            msg = msg.Replace("\\", "\\\\");
             string fontcss = "宋体|14|#0000FF";
             string username = "";
 
@@ -95,7 +94,6 @@ namespace BRAVONOR.handle
             string vistorid = context.Request["vistorid"].ToString();
             string msg = context.Server.UrlDecode(context.Request["msg"].ToString());
             msg = msg.Replace("\r\n", "&lt;br&gt;");
-            msg = msg.Replace("\\", "\\\\");
             string yqtype = context.Request["yqtype"].ToString();
             string logname = context.Request["logname"].ToString();
 
