@@ -103,6 +103,10 @@ namespace BRAVONOR.handle
 
             //发送请求（2邀请，1安排服务），写入邀请信息到访客属性
             List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
+            if (vistorid2.Count == 0)
+            {
+                return "";
+            }
             if (yqtype == "2")
             {
                 AdminPage.wbvi.Remove(vistorid2[0]);

@@ -113,6 +113,10 @@ namespace BRAVONOR.handle
             {
                 return s.Vistorid2 == vistorid;
             });
+            if (wodeesunior.Count == 0)
+            {
+                return "";
+            }
             if (yqtype == "2")
             {
                 AdminPage.wbvi.Remove(wodeesunior[0]);
