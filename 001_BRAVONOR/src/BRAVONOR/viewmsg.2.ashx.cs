@@ -109,13 +109,15 @@ namespace BRAVONOR
 			        if (lt.Count > 0)
 			        {
 			            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			            sb.Append("[");
 			            for (int i = 0; i <= lt.Count - 1; i++)
 			            {
 			                sb.AppendLine("{'Id':" + lt[i].Id.ToString() + ",");
 			                sb.Append("'EnterID':" + lt[i].EnterID.ToString() + ",");
-			                sb.Append("'SessionID':" + lt[i].SessionID.ToString() + ",");
-			                sb.Append("}");
+			                sb.Append("'SessionID':" + lt[i].SessionID.ToString());
+			                sb.Append(i < lt.Count - 1 ? "}," : "}");
 			            }
+			            sb.AppendLine("]");
 			            context.Response.Write(sb.ToString());
 			            context.Response.End();
 			        }

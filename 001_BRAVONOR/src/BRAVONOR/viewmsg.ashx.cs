@@ -120,13 +120,15 @@ namespace BRAVONOR
                 if (cagt.Count > 0)
                 {
                     System.Text.StringBuilder sb = new StringBuilder();
+                    sb.Append("[");
                     for (int io = 0; io <= cagt.Count - 1; io++)
                     {
                         sb.AppendLine("{'Id':" + cagt[io].Id.ToString() + ",");
                         sb.Append("'EnterID':" + cagt[io].EnterID.ToString() + ",");
-                        sb.Append("'SessionID':" + cagt[io].SessionID.ToString() + ",");
-                        sb.Append("}");
+                        sb.Append("'SessionID':" + cagt[io].SessionID.ToString());
+                        sb.Append(io < cagt.Count - 1 ? "}," : "}");
                     }
+                    sb.AppendLine("]");
                     context.Response.Write(sb.ToString());
                     context.Response.Flush();
                     HttpContext.Current.ApplicationInstance.CompleteRequest();
