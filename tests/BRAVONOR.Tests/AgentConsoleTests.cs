@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace BRAVONOR.Tests
@@ -50,6 +52,25 @@ namespace BRAVONOR.Tests
         }
 
         [Fact]
+        public void QuotesBackslashesAndLineBreaksComeBackIntact()
+        {
+            string a = Agent("dom\\qa"), name = "O'Brien \"Bob\"", text = "it's \"ok\"\nC:\\temp";
+            string v = Visitor("qv");
+            Web.GetBody("sendacc.aspx", "khid=" + v + "&comid=1&name=" + Uri.EscapeDataString(name));
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=0&vistorid=" + v + "&msg=" + Uri.EscapeDataString(text) + "&logname=" + Uri.EscapeDataString(a)));
+
+            string[] parts = Web.GetBody("handle/onlinekf.ashx", "logname=" + Uri.EscapeDataString(a) + "&userid=" + Uri.EscapeDataString("N" + a)).Split('`');
+            Assert.Equal(name, (string)JArray.Parse(parts[0]).Single(r => (string)r["Vistorid2"] == v)["Name"]);
+            var own = (JObject)JArray.Parse(parts[1]).Single();
+            Assert.Equal(new[] { text, "N" + a }, new[] { (string)own["content"], (string)own["userid"] });
+            Assert.NotEqual(DBNull.Value, Db.Scalar("select updatetime from tbl_user where logname=@p0", a));
+
+            var msg = (JObject)JArray.Parse(Web.GetBody("viewmsg.ashx", "type=1&vistorid=" + v)).Single();
+            Assert.Equal(new[] { text, "N" + a }, new[] { (string)msg["Content"], (string)msg["Userid"] });
+            Assert.Equal(name, (string)JArray.Parse(Web.GetBody("viewmsg.ashx", "type=0")).Single(r => (string)r["Vistorid2"] == v)["Name"]);
+        }
+
+        [Fact]
         public void MessagesJoinTheVisitorsChatAsSeparatedRecords()
         {
             string a = Agent("ma"), b = Agent("mb");
@@ -79,6 +100,13 @@ namespace BRAVONOR.Tests
             Assert.Contains("'Userid':'N" + a + "'", VisitorList.Record(body, v1));
             Assert.Contains("'State':'1'", VisitorList.Record(body, v1));
             Assert.Contains("'State':'100'", VisitorList.Record(body, v2));
+
+            // an agent whose logname has a backslash; a visitor not (or no longer) in the list
+            string d = Agent("dom\\ia");
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=1&yqtype=2&vistorid=" + v1 + "&msg=hi&logname=" + Uri.EscapeDataString(d)));
+            body = Web.GetBody("handle/onlinekf.ashx", "logname=" + a + "&userid=N" + a).Split('`')[0];
+            Assert.Equal("N" + d, (string)JArray.Parse(body).Single(r => (string)r["Vistorid2"] == v1)["Userid"]);
+            Assert.Equal("", Web.GetBody("handle/sendmsg.ashx", "type=1&yqtype=2&vistorid=gone" + Run + "&msg=hi&logname=" + a));
         }
 
         [Fact]
@@ -89,6 +117,16 @@ namespace BRAVONOR.Tests
             Assert.Matches("^消息计数:\\d+访客记录:\\d+$", Web.GetBody("viewmsg.ashx", "type=1"));
             Assert.Contains("'Vistorid2':'" + v + "','Name':'guest','Srcurl':'http://s.example/'", Web.GetBody("viewmsg.ashx", "type=0"));
             Assert.Equal("", Web.GetBody("viewmsg.ashx", "type=2&vistorid=" + v));
+
+            // a rating entry for each agent the visitor connects to (IM_Isonline)
+            foreach (string a in new[] { Agent("dr1"), Agent("dr2") })
+            {
+                Db.Execute("update tbl_user set state=1 where logname=@p0", a);
+                Assert.Equal("N" + a, Web.GetBody("IM_Isonline.aspx", "enterid=1&khid=" + v + "&kfid=" + Db.Scalar("select id from tbl_user where logname=@p0", a) + "&type=1"));
+            }
+            var rated = JArray.Parse(Web.GetBody("viewmsg.ashx", "type=2&vistorid=" + v));
+            Assert.Equal(2, rated.Count);
+            Assert.All(rated, r => Assert.Equal(1, (int)r["EnterID"]));
         }
 
         [Fact]
@@ -105,6 +143,9 @@ namespace BRAVONOR.Tests
                 + "{ id:" + id1 + ", name:\"N" + s1 + "\",ename:\"worker_" + id1 + "_N" + s1 + "\"},"
                 + "{ id:" + id2 + ", name:\"N" + s2 + "\",ename:\"worker_" + id2 + "_N" + s2 + "\"}]}]",
                 Web.GetBody("node.aspx", "dwid=" + enterid));
+            Db.Execute("update tbl_user set name=@p1 where logname=@p0", s1, "O'Brien \"Bob\"");
+            var seat = JArray.Parse(Web.GetBody("node.aspx", "dwid=" + enterid))[0]["nodes"][0];
+            Assert.Equal(new[] { "O'Brien \"Bob\"", "worker_" + id1 + "_O'Brien \"Bob\"" }, new[] { (string)seat["name"], (string)seat["ename"] });
             Assert.Equal("", Web.GetBody("node.aspx", ""));
             Assert.Equal("", Web.GetBody("node.aspx", "dwid=" + (enterid + 1)));
         }
