@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Management;
 using System.ServiceModel;
 using Newtonsoft.Json;
+using MySql.Data.MySqlClient;
 namespace BRAVONOR.handle
 {
     /// <summary>
@@ -33,8 +34,8 @@ namespace BRAVONOR.handle
             string userid = System.Web.HttpContext.Current.Server.UrlDecode(context.Request.QueryString["userid"].ToString());
 
             //修改当前的操作人员的操作时间
-            string userupdatesql = string.Format("update tbl_user set updatetime=now() where logname='{0}' ", logname.Replace("'", "''"));
-            CommonMethod.EexcuteSql(userupdatesql); 
+            string userupdatesql = "update tbl_user set updatetime=now() where logname=@logname";
+            MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, userupdatesql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = logname });
 
             if (AdminPage.wbvi != null && AdminPage.wbvi.Count > 0)
             {
@@ -50,19 +51,19 @@ namespace BRAVONOR.handle
                         sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
                         sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
                         sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
-                        sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
-                        sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
-                        sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
-                        sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
-                        sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
-                        sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
-                        sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
-                        sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
-                        sb.Append("'IP':'" + AdminPage.wbvi[i].IP + "',");
-                        sb.Append("'VistorCity':'" + AdminPage.wbvi[i].VistorCity + "',");
+                        sb.Append("'lastusername':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].lastusername) + "',");
+                        sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid) + "',");
+                        sb.Append("'Vistorid2':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid2) + "',");
+                        sb.Append("'Name':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Name) + "',");
+                        sb.Append("'Srcurl':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Srcurl) + "',");
+                        sb.Append("'Keyword':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Keyword) + "',");
+                        sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Userid) + "',");
+                        sb.Append("'Time':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Time) + "',");
+                        sb.Append("'IP':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].IP) + "',");
+                        sb.Append("'VistorCity':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].VistorCity) + "',");
                         sb.Append("'State':'" + AdminPage.wbvi[i].State + "',");
-                        sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "',");
-                        sb.Append("'operator':'" + AdminPage.wbvi[i].os + "',");
+                        sb.Append("'HeartTime':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].HeartTime) + "',");
+                        sb.Append("'operator':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].os) + "',");
                         sb.Append("'vistorpage':'" + AdminPage.locus.FindAll((TBL_locus a) => a.Vistorid == AdminPage.wbvi[i].Vistorid2).Count + "',");
                         sb.Append("'unreadcount':'" + AdminPage.chatmsg.FindAll((ChatMessage a) => a.Userid == userid && a.RecordState == 0 && a.Vistorid == AdminPage.wbvi[i].Vistorid2).Count.ToString() + "'");
                         sb.Append("},");
@@ -74,19 +75,19 @@ namespace BRAVONOR.handle
                         sb.Append("'SessionID':" + AdminPage.wbvi[i].SessionID.ToString() + ",");
                         sb.Append("'Num':" + AdminPage.wbvi[i].Num.ToString() + ",");
                         sb.Append("'WebNum':" + AdminPage.wbvi[i].WebNum.ToString() + ",");
-                        sb.Append("'lastusername':'" + AdminPage.wbvi[i].lastusername + "',");
-                        sb.Append("'Vistorid':'" + AdminPage.wbvi[i].Vistorid + "',");
-                        sb.Append("'Vistorid2':'" + AdminPage.wbvi[i].Vistorid2 + "',");
-                        sb.Append("'Name':'" + AdminPage.wbvi[i].Name + "',");
-                        sb.Append("'Srcurl':'" + AdminPage.wbvi[i].Srcurl + "',");
-                        sb.Append("'Keyword':'" + AdminPage.wbvi[i].Keyword + "',");
-                        sb.Append("'Userid':'" + AdminPage.wbvi[i].Userid + "',");
-                        sb.Append("'Time':'" + AdminPage.wbvi[i].Time + "',");
-                        sb.Append("'IP':'" + AdminPage.wbvi[i].IP + "',");
-                        sb.Append("'VistorCity':'" + AdminPage.wbvi[i].VistorCity + "',");
+                        sb.Append("'lastusername':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].lastusername) + "',");
+                        sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid) + "',");
+                        sb.Append("'Vistorid2':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Vistorid2) + "',");
+                        sb.Append("'Name':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Name) + "',");
+                        sb.Append("'Srcurl':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Srcurl) + "',");
+                        sb.Append("'Keyword':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Keyword) + "',");
+                        sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Userid) + "',");
+                        sb.Append("'Time':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].Time) + "',");
+                        sb.Append("'IP':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].IP) + "',");
+                        sb.Append("'VistorCity':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].VistorCity) + "',");
                         sb.Append("'State':'" + AdminPage.wbvi[i].State + "',");
-                        sb.Append("'HeartTime':'" + AdminPage.wbvi[i].HeartTime + "',");
-                        sb.Append("'operator':'" + AdminPage.wbvi[i].os + "',");
+                        sb.Append("'HeartTime':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].HeartTime) + "',");
+                        sb.Append("'operator':'" + HttpUtility.JavaScriptStringEncode(AdminPage.wbvi[i].os) + "',");
                         sb.Append("'vistorpage':'" + AdminPage.locus.FindAll((TBL_locus a) => a.Vistorid == AdminPage.wbvi[i].Vistorid2).Count + "',");
                         sb.Append("'unreadcount':'" + AdminPage.chatmsg.FindAll((ChatMessage a) => a.Userid == userid && a.RecordState == 0 && a.Vistorid == AdminPage.wbvi[i].Vistorid2).Count.ToString() + "'");
                         sb.Append("}");
@@ -102,14 +103,14 @@ namespace BRAVONOR.handle
                     for(int i = 0; i <= record.Count - 1; i++)
                     {
                 sb.AppendLine("{'Id':" + record[i].Id + ",");
-                sb.Append("'content':'" + record[i].Content + "',");
-                sb.Append("'userid':'" + record[i].Userid + "',");
-                sb.Append("'fontcss':'" + record[i].Fontcss + "',");
-                sb.Append("'vistorid':'" + record[i].Vistorid + "',");
-                sb.Append("'sessionid':'" + record[i].SessionID + "',");
+                sb.Append("'content':'" + HttpUtility.JavaScriptStringEncode(record[i].Content) + "',");
+                sb.Append("'userid':'" + HttpUtility.JavaScriptStringEncode(record[i].Userid) + "',");
+                sb.Append("'fontcss':'" + HttpUtility.JavaScriptStringEncode(record[i].Fontcss) + "',");
+                sb.Append("'vistorid':'" + HttpUtility.JavaScriptStringEncode(record[i].Vistorid) + "',");
+                sb.Append("'sessionid':'" + HttpUtility.JavaScriptStringEncode(record[i].SessionID) + "',");
                 sb.Append("'msgtype':'" + record[i].MsgType.ToString() + "',");
                 sb.Append("'recordstate':'" + record[i].RecordState + "',");
-                sb.Append("'chattime':'" + record[i].Chattime + "',");
+                sb.Append("'chattime':'" + HttpUtility.JavaScriptStringEncode(record[i].Chattime) + "',");
                 sb.Append("'unreadcount':'" + record.FindAll((ChatMessage b) => (b.RecordState == 0 && b.Vistorid == record[i].Vistorid)).Count.ToString() + "'");
                 if (i < record.Count - 1)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Configuration;
+using MySql.Data.MySqlClient;
 
 namespace BRAVONOR.handle
 {
@@ -38,12 +39,11 @@ namespace BRAVONOR.handle
             string username = context.Request["logname"].ToString();
             //替换转义字符
             content = content.Replace("\r\n", "&lt;br&gt;");
-            content = content.Replace("\\", "\\\\");
             string style = "宋体|14|#0000FF";
             //从数据库获取名字
             string name = "";
-            string sql = string.Format("select name from tbl_user where logname='{0}' ", username.Replace("'", "''"));
-            System.Data.DataSet ds = CommonMethod.ExecuteDataSet(sql);
+            string sql = "select name from tbl_user where logname=@logname";
+            System.Data.DataSet ds = CommonMethod.ExecuteDataSetnew(sql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = username });
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 name = ds.Tables[0].Rows[0]["name"].ToString();
@@ -87,15 +87,14 @@ namespace BRAVONOR.handle
             string content = context.Server.UrlDecode(context.Request["msg"].ToString());
             //替换转义字符
             content = content.Replace("\r\n", "&lt;br&gt;");
-            content = content.Replace("\\", "\\\\");
             string yqtype = context.Request["yqtype"].ToString();
             //判断发送类型0邀请聊天，1安排服务，邀请提示（聊天界面），2回复邀请提示（消息框）
 
             string username = context.Request["logname"].ToString();
             //从数据库获取名字
             string name = "";
-            string sql = string.Format("select name from tbl_user where logname='{0}' ", username.Replace("'", "''"));
-            System.Data.DataSet ds = CommonMethod.ExecuteDataSet(sql);
+            string sql = "select name from tbl_user where logname=@logname";
+            System.Data.DataSet ds = CommonMethod.ExecuteDataSetnew(sql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = username });
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 name = ds.Tables[0].Rows[0]["name"].ToString();
@@ -104,6 +103,10 @@ namespace BRAVONOR.handle
 
             //发送请求（2邀请，1安排服务），写入邀请信息到访客属性
             List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
+            if (vistorid2.Count == 0)
+            {
+                return "";
+            }
             if (yqtype == "2")
             {
                 AdminPage.wbvi.Remove(vistorid2[0]);
