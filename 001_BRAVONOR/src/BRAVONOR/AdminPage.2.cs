@@ -21,7 +21,9 @@ namespace BRAVONOR
 
         /// <summary>
         /// These lists are static, so one copy is shared by every request in the process. Entries
-        /// stay here until the idle sweep writes them out and removes them.
+        /// stay here until the idle sweep writes them out and removes them. Requests and the sweep
+        /// change them at the same time, so each change, with the find it rests on, locks the list
+        /// itself.
         /// </summary>
         public static List<ChatMessage> chatmsg=new List<ChatMessage>();
         public static List<web_vistor> wbvi = new List<web_vistor>();
@@ -42,16 +44,22 @@ namespace BRAVONOR
             try
             {
 
-                // A visitor is idle when its Time is more than 41 seconds ago, with the elapsed
-                // seconds rounded to a whole number. Visitors in State 1 or 2 are never swept
-                // here.
-                List<web_vistor> record = wbvi.FindAll(a => Convert.ToInt32(DateTime.Now.Subtract(Convert.ToDateTime(a.Time)).TotalSeconds) > 41);
-                List<web_vistor> web_record1 = record.FindAll(a =>a.State != 1&&a.State!=2 );
+                // Each list is locked only while it is read or changed, not across the database
+                // writes.
+                List<web_vistor> record, web_record1;
                 int deleteplus = 1;
-                // When every online visitor is idle, the pass is cut short. With 10 idle out of
-                // 10, deleteplus is 8 and only indices 0 to 2 are handled. Otherwise deleteplus is
-                // 1 and every idle visitor is handled.
-                if (web_record1.Count == wbvi.Count && wbvi.Count > 1) { deleteplus = wbvi.Count - 2; }
+                lock (wbvi)
+                {
+                    // A visitor is idle when its Time is more than 41 seconds ago, with the elapsed
+                    // seconds rounded to a whole number. Visitors in State 1 or 2 are never swept
+                    // here.
+                    record = wbvi.FindAll(a => Convert.ToInt32(DateTime.Now.Subtract(Convert.ToDateTime(a.Time)).TotalSeconds) > 41);
+                    web_record1 = record.FindAll(a =>a.State != 1&&a.State!=2 );
+                    // When every online visitor is idle and there are more than two, the pass is
+                    // cut short. With 10 idle out of 10, deleteplus is 8 and only indices 0 to 2 are
+                    // handled. Otherwise deleteplus is 1 and every idle visitor is handled.
+                    if (web_record1.Count == wbvi.Count && wbvi.Count > 2) { deleteplus = wbvi.Count - 2; }
+                }
                 if (web_record1.Count > 0)
                 {
                     string usid = "";
@@ -83,7 +91,9 @@ namespace BRAVONOR
                             }
                         }
                         //将轨迹写入数据库
-                        List<TBL_locus> lc = locus.FindAll(g => g.Vistorid == web_record1[i].Vistorid2);
+                        List<TBL_locus> lc;
+                        lock (locus)
+                            lc = locus.FindAll(g => g.Vistorid == web_record1[i].Vistorid2);
                         for (int l = 0; l <= lc.Count - 1; l++)
                         {
                         // A page already stored for this visitor and EnterID is not inserted
@@ -92,57 +102,66 @@ namespace BRAVONOR
                                 new OdbcParameter[] { SqlValue(lc[l].Vistorid), SqlValue(lc[l].EnterID.ToString()), SqlValue(lc[l].Webpage) }) == null)                        
                                 MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "insert into TBL_locus(Enterid,Vistorid,Actime,Webpage) values(?,?,UNIX_TIMESTAMP(?),?)",
                                     new OdbcParameter[] { SqlValue(lc[l].EnterID.ToString()), SqlValue(lc[l].Vistorid), SqlValue(lc[l].Actime), SqlValue(lc[l].Webpage) });
-                            locus.Remove(lc[l]);
+                            lock (locus)
+                                locus.Remove(lc[l]);
                            
                         }
 
                         // Messages and ratings are keyed on Vistorid, while the visitor row and
                         // the path use Vistorid2.
                         WriterRecordToDataBase(web_record1[i].Vistorid);
-                        wbvi.Remove(web_record1[i]);
+                        lock (wbvi)
+                            wbvi.Remove(web_record1[i]);
                     }
 
                 }
 
                 // Each rating with Num 0 gets Num set to the number of in-memory messages for its
                 // visitor. Removing and re-adding it moves it to the end of the list.
-                List<tbl_evaluat> web_record2 = evaluat.FindAll(a => a.Num == 0);
-                for (int j = 0; j <= web_record2.Count - 1; j++)
+                lock (evaluat)
                 {
-                    if (web_record2.FindAll(a => a.SessionID == web_record2[j].SessionID).Count > 0)
+                    List<tbl_evaluat> web_record2 = evaluat.FindAll(a => a.Num == 0);
+                    for (int j = 0; j <= web_record2.Count - 1; j++)
                     {
-                        evaluat.Remove(web_record2[j]);
-                        web_record2[j].Num = (chatmsg.FindAll(b => b.Vistorid == web_record2[j].Vistorid)).Count;
-                        evaluat.Add(web_record2[j]);
+                        if (web_record2.FindAll(a => a.SessionID == web_record2[j].SessionID).Count > 0)
+                        {
+                            evaluat.Remove(web_record2[j]);
+                            lock (chatmsg)
+                                web_record2[j].Num = (chatmsg.FindAll(b => b.Vistorid == web_record2[j].Vistorid)).Count;
+                            evaluat.Add(web_record2[j]);
+                        }
                     }
                 }
 
                 //清除在线列表重复记录
                 try
                 {
-                    // Keeps the first entry for each Vistorid2 and removes the later ones. An id
-                    // can be added to lst more than once; the later passes find nothing left to
-                    // remove.
-                    List<string> lst = new List<string>();
-                    for (int i = 0; i <= wbvi.Count - 1; i++)
+                    lock (wbvi)
                     {
+                        // Keeps the first entry for each Vistorid2 and removes the later ones. An id
+                        // can be added to lst more than once; the later passes find nothing left to
+                        // remove.
+                        List<string> lst = new List<string>();
+                        for (int i = 0; i <= wbvi.Count - 1; i++)
+                        {
 
-                        List<web_vistor> lstrecord = wbvi.FindAll(a => a.Vistorid2 == wbvi[i].Vistorid2);
-                        if (lstrecord.Count > 1)
-                        {
-                            lst.Add(wbvi[i].Vistorid2);
-                        }
-                    }
-                    if (lst.Count > 0)
-                    {
-                        for (int i = 0; i <= lst.Count - 1; i++)
-                        {
-                            List<web_vistor> lstrecord = wbvi.FindAll(a => a.Vistorid2 == lst[i].ToString());
-                            if (lstrecord.Count > 0)
+                            List<web_vistor> lstrecord = wbvi.FindAll(a => a.Vistorid2 == wbvi[i].Vistorid2);
+                            if (lstrecord.Count > 1)
                             {
-                                for (int ii = 1; ii <= lstrecord.Count - 1; ii++)
+                                lst.Add(wbvi[i].Vistorid2);
+                            }
+                        }
+                        if (lst.Count > 0)
+                        {
+                            for (int i = 0; i <= lst.Count - 1; i++)
+                            {
+                                List<web_vistor> lstrecord = wbvi.FindAll(a => a.Vistorid2 == lst[i].ToString());
+                                if (lstrecord.Count > 0)
                                 {
-                                    wbvi.Remove(lstrecord[ii]);
+                                    for (int ii = 1; ii <= lstrecord.Count - 1; ii++)
+                                    {
+                                        wbvi.Remove(lstrecord[ii]);
+                                    }
                                 }
                             }
                         }
@@ -174,19 +193,28 @@ namespace BRAVONOR
                 List<tbl_evaluat> evaut;
 
                 List<ChatMessage> record;
-                evaut = evaluat.FindAll(a => a.Vistorid == vitorid);
+                lock (evaluat)
+                    evaut = evaluat.FindAll(a => a.Vistorid == vitorid);
                 if (evaut.Count > 0)
                 {
+                    // Both counts of every rating are taken before the loop below, because the
+                    // loop's first rating removes all of the visitor's messages. sendCount leaves
+                    // out session "0" and the start, transfer and end notices.
+                    int[] sessionCount = new int[evaut.Count], sendCount = new int[evaut.Count];
+                    lock (chatmsg)
+                    {
+                        for (int i = 0; i <= evaut.Count - 1; i++)
+                        {
+                            sessionCount[i] = chatmsg.FindAll(c => c.Vistorid == evaut[i].Vistorid && c.SessionID == evaut[i].SessionID).Count;
+                            sendCount[i] = chatmsg.FindAll(y => y.Vistorid == evaut[i].Vistorid && y.SessionID != "0"
+                                        && !y.Content.Contains("对话已经结束{afd#35#}") && !y.Content.Contains("与您开始对话") && !y.Content.Contains("您被转接给坐席")
+                                        && y.SessionID == evaut[i].SessionID.ToString()).Count;//发送数量
+                        }
+                    }
                     for (int i = 0; i <= evaut.Count - 1; i++)
                     {
-                        // Both counts are taken before the loop below, because that loop removes
-                        // the messages they count. sendCount leaves out session "0" and the start,
-                        // transfer and end notices.
-                        int sessionCount = chatmsg.FindAll(c => c.Vistorid == evaut[i].Vistorid && c.SessionID == evaut[i].SessionID).Count;
-                        int sendCount = chatmsg.FindAll(y => y.Vistorid == evaut[i].Vistorid && y.SessionID != "0"
-                                    && !y.Content.Contains("对话已经结束{afd#35#}") && !y.Content.Contains("与您开始对话") && !y.Content.Contains("您被转接给坐席")
-                                    && y.SessionID == evaut[i].SessionID.ToString()).Count;//发送数量
-                        record = chatmsg.FindAll(b => b.Vistorid == evaut[i].Vistorid);
+                        lock (chatmsg)
+                            record = chatmsg.FindAll(b => b.Vistorid == evaut[i].Vistorid);
                         for (int ii = 0; ii <= record.Count - 1; ii++)
                         {
                             MyEnum.DBDB.ExecuteNonQuery(CommandType.Text
@@ -201,11 +229,12 @@ namespace BRAVONOR
                                     SqlValue(record[ii].Fontcss),
                                     SqlValue(record[ii].Chattime) });
                             //移除已写入数据库的消息
-                            chatmsg.Remove(record[ii]);
+                            lock (chatmsg)
+                                chatmsg.Remove(record[ii]);
                         }
 
                         //把聊天记录写入数据库
-                        if (sessionCount > 0)
+                        if (sessionCount[i] > 0)
                         {
                             // Num is stored as sendCount, and EndTime is the time of this write. A
                             // rating with no messages in its session gets no row but is still
@@ -216,7 +245,7 @@ namespace BRAVONOR
                               , new OdbcParameter[] {
                                   SqlValue(evaut[i].EnterID.ToString()),
                                   SqlValue(evaut[i].SessionID),
-                                  SqlValue(sendCount.ToString()),
+                                  SqlValue(sendCount[i].ToString()),
                                   SqlValue(evaut[i].Vistorid),
                                   SqlValue(evaut[i].Userid),
                                   SqlValue(evaut[i].Evaluat.ToString()),
@@ -232,7 +261,8 @@ namespace BRAVONOR
                                   SqlValue(evaut[i].LogDate) });
                         }
                         //移除已写入数据库的评价
-                        evaluat.Remove(evaut[i]);
+                        lock (evaluat)
+                            evaluat.Remove(evaut[i]);
                     }
 
                 }

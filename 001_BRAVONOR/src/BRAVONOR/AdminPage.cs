@@ -20,7 +20,8 @@ namespace BRAVONOR
 {
     /// <summary>
     /// Holds the chat system's in-memory state in static lists, so every request in the application
-    /// domain shares the same lists.
+    /// domain shares the same lists. Requests and the idle sweep change them at the same time, so
+    /// each change, with the find it rests on, locks the list itself.
     /// </summary>
     public class AdminPage : System.Web.UI.Page
     {
@@ -40,18 +41,24 @@ namespace BRAVONOR
         {
             try
             {
-                // Convert.ToInt32 rounds the seconds, so 41.4 s counts as 41 and is kept, while
-                // 41.6 s counts as 42 and is picked. A Time that fails to parse throws and ends
-                // the whole pass.
-                List<web_vistor> lst = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return Convert.ToInt32(DateTime.Now.Subtract(Convert.ToDateTime(a.Time)).TotalSeconds) > 41; });
-                // Visitors in State 1 or 2 are never moved, however old their Time.
-                List<web_vistor> web_record1 = lst.FindAll(delegate(web_vistor a) { return a.State != 1 && a.State != 2; });
-                // With s = 1 the loop covers every stale visitor. When every entry in wbvi is
-                // stale and there is more than one, s = Count - 2. With 10 entries s = 8, so only
-                // indices 0 to 2 are written this pass and the rest wait for later calls.
+                // Each list is locked only while it is read or changed, not across the database
+                // writes.
+                List<web_vistor> lst, web_record1;
                 int s = 1;
-                if (web_record1.Count == AdminPage.wbvi.Count && AdminPage.wbvi.Count > 1)
-                    s = AdminPage.wbvi.Count - 2;
+                lock (AdminPage.wbvi)
+                {
+                    // Convert.ToInt32 rounds the seconds, so 41.4 s counts as 41 and is kept, while
+                    // 41.6 s counts as 42 and is picked. A Time that fails to parse throws and ends
+                    // the whole pass.
+                    lst = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return Convert.ToInt32(DateTime.Now.Subtract(Convert.ToDateTime(a.Time)).TotalSeconds) > 41; });
+                    // Visitors in State 1 or 2 are never moved, however old their Time.
+                    web_record1 = lst.FindAll(delegate(web_vistor a) { return a.State != 1 && a.State != 2; });
+                    // With s = 1 the loop covers every stale visitor. When every entry in wbvi is
+                    // stale and there are more than two, s = Count - 2. With 10 entries s = 8, so
+                    // only indices 0 to 2 are written this pass and the rest wait for later calls.
+                    if (web_record1.Count == AdminPage.wbvi.Count && AdminPage.wbvi.Count > 2)
+                        s = AdminPage.wbvi.Count - 2;
+                }
                 if (web_record1.Count > 0)
                 {
                     string name2;
@@ -93,7 +100,9 @@ namespace BRAVONOR
                         #region  保存工作足迹
                         // FindAll returns a new list, so removing entries from locus inside the
                         // loop does not shift lolist2.
-                        List<TBL_locus> lolist2 = locus.FindAll(delegate(TBL_locus m) { return m.Vistorid == web_record1[i].Vistorid2; });
+                        List<TBL_locus> lolist2;
+                        lock (locus)
+                            lolist2 = locus.FindAll(delegate(TBL_locus m) { return m.Vistorid == web_record1[i].Vistorid2; });
                         // 记录标记为离开状态的访客工作足迹//保存条件，
                         //访客的足迹不保存当前时间足迹，防止访客已经离开太久都工作足迹一直写一样
                         //如果第一个客户系统分配的上线时间是10点钟而第二个客户到11点钟，判断到10点钟没有客户在线
@@ -114,7 +123,8 @@ namespace BRAVONOR
                                     new MySqlParameter("@Actime", lolist2[kk].Actime), new MySqlParameter("@Webpage", lolist2[kk].Webpage));
                             }
                             // Removed from memory whether or not it was inserted.
-                            locus.Remove(lolist2[kk]);
+                            lock (locus)
+                                locus.Remove(lolist2[kk]);
                         }
                         #endregion  保存工作足迹
                         // Chat records and ratings are looked up by Vistorid, while the visitor
@@ -123,23 +133,28 @@ namespace BRAVONOR
                         // If any write above throws, the outer catch ends the pass before this
                         // removal, so the visitor stays in wbvi and is processed again on the next
                         // call.
-                        AdminPage.wbvi.Remove(web_record1[i]);
+                        lock (AdminPage.wbvi)
+                            AdminPage.wbvi.Remove(web_record1[i]);
                     }
                 }
                 // Ratings with Num 0 get their message count refreshed below.
-                List<tbl_evaluat> evact = evaluat.FindAll(delegate(tbl_evaluat a) { return a.Num == 0; });//获取所有人工会话
+                lock (evaluat)
                 {
-                    for (int i = 0; i <= evact.Count - 1; i++)
+                    List<tbl_evaluat> evact = evaluat.FindAll(delegate(tbl_evaluat a) { return a.Num == 0; });//获取所有人工会话
                     {
-                        if (evact.FindAll(delegate(tbl_evaluat a) { return a.SessionID == evact[i].SessionID; }).Count > 0)//如果该记录消息记录列表里已经存在
+                        for (int i = 0; i <= evact.Count - 1; i++)
                         {
-                            evaluat.Remove(evact[i]);//首先移除该条消息
-                            // Num counts all of the visitor's messages in chatmsg across every
-                            // SessionID. With no messages it stays 0 and the rating is checked
-                            // again next pass.
-                            evact[i].Num = chatmsg.FindAll(delegate(ChatMessage b) { return b.Vistorid == evact[i].Vistorid; }).Count;
-                            // Removing and re-adding moves the rating to the end of evaluat.
-                            evaluat.Add(evact[i]);//将修改了记录总数的信息添加至信息评价列表
+                            if (evact.FindAll(delegate(tbl_evaluat a) { return a.SessionID == evact[i].SessionID; }).Count > 0)//如果该记录消息记录列表里已经存在
+                            {
+                                evaluat.Remove(evact[i]);//首先移除该条消息
+                                // Num counts all of the visitor's messages in chatmsg across every
+                                // SessionID. With no messages it stays 0 and the rating is checked
+                                // again next pass.
+                                lock (chatmsg)
+                                    evact[i].Num = chatmsg.FindAll(delegate(ChatMessage b) { return b.Vistorid == evact[i].Vistorid; }).Count;
+                                // Removing and re-adding moves the rating to the end of evaluat.
+                                evaluat.Add(evact[i]);//将修改了记录总数的信息添加至信息评价列表
+                            }
                         }
                     }
                 }
@@ -149,41 +164,44 @@ namespace BRAVONOR
                 //这个记录最后会被服务器写入到信息列表，然而vistorid2 不一样会导致服务器保存记录出错
                 try
                 {
-                    int i;
-                    List<string> Sublst = new List<string>();
-                    //获取在线的访客，将在线访客，但是vistorid2 不一样的访客，添加到Sublst中
-                    for (int j = 0; j <= wbvi.Count - 1; j++)
+                    lock (wbvi)
                     {
-                        if (wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == wbvi[j].Vistorid2; }).Count > 1)
+                        int i;
+                        List<string> Sublst = new List<string>();
+                        //获取在线的访客，将在线访客，但是vistorid2 不一样的访客，添加到Sublst中
+                        for (int j = 0; j <= wbvi.Count - 1; j++)
                         {
-                            // Each duplicate entry adds its Vistorid2, so a value shared by three
-                            // entries is listed three times. After the first removal the repeats
-                            // find one entry and remove nothing.
-                            Sublst.Add(wbvi[j].Vistorid2);
-                        }
-                    }
-
-                    //将Sublst中的访客清除，每条清除一条，只留下一条记录
-                    if (Sublst.Count > 0)
-                    {
-                        //循环出Sublst中的内容
-                        for (i = 0; i <= Sublst.Count - 1; i++)
-                        {
-                            //找出相同的访客
-                            List<web_vistor> fvivtor = wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == Sublst[i].ToString(); });
-                            if (fvivtor.Count > 0)
+                            if (wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == wbvi[j].Vistorid2; }).Count > 1)
                             {
-                                // Starts at 1 to keep the first match in list order and remove the
-                                // rest.
-                                for (int ki = 1; ki <= fvivtor.Count - 1; ki++)
-                                {
-                                    wbvi.Remove(fvivtor[ki]);
-                                }
-                                
+                                // Each duplicate entry adds its Vistorid2, so a value shared by three
+                                // entries is listed three times. After the first removal the repeats
+                                // find one entry and remove nothing.
+                                Sublst.Add(wbvi[j].Vistorid2);
                             }
                         }
+
+                        //将Sublst中的访客清除，每条清除一条，只留下一条记录
+                        if (Sublst.Count > 0)
+                        {
+                            //循环出Sublst中的内容
+                            for (i = 0; i <= Sublst.Count - 1; i++)
+                            {
+                                //找出相同的访客
+                                List<web_vistor> fvivtor = wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == Sublst[i].ToString(); });
+                                if (fvivtor.Count > 0)
+                                {
+                                    // Starts at 1 to keep the first match in list order and remove the
+                                    // rest.
+                                    for (int ki = 1; ki <= fvivtor.Count - 1; ki++)
+                                    {
+                                        wbvi.Remove(fvivtor[ki]);
+                                    }
+                                
+                                }
+                            }
+                        }
+                        //清除访客结束
                     }
-                    //清除访客结束
                 }
                 catch (Exception exx)
                 {
@@ -208,23 +226,30 @@ namespace BRAVONOR
             try
             {
                 //找出相关评价记录
-                List<tbl_evaluat> evaut = evaluat.FindAll(delegate(tbl_evaluat a) { return a.Vistorid == vitorid; });
+                List<tbl_evaluat> evaut;
+                lock (evaluat)
+                    evaut = evaluat.FindAll(delegate(tbl_evaluat a) { return a.Vistorid == vitorid; });
                 // Only visitors with at least one rating get their messages written. Messages of a
                 // visitor with no rating stay in chatmsg.
                 if (evaut.Count > 0)
                 {
                     // Each rating's two counts are taken before any message is removed below.
                     int[] sessionCounts = new int[evaut.Count], sendCounts = new int[evaut.Count];
-                    for (int i = 0; i <= evaut.Count - 1; i++)
+                    lock (chatmsg)
                     {
-                        sessionCounts[i] = chatmsg.FindAll(delegate(ChatMessage c) { return c.Vistorid == evaut[i].Vistorid && c.SessionID == evaut[i].SessionID; }).Count;
-                        sendCounts[i] = chatmsg.FindAll(delegate(ChatMessage y) { return y.Vistorid == evaut[i].Vistorid && y.SessionID != "0" && !y.Content.Contains("对话已经结束{afd#35#}") && !y.Content.Contains("与您开始对话") && !y.Content.Contains("您被转接给坐席") && y.SessionID == evaut[i].SessionID.ToString(); }).Count;
+                        for (int i = 0; i <= evaut.Count - 1; i++)
+                        {
+                            sessionCounts[i] = chatmsg.FindAll(delegate(ChatMessage c) { return c.Vistorid == evaut[i].Vistorid && c.SessionID == evaut[i].SessionID; }).Count;
+                            sendCounts[i] = chatmsg.FindAll(delegate(ChatMessage y) { return y.Vistorid == evaut[i].Vistorid && y.SessionID != "0" && !y.Content.Contains("对话已经结束{afd#35#}") && !y.Content.Contains("与您开始对话") && !y.Content.Contains("您被转接给坐席") && y.SessionID == evaut[i].SessionID.ToString(); }).Count;
+                        }
                     }
                     for (int i = 0; i <= evaut.Count - 1; i++)//循环评价信息
                     {
                         // Matches every message of the visitor regardless of SessionID, so the
                         // first rating writes them all.
-                        List<ChatMessage> chatlist = chatmsg.FindAll(delegate(ChatMessage b) { return b.Vistorid == evaut[i].Vistorid; });//找出与这位访客的消息记录
+                        List<ChatMessage> chatlist;
+                        lock (chatmsg)
+                            chatlist = chatmsg.FindAll(delegate(ChatMessage b) { return b.Vistorid == evaut[i].Vistorid; });//找出与这位访客的消息记录
                         for (int j = 0; j <= chatlist.Count - 1; j++)                                //先将消息记录入库
                         {
                             MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "insert into TBL_ChatList(EnterID,SessionID,Userid,Vistorid,MsgType,Content,Fontcss,RecordState,Chattime,LogDate) values(@EnterID,@SessionID,@Userid,@Vistorid,@MsgType,@Content,@Fontcss,0,UNIX_TIMESTAMP(@Chattime),now())",
@@ -234,7 +259,8 @@ namespace BRAVONOR
                                 new MySqlParameter("@Fontcss", chatlist[j].Fontcss), new MySqlParameter("@Chattime", chatlist[j].Chattime));
                             // Removing each message right after its insert means a failure
                             // part-way leaves only unwritten messages in chatmsg.
-                            chatmsg.Remove(chatlist[j]);//入库一条删除一条
+                            lock (chatmsg)
+                                chatmsg.Remove(chatlist[j]);//入库一条删除一条
                         }
 
                         if (sessionCounts[i] > 0)
@@ -254,7 +280,8 @@ namespace BRAVONOR
                                 new MySqlParameter("@LogDate", evaut[i].LogDate));
                         }
                         // The rating is removed whether or not it was inserted.
-                        evaluat.Remove(evaut[i]);//入库一条删除一条
+                        lock (evaluat)
+                            evaluat.Remove(evaut[i]);//入库一条删除一条
                     }
                 }
             
