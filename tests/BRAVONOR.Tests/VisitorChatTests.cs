@@ -77,9 +77,10 @@ namespace BRAVONOR.Tests
             var v = NewVisitor();
 
             Assert.Equal("2", Connect(v, offline.Id));          // agent not online
-            Assert.Equal("3", Connect(v, "null"));              // no agent id
+            Assert.Equal("2", Connect(v, "null"));              // no agent id: the agent assigned, offline
             Assert.Equal("3", Connect(Unique("v"), online.Id));   // visitor never registered
             Assert.Equal(online.Name, Connect(v, online.Id));
+            Assert.Equal(online.Name, Connect(v, "null"));      // no agent id: the agent assigned
 
             var black = NewVisitor();
             Db.Execute("insert into tbl_blacklist(enterid,vistorid,state,endtime) values(@p0,@p1,0,now() + interval 1 day)", Com, black);

@@ -35,17 +35,21 @@ namespace BRAVONOR
                     {
                         isblack = 1;
                     }
-                    List<ChatMessage> l_cm = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserName && a.Content == "坐席与您的对话已经结束{afd#35#}" && a.EnterID == enterid);
-                    if (l_cm.Count > 0)
+                    lock (AdminPage.chatmsg)
                     {
-                        AdminPage.chatmsg.Remove(l_cm[0]);
-                        l_cm[0].RecordState = 1;
-                        AdminPage.chatmsg.Add(l_cm[0]);
+                        List<ChatMessage> l_cm = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserName && a.Content == "坐席与您的对话已经结束{afd#35#}" && a.EnterID == enterid);
+                        if (l_cm.Count > 0)
+                        {
+                            AdminPage.chatmsg.Remove(l_cm[0]);
+                            l_cm[0].RecordState = 1;
+                            AdminPage.chatmsg.Add(l_cm[0]);
+                        }
                     }
 
                 }
                 int seatid = 0;
-                if (!int.TryParse(Request["kfid"] == null ? "" : Request["kfid"].ToString(), out seatid))
+                // Without an agent id (none or "null") the agent already assigned is used (below).
+                if (Request["kfid"] != null && Request["kfid"] != "null" && !int.TryParse(Request["kfid"].ToString(), out seatid))
                 {
                     Response.Write("3");
                     return;
@@ -63,22 +67,28 @@ namespace BRAVONOR
 
                     if (Ustate == 1)
                     {
-                        List<web_vistor> wvkfid = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
-                        if (wvkfid.Count > 0)
+                        lock (AdminPage.wbvi)
                         {
-                            AdminPage.wbvi.Remove(wvkfid[0]);
-                            wvkfid[0].Userid = WebServiceAnser;
-                            AdminPage.wbvi.Add(wvkfid[0]);
+                            List<web_vistor> wvkfid = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                            if (wvkfid.Count > 0)
+                            {
+                                AdminPage.wbvi.Remove(wvkfid[0]);
+                                wvkfid[0].Userid = WebServiceAnser;
+                                AdminPage.wbvi.Add(wvkfid[0]);
+                            }
                         }
                     }
                     else
                     {
-                        List<web_vistor> wvfkfid = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid && a.State != 1 && a.State != 2);//不是在线用户尝试去转移
-                        if (wvfkfid.Count > 0)
+                        lock (AdminPage.wbvi)
                         {
-                            AdminPage.wbvi.Remove(wvfkfid[0]);
-                            wvfkfid[0].Userid = WebServiceAnser;
-                            AdminPage.wbvi.Add(wvfkfid[0]);
+                            List<web_vistor> wvfkfid = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid && a.State != 1 && a.State != 2);//不是在线用户尝试去转移
+                            if (wvfkfid.Count > 0)
+                            {
+                                AdminPage.wbvi.Remove(wvfkfid[0]);
+                                wvfkfid[0].Userid = WebServiceAnser;
+                                AdminPage.wbvi.Add(wvfkfid[0]);
+                            }
                         }
                     }
                 }
@@ -98,37 +108,43 @@ namespace BRAVONOR
                 {
 
                     //是否接入坐席，坐席状态为1，分配的坐席不为2
-                    List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
-                    if (temp.Count <= 0)
+                    lock (AdminPage.wbvi)
                     {
-                        Response.Write("3");
-                    }
-                    else
-                    {
-                        AdminPage.wbvi.Remove(temp[0]);
-                        temp[0].State = 4;
-                        temp[0].Type = 0;
-                        temp[0].HeartTime = DateTime.Now.ToString();
-                        AdminPage.wbvi.Add(temp[0]);
-
-                        if (Request["type"] != null && Request["type"].ToString() == "1")//点击按钮进入，微信/qq区别
+                        List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                        if (temp.Count <= 0)
                         {
-                            temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                            Response.Write("3");
+                        }
+                        else
+                        {
                             AdminPage.wbvi.Remove(temp[0]);
-                            temp[0].StartType = 1; //微信访客点击进入按钮进入并且
+                            temp[0].State = 4;
+                            temp[0].Type = 0;
+                            temp[0].HeartTime = DateTime.Now.ToString();
                             AdminPage.wbvi.Add(temp[0]);
+
+                            if (Request["type"] != null && Request["type"].ToString() == "1")//点击按钮进入，微信/qq区别
+                            {
+                                temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                                AdminPage.wbvi.Remove(temp[0]);
+                                temp[0].StartType = 1; //微信访客点击进入按钮进入并且
+                                AdminPage.wbvi.Add(temp[0]);
+                            }
+                            string strmms = "编号 " + MyUserName + "与您开始对话";
+                            SendIn(WebServiceAnser, MyUserName, 1, strmms);
+                            //会话评价记录: the conversation gets its own SessionID and a rating entry, which
+                            //the sweep writes to TBL_evaluat with the conversation's messages
+                            lock (AdminPage.evaluat)
+                            {
+                                if (AdminPage.evaluat.FindAll(a => a.Vistorid == MyUserName && a.Userid == WebServiceAnser && a.SessionID == temp[0].SessionID.ToString()).Count <= 0)
+                                {
+                                    temp[0].SessionID = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+                                    string now = DateTime.Now.ToString();
+                                    AdminPage.evaluat.Add(new tbl_evaluat { Id = AdminPage.evaluat.Count + 1, EnterID = enterid, SessionID = temp[0].SessionID.ToString(), Num = 0, Vistorid = MyUserName, Userid = WebServiceAnser, Evaluat = 0, Advice = "", Time = now, StartTime = now, EndTime = "", Srcurl = temp[0].Srcurl, Webpage = temp[0].Webpage, IP = temp[0].IP, VistorCity = temp[0].VistorCity, StartType = temp[0].StartType, EndType = 0, LogDate = now, deletestatus = 0 });
+                                }
+                            }
+                            Response.Write(WebServiceAnser);
                         }
-                        string strmms = "编号 " + MyUserName + "与您开始对话";
-                        SendIn(WebServiceAnser, MyUserName, 1, strmms);
-                        //会话评价记录: the conversation gets its own SessionID and a rating entry, which
-                        //the sweep writes to TBL_evaluat with the conversation's messages
-                        if (AdminPage.evaluat.FindAll(a => a.Vistorid == MyUserName && a.Userid == WebServiceAnser && a.SessionID == temp[0].SessionID.ToString()).Count <= 0)
-                        {
-                            temp[0].SessionID = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
-                            string now = DateTime.Now.ToString();
-                            AdminPage.evaluat.Add(new tbl_evaluat { Id = AdminPage.evaluat.Count + 1, EnterID = enterid, SessionID = temp[0].SessionID.ToString(), Num = 0, Vistorid = MyUserName, Userid = WebServiceAnser, Evaluat = 0, Advice = "", Time = now, StartTime = now, EndTime = "", Srcurl = temp[0].Srcurl, Webpage = temp[0].Webpage, IP = temp[0].IP, VistorCity = temp[0].VistorCity, StartType = temp[0].StartType, EndType = 0, LogDate = now, deletestatus = 0 });
-                        }
-                        Response.Write(WebServiceAnser);
                     }
                 }
                 else
@@ -158,7 +174,8 @@ namespace BRAVONOR
             ms.Chattime = DateTime.Now.ToString();
             ms.LogDate = DateTime.Now.ToShortDateString();
          
-            AdminPage.chatmsg.Add(ms);
+            lock (AdminPage.chatmsg)
+                AdminPage.chatmsg.Add(ms);
         }
 
     }
