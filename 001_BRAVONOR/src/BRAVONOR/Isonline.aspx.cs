@@ -33,7 +33,7 @@ namespace BRAVONOR
                 {
                     MyUserName = Request["khid"].ToString();
 
-                    if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select * from tbl_blacklist where enterid=" + enterid + " and vistorid=? and state=0 and endtime=now()", new OdbcParameter[] { new OdbcParameter("@vistorid", MyUserName) }) != null)
+                    if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select * from tbl_blacklist where enterid=" + enterid + " and vistorid=? and state=0 and endtime>now()", new OdbcParameter[] { new OdbcParameter("@vistorid", MyUserName) }) != null)
                     {
                         isblack = 0;
                     }
@@ -42,12 +42,15 @@ namespace BRAVONOR
                         isblack = 1;
                     }
 
-                    List<ChatMessage> chatmsglist = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserName && a.Content == "坐席与您的对话已经结束{afd#35#}" && a.EnterID == enterid);
-                    if (chatmsglist.Count > 0)
+                    lock (AdminPage.chatmsg)
                     {
-                        AdminPage.chatmsg.Remove(chatmsglist[0]);
-                        chatmsglist[0].RecordState = 1;
-                        AdminPage.chatmsg.Add(chatmsglist[0]);
+                        List<ChatMessage> chatmsglist = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserName && a.Content == "坐席与您的对话已经结束{afd#35#}" && a.EnterID == enterid);
+                        if (chatmsglist.Count > 0)
+                        {
+                            AdminPage.chatmsg.Remove(chatmsglist[0]);
+                            chatmsglist[0].RecordState = 1;
+                            AdminPage.chatmsg.Add(chatmsglist[0]);
+                        }
                     }
                 }
 
@@ -64,24 +67,27 @@ namespace BRAVONOR
                     if (Request["kfid"] != null && Request["kfid"] != "null")
                     {
                         Ustate = Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select state from tbl_user where id=?", new OdbcParameter[] { new OdbcParameter("@id", Request["kfid"].ToString()) }).Tables[0].Rows[0]["state"]);
-                        List<web_vistor> wbvilist = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
-                        if (Ustate == 1)//分配给正常坐席
+                        lock (AdminPage.wbvi)
                         {
-                            if (wbvilist.Count > 0)
+                            List<web_vistor> wbvilist = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                            if (Ustate == 1)//分配给正常坐席
                             {
-                                AdminPage.wbvi.Remove(wbvilist[0]);
-                                wbvilist[0].Userid = WebServiceAnser;
-                                AdminPage.wbvi.Add(wbvilist[0]);
+                                if (wbvilist.Count > 0)
+                                {
+                                    AdminPage.wbvi.Remove(wbvilist[0]);
+                                    wbvilist[0].Userid = WebServiceAnser;
+                                    AdminPage.wbvi.Add(wbvilist[0]);
+                                }
                             }
-                        }
-                        else//分配给离线坐席
-                        {
-                            List<web_vistor> wbvilist2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid && a.State != 1 && a.State != 2);
-                            if (wbvilist2.Count > 0)
+                            else//分配给离线坐席
                             {
-                                AdminPage.wbvi.Remove(wbvilist2[0]);
-                                wbvilist2[0].Userid = WebServiceAnser;
-                                AdminPage.wbvi.Add(wbvilist2[0]);
+                                List<web_vistor> wbvilist2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid && a.State != 1 && a.State != 2);
+                                if (wbvilist2.Count > 0)
+                                {
+                                    AdminPage.wbvi.Remove(wbvilist2[0]);
+                                    wbvilist2[0].Userid = WebServiceAnser;
+                                    AdminPage.wbvi.Add(wbvilist2[0]);
+                                }
                             }
                         }
                     }
@@ -98,33 +104,36 @@ namespace BRAVONOR
 
                     if (Ustate == 1)
                     {
-                        List<web_vistor> wbvilist = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
-                        if (wbvilist.Count > 0)
+                        lock (AdminPage.wbvi)
                         {
-                            AdminPage.wbvi.Remove(wbvilist[0]);
-                            wbvilist[0].State = 1;
-                            wbvilist[0].Type = 0;
-                            wbvilist[0].HeartTime = DateTime.Now.ToString();
-                            AdminPage.wbvi.Add(wbvilist[0]);
-                            if (Request["type"] != null)
+                            List<web_vistor> wbvilist = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                            if (wbvilist.Count > 0)
                             {
-                                if (Request["type"].ToString() == "1")
+                                AdminPage.wbvi.Remove(wbvilist[0]);
+                                wbvilist[0].State = 1;
+                                wbvilist[0].Type = 0;
+                                wbvilist[0].HeartTime = DateTime.Now.ToString();
+                                AdminPage.wbvi.Add(wbvilist[0]);
+                                if (Request["type"] != null)
                                 {
-                                    List<web_vistor> wbvilist2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
-                                    AdminPage.wbvi.Remove(wbvilist2[0]);
-                                    wbvilist2[0].StartType = 1;
-                                    AdminPage.wbvi.Add(wbvilist2[0]);
+                                    if (Request["type"].ToString() == "1")
+                                    {
+                                        List<web_vistor> wbvilist2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserName && a.EnterID == enterid);
+                                        AdminPage.wbvi.Remove(wbvilist2[0]);
+                                        wbvilist2[0].StartType = 1;
+                                        AdminPage.wbvi.Add(wbvilist2[0]);
+                                    }
                                 }
-                            }
 
-                            string SendMsg = "编号 " + MyUserName + "与您开始对话";
-                            SendIn(WebServiceAnser, MyUserName, 1, SendMsg);
+                                string SendMsg = "编号 " + MyUserName + "与您开始对话";
+                                SendIn(WebServiceAnser, MyUserName, 1, SendMsg);
+                                Response.Write(WebServiceAnser);//可用坐席
+                            }
+                            else
+                            {
+                                Response.Write("3");
+                            }
                         }
-                        else
-                        {
-                            Response.Write("3");
-                        }
-                        Response.Write(WebServiceAnser);//可用坐席
                     }
                     else
                     {
@@ -153,7 +162,8 @@ namespace BRAVONOR
             ch.RecordState = 0;
             ch.Chattime = DateTime.Now.ToString();
             ch.LogDate = DateTime.Now.ToShortDateString();
-            AdminPage.chatmsg.Add(ch);
+            lock (AdminPage.chatmsg)
+                AdminPage.chatmsg.Add(ch);
         }
     }
 }
