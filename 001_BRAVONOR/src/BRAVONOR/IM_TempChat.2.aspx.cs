@@ -30,12 +30,15 @@ namespace BRAVONOR
 
                 try
                 {
-                    List<web_vistor> listvi1 = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == MyUserStr; });
-                    if (listvi1.Count > 0)
+                    lock (AdminPage.wbvi)
                     {
-                        AdminPage.wbvi.Remove(listvi1[0]);
-                        listvi1[0].TempMsg = strMessageStr;
-                        AdminPage.wbvi.Add(listvi1[0]);
+                        List<web_vistor> listvi1 = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == MyUserStr; });
+                        if (listvi1.Count > 0)
+                        {
+                            AdminPage.wbvi.Remove(listvi1[0]);
+                            listvi1[0].TempMsg = strMessageStr;
+                            AdminPage.wbvi.Add(listvi1[0]);
+                        }
                     }
                 }
                 catch (Exception ex)

@@ -23,12 +23,15 @@ namespace BRAVONOR
                 TempContentStr = Server.UrlDecode(tempContent.ToString());
                 try
                 {
-                    List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr);
-                    if (temp.Count > 0)
+                    lock (AdminPage.wbvi)
                     {
-                        AdminPage.wbvi.Remove(temp[0]);
-                        temp[0].TempMsg = TempContentStr;
-                        AdminPage.wbvi.Add(temp[0]);
+                        List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr);
+                        if (temp.Count > 0)
+                        {
+                            AdminPage.wbvi.Remove(temp[0]);
+                            temp[0].TempMsg = TempContentStr;
+                            AdminPage.wbvi.Add(temp[0]);
+                        }
                     }
                 }
                 catch (Exception ex)

@@ -225,15 +225,18 @@ ivtstr="<div id='acc_title' style='position:relative;overflow:hidden;background-
             {
                 try
                 {
-                    List<web_vistor> findreslut = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == stru.ToString(); });
-                    if (findreslut.Count > 0 )
+                    lock (AdminPage.wbvi)
                     {
-                        if (selectc.ToString() == "3")
+                        List<web_vistor> findreslut = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == stru.ToString(); });
+                        if (findreslut.Count > 0 )
                         {
-                                AdminPage.wbvi.Remove(findreslut[0]);
-                                findreslut[0].State = 3;
-                                findreslut[0].Type = 0;
-                                AdminPage.wbvi.Add(findreslut[0]);
+                            if (selectc.ToString() == "3")
+                            {
+                                    AdminPage.wbvi.Remove(findreslut[0]);
+                                    findreslut[0].State = 3;
+                                    findreslut[0].Type = 0;
+                                    AdminPage.wbvi.Add(findreslut[0]);
+                            }
                         }
                     }
                 }

@@ -59,28 +59,34 @@ namespace BRAVONOR
                         {
                             MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update web_vistor set tempmsg='' where Vistorid2='" + MyUserStr.Replace("'", "''") + "' and Enterid=" + enteridstr + "");
 
-                            List<web_vistor> wbvii = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr);
-                            AdminPage.wbvi.Remove(wbvii[0]);
-                            wbvii[0].TempMsg = "";
-                            AdminPage.wbvi.Add(wbvii[0]);
+                            lock (AdminPage.wbvi)
+                            {
+                                List<web_vistor> wbvii = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr);
+                                AdminPage.wbvi.Remove(wbvii[0]);
+                                wbvii[0].TempMsg = "";
+                                AdminPage.wbvi.Add(wbvii[0]);
+                            }
 
                         }
                     }
 
 
                     ChatMessage chatmessageTemp = new ChatMessage();
-                    chatmessageTemp.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserStr).Count + 1;
-                    chatmessageTemp.EnterID = enteridstr;
-                    chatmessageTemp.SessionID = SessionIdStr;
-                    chatmessageTemp.Userid = ToUserStr;
-                    chatmessageTemp.Vistorid = MyUserStr;
-                    chatmessageTemp.MsgType = MsgTypeInt;
-                    chatmessageTemp.Content = ContentStr;
-                    chatmessageTemp.Fontcss = FontStr;
-                    chatmessageTemp.RecordState = 0;
-                    chatmessageTemp.Chattime = System.DateTime.Now.ToString();
-                    chatmessageTemp.LogDate = System.DateTime.Now.ToShortDateString();
-                    AdminPage.chatmsg.Add(chatmessageTemp);
+                    lock (AdminPage.chatmsg)
+                    {
+                        chatmessageTemp.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserStr).Count + 1;
+                        chatmessageTemp.EnterID = enteridstr;
+                        chatmessageTemp.SessionID = SessionIdStr;
+                        chatmessageTemp.Userid = ToUserStr;
+                        chatmessageTemp.Vistorid = MyUserStr;
+                        chatmessageTemp.MsgType = MsgTypeInt;
+                        chatmessageTemp.Content = ContentStr;
+                        chatmessageTemp.Fontcss = FontStr;
+                        chatmessageTemp.RecordState = 0;
+                        chatmessageTemp.Chattime = System.DateTime.Now.ToString();
+                        chatmessageTemp.LogDate = System.DateTime.Now.ToShortDateString();
+                        AdminPage.chatmsg.Add(chatmessageTemp);
+                    }
 
                 }
                 catch (Exception ex)

@@ -42,25 +42,31 @@ namespace BRAVONOR
                     if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr).Count > 0 && MsgSendType == 1)
                     {
                         MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update web_vistor set tempmsg='' where Vistorid2=@vistorid2 and Enterid=" + enteridstr, new MySqlParameter("@vistorid2", MyUserStr) { MySqlDbType = MySqlDbType.VarChar });
-                        List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr);
-                        AdminPage.wbvi.Remove(temp[0]);
-                        temp[0].TempMsg = "";
-                        AdminPage.wbvi.Add(temp[0]);
+                        lock (AdminPage.wbvi)
+                        {
+                            List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr);
+                            AdminPage.wbvi.Remove(temp[0]);
+                            temp[0].TempMsg = "";
+                            AdminPage.wbvi.Add(temp[0]);
+                        }
                     }
                     ChatMessage ms = new ChatMessage();
-                    ms.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserStr).Count + 1;
+                    lock (AdminPage.chatmsg)
+                    {
+                        ms.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserStr).Count + 1;
 
-                    ms.EnterID = enteridstr;
-                    ms.SessionID = MysessionId;
-                    ms.Userid = WebserviceAnser;
-                    ms.Vistorid = MyUserStr;
-                    ms.MsgType = MsgSendType;
-                    ms.Content = MsgContentStr;
-                    ms.Fontcss = fontcssStr;
-                    ms.RecordState = 0;
-                    ms.Chattime = DateTime.Now.ToString();
-                    ms.LogDate = DateTime.Now.ToShortDateString();
-                    AdminPage.chatmsg.Add(ms);
+                        ms.EnterID = enteridstr;
+                        ms.SessionID = MysessionId;
+                        ms.Userid = WebserviceAnser;
+                        ms.Vistorid = MyUserStr;
+                        ms.MsgType = MsgSendType;
+                        ms.Content = MsgContentStr;
+                        ms.Fontcss = fontcssStr;
+                        ms.RecordState = 0;
+                        ms.Chattime = DateTime.Now.ToString();
+                        ms.LogDate = DateTime.Now.ToShortDateString();
+                        AdminPage.chatmsg.Add(ms);
+                    }
 
                 }
                 catch (Exception ex)

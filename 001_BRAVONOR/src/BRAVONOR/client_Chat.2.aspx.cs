@@ -114,14 +114,17 @@ namespace BRAVONOR
                 emsn = ds.Tables[0].Rows[0]["msn"].ToString();
                 qq = ds.Tables[0].Rows[0]["qq"].ToString();
 
-                List<web_vistor> lstview = AdminPage.wbvi.FindAll(delegate (web_vistor temp) { return temp.Vistorid2 == khid; });
-                if (lstview.Count > 0 && AdminPage.wbvi.FindAll((ak) =>
-                    ak.Vistorid2 == MyUserName && ak.State == 2).Count <= 0)
+                lock (AdminPage.wbvi)
                 {
-                    AdminPage.wbvi.Remove(lstview[0]);
-                    lstview[0].Userid = ds.Tables[0].Rows[0]["name"].ToString();
+                    List<web_vistor> lstview = AdminPage.wbvi.FindAll(delegate (web_vistor temp) { return temp.Vistorid2 == khid; });
+                    if (lstview.Count > 0 && AdminPage.wbvi.FindAll((ak) =>
+                        ak.Vistorid2 == MyUserName && ak.State == 2).Count <= 0)
+                    {
+                        AdminPage.wbvi.Remove(lstview[0]);
+                        lstview[0].Userid = ds.Tables[0].Rows[0]["name"].ToString();
 
-                    AdminPage.wbvi.Add(lstview[0]);
+                        AdminPage.wbvi.Add(lstview[0]);
+                    }
                 }
             }
         }

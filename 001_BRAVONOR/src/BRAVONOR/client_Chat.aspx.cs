@@ -84,12 +84,15 @@ namespace BRAVONOR
                 emsn = dst.Tables[0].Rows[0]["msn"].ToString();
                 qq = dst.Tables[0].Rows[0]["qq"].ToString();
 
-                List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == khid);
-                if (temp.Count > 0&& AdminPage.wbvi.FindAll(ck => ck.Vistorid2 == MyUserName && ck.State == 2).Count<=0)
+                lock (AdminPage.wbvi)
                 {
-                    AdminPage.wbvi.Remove(temp[0]);
-                    temp[0].Userid = dst.Tables[0].Rows[0]["name"].ToString();
-                    AdminPage.wbvi.Add(temp[0]);
+                    List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == khid);
+                    if (temp.Count > 0&& AdminPage.wbvi.FindAll(ck => ck.Vistorid2 == MyUserName && ck.State == 2).Count<=0)
+                    {
+                        AdminPage.wbvi.Remove(temp[0]);
+                        temp[0].Userid = dst.Tables[0].Rows[0]["name"].ToString();
+                        AdminPage.wbvi.Add(temp[0]);
+                    }
                 }
             }
         }

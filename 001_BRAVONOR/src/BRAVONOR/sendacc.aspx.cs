@@ -40,25 +40,29 @@ namespace BRAVONOR
                 lastkfname = ds.Tables[0].Rows[0]["Weblastusername"].ToString();
             }
             string now = DateTime.Now.ToString();
-            web_vistor vistor = AdminPage.wbvi.Find(a => a.Vistorid2 == Vistorid2 && a.EnterID == EnterID);
-            sqladdoredit = vistor == null ? "add" : "edit";
-            if (vistor == null)
+            lock (AdminPage.wbvi)
             {
-                vistor = new web_vistor { Vistorid = Vistorid2, Vistorid2 = Vistorid2, EnterID = EnterID, Userid = "0", FirstVistorTime = DateTime.Now };
-                AdminPage.wbvi.Add(vistor);
+                web_vistor vistor = AdminPage.wbvi.Find(a => a.Vistorid2 == Vistorid2 && a.EnterID == EnterID);
+                sqladdoredit = vistor == null ? "add" : "edit";
+                if (vistor == null)
+                {
+                    vistor = new web_vistor { Vistorid = Vistorid2, Vistorid2 = Vistorid2, EnterID = EnterID, Userid = "0", FirstVistorTime = DateTime.Now };
+                    AdminPage.wbvi.Add(vistor);
+                }
+                vistor.Time = vistor.HeartTime = now;
+                vistor.Name = Name != "" ? Name : vistor.Name ?? "";   // a later view without it keeps the first one's
+                vistor.Srcurl = Srcurl != "" ? Srcurl : vistor.Srcurl ?? "";
+                vistor.Keyword = Keyword != "" ? Keyword : vistor.Keyword ?? "";
+                vistor.Webpage = Webpage;
+                vistor.IP = IP;
+                vistor.VistorCity = VistorCity != "" ? VistorCity : vistor.VistorCity ?? "";
+                vistor.ie = ie;
+                vistor.os = os;
+                vistor.WebNum = webnum;
+                vistor.lastusername = lastkfname;
             }
-            vistor.Time = vistor.HeartTime = now;
-            vistor.Name = Name != "" ? Name : vistor.Name ?? "";   // a later view without it keeps the first one's
-            vistor.Srcurl = Srcurl != "" ? Srcurl : vistor.Srcurl ?? "";
-            vistor.Keyword = Keyword != "" ? Keyword : vistor.Keyword ?? "";
-            vistor.Webpage = Webpage;
-            vistor.IP = IP;
-            vistor.VistorCity = VistorCity != "" ? VistorCity : vistor.VistorCity ?? "";
-            vistor.ie = ie;
-            vistor.os = os;
-            vistor.WebNum = webnum;
-            vistor.lastusername = lastkfname;
-            AdminPage.locus.Add(new TBL_locus { EnterID = EnterID, Vistorid = Vistorid2, Actime = now, Webpage = Webpage });
+            lock (AdminPage.locus)
+                AdminPage.locus.Add(new TBL_locus { EnterID = EnterID, Vistorid = Vistorid2, Actime = now, Webpage = Webpage });
         }
     }
 }

@@ -53,11 +53,13 @@ namespace BRAVONOR
 			    }
 			    if (context.Request["type"].ToString() == "0")//访客
 			    {
+			        lock (AdminPage.wbvi)
 			        AdminPage.wbvi.Sort((a, b) => { return b.FirstVistorTime.CompareTo(a.FirstVistorTime); });
 			        if (AdminPage.wbvi.Count > 0)
 			        {
 			            System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			            sb.Append("[");
+			            lock (AdminPage.wbvi)
 			            for (int i = 0; i <= AdminPage.wbvi.Count - 1; i++)
 			            {
 			                if (i < AdminPage.wbvi.Count - 1)

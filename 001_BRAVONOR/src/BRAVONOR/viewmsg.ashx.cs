@@ -63,11 +63,13 @@ namespace BRAVONOR
             }
             if (context.Request["type"].ToString() == "0")
             {
+                lock (AdminPage.wbvi)
                 AdminPage.wbvi.Sort((a, b) => b.FirstVistorTime.CompareTo(a.FirstVistorTime));
                 if (AdminPage.wbvi.Count > 0)
                 {
                     System.Text.StringBuilder sb = new StringBuilder();
                     sb.Append("[");
+                    lock (AdminPage.wbvi)
                     for (int i = 0; i <= AdminPage.wbvi.Count - 1; i++)
                     {
                         if (i < AdminPage.wbvi.Count - 1)

@@ -56,23 +56,26 @@ namespace BRAVONOR
                     List<TBL_locus> list= new List<TBL_locus>();
                     AdminPage.locus = list;
                 }
-                List<web_vistor> k = AdminPage.wbvi.FindAll(delegate(web_vistor vistor) { return vistor.Type > 0 && vistor.Vistorid2 == khid; });
-                if (k.Count > 0)
+                lock (AdminPage.wbvi)
                 {
-                    stype = k[0].Type.ToString();
-                    yqcontent = k[0].Type == 2 ? k[0].Userid : k[0].content;
-                    if (yqcontent != "" && k[0].Type != 2)
+                    List<web_vistor> k = AdminPage.wbvi.FindAll(delegate(web_vistor vistor) { return vistor.Type > 0 && vistor.Vistorid2 == khid; });
+                    if (k.Count > 0)
                     {
-                        yqcontent = CoderUtils.string2ASCII(yqcontent);
+                        stype = k[0].Type.ToString();
+                        yqcontent = k[0].Type == 2 ? k[0].Userid : k[0].content;
+                        if (yqcontent != "" && k[0].Type != 2)
+                        {
+                            yqcontent = CoderUtils.string2ASCII(yqcontent);
+                        }
+                        AdminPage.wbvi.Remove(k[0]);
+                        k[0].Type = 0;
+                        AdminPage.wbvi.Add(k[0]);
+                        Response.Write("var a = {'project':[{'name':'" + stype + "'},{'name':'" + yqcontent + "'}]};");
                     }
-                    AdminPage.wbvi.Remove(k[0]);
-                    k[0].Type = 0;
-                    AdminPage.wbvi.Add(k[0]);
-                    Response.Write("var a = {'project':[{'name':'" + stype + "'},{'name':'" + yqcontent + "'}]};");
-                }
-                else
-                {
-                    Response.Write("var a = {'project':[{'name':'0'},{'name':''}]};");
+                    else
+                    {
+                        Response.Write("var a = {'project':[{'name':'0'},{'name':''}]};");
+                    }
                 }
             }
             catch (Exception ex)

@@ -44,69 +44,75 @@ namespace BRAVONOR.IM
                 }
 
                 List<ChatMessage> RecordList;
-                if (Request["serverstate"] != null && Request["serverstate"].ToString() == "viewstate" && Request["msgid"] != null)
+                lock (AdminPage.chatmsg)
                 {
-                    string msgid = Request["msgid"].ToString();
-                    int intMsgID = 0;
-                    if (int.TryParse(msgid, out intMsgID))
+                    if (Request["serverstate"] != null && Request["serverstate"].ToString() == "viewstate" && Request["msgid"] != null)
                     {
-                        RecordList = AdminPage.chatmsg.FindAll(p => p.Vistorid == MyUserName
-                           && p.Id == intMsgID);
-                        if (RecordList.Count > 0)
+                        string msgid = Request["msgid"].ToString();
+                        int intMsgID = 0;
+                        if (int.TryParse(msgid, out intMsgID))
                         {
-                            for (int m = 0; m <= RecordList.Count - 1; m++)
+                            RecordList = AdminPage.chatmsg.FindAll(p => p.Vistorid == MyUserName
+                               && p.Id == intMsgID);
+                            if (RecordList.Count > 0)
                             {
-                                //将消息设置为已读状态，避免客服上线时获取相同的消息
-                                AdminPage.chatmsg.Remove(RecordList[m]);
-                                RecordList[m].RecordState = 1;
-                                AdminPage.chatmsg.Add(RecordList[m]);
+                                for (int m = 0; m <= RecordList.Count - 1; m++)
+                                {
+                                    //将消息设置为已读状态，避免客服上线时获取相同的消息
+                                    AdminPage.chatmsg.Remove(RecordList[m]);
+                                    RecordList[m].RecordState = 1;
+                                    AdminPage.chatmsg.Add(RecordList[m]);
+                                }
                             }
+
                         }
 
                     }
+                    RecordList = AdminPage.chatmsg.FindAll(p => p.Vistorid == MyUserName && p.MsgType == 0 && p.RecordState == 0);
 
-                }
-                RecordList = AdminPage.chatmsg.FindAll(p => p.Vistorid == MyUserName && p.MsgType == 0 && p.RecordState == 0);
+                    strXml.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+                    strXml.AppendLine("<Data>");
 
-                strXml.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-                strXml.AppendLine("<Data>");
-
-                for (int i = 0; i <= RecordList.Count - 1; i++)
-                {
-                    strXml.Append("    <row ");
-                    strXml.Append("id='" + RecordList[i].Id + "' ");
-                    strXml.Append("content='" + System.Security.SecurityElement.Escape(RecordList[i].Content) + "' ");
-                    strXml.Append("userid='" + System.Security.SecurityElement.Escape(RecordList[i].Userid) + "' ");
-                    strXml.Append("fontcss='" + System.Security.SecurityElement.Escape(RecordList[i].Fontcss) + "' ");
-                    strXml.Append("sessionid='" + System.Security.SecurityElement.Escape(RecordList[i].SessionID) + "'");
-                    strXml.AppendLine("></row>");
-                    AdminPage.chatmsg.Remove(RecordList[i]);
-                    RecordList[i].RecordState = 1;
-                    AdminPage.chatmsg.Add(RecordList[i]);
-                    if (RecordList[i].Content.IndexOf("的对话已经结束{afd#35#}") != -1)
+                    for (int i = 0; i <= RecordList.Count - 1; i++)
                     {
-                        MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "insert into TBL_ChatList(EnterID,SessionID,Userid,Vistorid,MsgType,Content,Fontcss,RecordState,Chattime,LogDate) values(@EnterID,@SessionID,@Userid,@Vistorid,@MsgType,@Content,@Fontcss,0,UNIX_TIMESTAMP(),now())", new MySqlParameter[] {
-                            new MySqlParameter("@EnterID", RecordList[i].EnterID),
-                            new MySqlParameter("@SessionID", RecordList[i].SessionID),
-                            new MySqlParameter("@Userid", RecordList[i].Userid),
-                            new MySqlParameter("@Vistorid", RecordList[i].Vistorid),
-                            new MySqlParameter("@MsgType", RecordList[i].MsgType),
-                            new MySqlParameter("@Content", RecordList[i].Content),
-                            new MySqlParameter("@Fontcss", RecordList[i].Fontcss)
-                        });
+                        strXml.Append("    <row ");
+                        strXml.Append("id='" + RecordList[i].Id + "' ");
+                        strXml.Append("content='" + System.Security.SecurityElement.Escape(RecordList[i].Content) + "' ");
+                        strXml.Append("userid='" + System.Security.SecurityElement.Escape(RecordList[i].Userid) + "' ");
+                        strXml.Append("fontcss='" + System.Security.SecurityElement.Escape(RecordList[i].Fontcss) + "' ");
+                        strXml.Append("sessionid='" + System.Security.SecurityElement.Escape(RecordList[i].SessionID) + "'");
+                        strXml.AppendLine("></row>");
                         AdminPage.chatmsg.Remove(RecordList[i]);
+                        RecordList[i].RecordState = 1;
+                        AdminPage.chatmsg.Add(RecordList[i]);
+                        if (RecordList[i].Content.IndexOf("的对话已经结束{afd#35#}") != -1)
+                        {
+                            MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "insert into TBL_ChatList(EnterID,SessionID,Userid,Vistorid,MsgType,Content,Fontcss,RecordState,Chattime,LogDate) values(@EnterID,@SessionID,@Userid,@Vistorid,@MsgType,@Content,@Fontcss,0,UNIX_TIMESTAMP(),now())", new MySqlParameter[] {
+                                new MySqlParameter("@EnterID", RecordList[i].EnterID),
+                                new MySqlParameter("@SessionID", RecordList[i].SessionID),
+                                new MySqlParameter("@Userid", RecordList[i].Userid),
+                                new MySqlParameter("@Vistorid", RecordList[i].Vistorid),
+                                new MySqlParameter("@MsgType", RecordList[i].MsgType),
+                                new MySqlParameter("@Content", RecordList[i].Content),
+                                new MySqlParameter("@Fontcss", RecordList[i].Fontcss)
+                            });
+                            AdminPage.chatmsg.Remove(RecordList[i]);
+                        }
                     }
                 }
                 strXml.AppendLine("</Data>");
 
                 //访客更改最后访问时间
-                List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(p => p.Vistorid2 == MyUserName && p.EnterID == enterid);
-                if (visitRecord.Count > 0)
+                lock (AdminPage.wbvi)
                 {
-                    AdminPage.wbvi.Remove(visitRecord[0]);
-                    visitRecord[0].HeartTime = System.DateTime.Now.ToString();
-                    visitRecord[0].Time = System.DateTime.Now.ToString();
-                    AdminPage.wbvi.Add(visitRecord[0]);
+                    List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(p => p.Vistorid2 == MyUserName && p.EnterID == enterid);
+                    if (visitRecord.Count > 0)
+                    {
+                        AdminPage.wbvi.Remove(visitRecord[0]);
+                        visitRecord[0].HeartTime = System.DateTime.Now.ToString();
+                        visitRecord[0].Time = System.DateTime.Now.ToString();
+                        AdminPage.wbvi.Add(visitRecord[0]);
+                    }
                 }
 
                 Response.Write(strXml.ToString());

@@ -35,31 +35,34 @@ namespace BRAVONOR.im
                 {
                     MyUserName = Request["khid"].ToString();
                 }
-                List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(p => p.Vistorid2 == MyUserName && p.EnterID == enterid);
-                strXml.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-                strXml.AppendLine("<Data>");
-                if (visitRecord.Count > 0)
+                lock (AdminPage.wbvi)
                 {
-                    for (int i = 0; i <= visitRecord.Count - 1; i++)
+                    List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(p => p.Vistorid2 == MyUserName && p.EnterID == enterid);
+                    strXml.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+                    strXml.AppendLine("<Data>");
+                    if (visitRecord.Count > 0)
                     {
-                        strXml.Append("    <row ");
-
-                        if (visitRecord[i].TempMsg == null || visitRecord[i].TempMsg == "")
+                        for (int i = 0; i <= visitRecord.Count - 1; i++)
                         {
-                            strXml.Append("tempmsg1=''");
-                        }
-                        else
-                        {
-                            strXml.Append("tempmsg1='" + System.Security.SecurityElement.Escape(visitRecord[i].TempMsg.ToString()) + "正在输入消息'");
-                            AdminPage.wbvi.Remove(visitRecord[i]);
-                            visitRecord[i].TempMsg = "";
-                            AdminPage.wbvi.Add(visitRecord[i]);
-                        }
+                            strXml.Append("    <row ");
 
-                        strXml.AppendLine("></row>");
+                            if (visitRecord[i].TempMsg == null || visitRecord[i].TempMsg == "")
+                            {
+                                strXml.Append("tempmsg1=''");
+                            }
+                            else
+                            {
+                                strXml.Append("tempmsg1='" + System.Security.SecurityElement.Escape(visitRecord[i].TempMsg.ToString()) + "正在输入消息'");
+                                AdminPage.wbvi.Remove(visitRecord[i]);
+                                visitRecord[i].TempMsg = "";
+                                AdminPage.wbvi.Add(visitRecord[i]);
+                            }
+
+                            strXml.AppendLine("></row>");
+
+                        }
 
                     }
-
                 }
                 strXml.AppendLine("</Data>");
 

@@ -34,27 +34,30 @@ namespace BRAVONOR.im
                 {
                     MyUserName = Request["khid"].ToString();
                 }
-                List<web_vistor> webvis = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == MyUserName && a.EnterID == enterid; });
-                //创建xml文档结构
-                strXml.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-                strXml.AppendLine("<Data>");
-                if (webvis.Count > 0)
+                lock (AdminPage.wbvi)
                 {
-                    for (int i = 0; i <= webvis.Count - 1; i++)
+                    List<web_vistor> webvis = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == MyUserName && a.EnterID == enterid; });
+                    //创建xml文档结构
+                    strXml.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+                    strXml.AppendLine("<Data>");
+                    if (webvis.Count > 0)
                     {
-                        strXml.Append("    <row ");
-                        if (webvis[i].TempMsg1 == null || webvis[i].TempMsg1 == "")
+                        for (int i = 0; i <= webvis.Count - 1; i++)
                         {
-                            strXml.Append("tempmsg1=''");
+                            strXml.Append("    <row ");
+                            if (webvis[i].TempMsg1 == null || webvis[i].TempMsg1 == "")
+                            {
+                                strXml.Append("tempmsg1=''");
+                            }
+                            else
+                            {
+                                strXml.Append("tempmsg1='" + System.Security.SecurityElement.Escape(webvis[i].TempMsg1.ToString()) + "正在输入消息'");
+                                AdminPage.wbvi.Remove(webvis[i]);
+                                webvis[i].TempMsg1 = "";
+                                AdminPage.wbvi.Add(webvis[i]);
+                            }
+                            strXml.AppendLine("></row>");
                         }
-                        else
-                        {
-                            strXml.Append("tempmsg1='" + System.Security.SecurityElement.Escape(webvis[i].TempMsg1.ToString()) + "正在输入消息'");
-                            AdminPage.wbvi.Remove(webvis[i]);
-                            webvis[i].TempMsg1 = "";
-                            AdminPage.wbvi.Add(webvis[i]);
-                        }
-                        strXml.AppendLine("></row>");
                     }
                 }
                 strXml.AppendLine("</Data>");

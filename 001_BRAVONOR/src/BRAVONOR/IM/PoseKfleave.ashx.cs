@@ -38,18 +38,21 @@ namespace BRAVONOR.im
                     if (AdminPage.wbvi.FindAll(p => p.Vistorid2 == MyUserStr && p.State == 4 && p.EnterID == enterid).Count > 0)//访客已经退出服务器
                     {
                         ChatMessage newmsg = new ChatMessage();
-                        newmsg.Id = AdminPage.chatmsg.FindAll(p => p.Vistorid == MyUserStr).Count + 1;
-                        newmsg.EnterID = enterid;
-                        newmsg.SessionID = "0";
-                        newmsg.Userid = ToUserStr;
-                        newmsg.Vistorid = MyUserStr;
-                        newmsg.MsgType = 1;
-                        newmsg.Content = FormatSpliteStr;
-                        newmsg.Fontcss = "宋体|14|#000000";
-                        newmsg.RecordState = 0;
-                        newmsg.Chattime = System.DateTime.Now.ToString();
-                        newmsg.LogDate = System.DateTime.Now.ToShortDateString();
-                        AdminPage.chatmsg.Add(newmsg);
+                        lock (AdminPage.chatmsg)
+                        {
+                            newmsg.Id = AdminPage.chatmsg.FindAll(p => p.Vistorid == MyUserStr).Count + 1;
+                            newmsg.EnterID = enterid;
+                            newmsg.SessionID = "0";
+                            newmsg.Userid = ToUserStr;
+                            newmsg.Vistorid = MyUserStr;
+                            newmsg.MsgType = 1;
+                            newmsg.Content = FormatSpliteStr;
+                            newmsg.Fontcss = "宋体|14|#000000";
+                            newmsg.RecordState = 0;
+                            newmsg.Chattime = System.DateTime.Now.ToString();
+                            newmsg.LogDate = System.DateTime.Now.ToShortDateString();
+                            AdminPage.chatmsg.Add(newmsg);
+                        }
                     }
                     //将客服与访客之间的会话设置成已处理状态
                     List<tbl_evaluat> userEvaluat = AdminPage.evaluat.FindAll(p => p.Vistorid == MyUserStr && p.Userid == ToUserStr);

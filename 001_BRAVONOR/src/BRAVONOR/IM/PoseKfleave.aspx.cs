@@ -41,18 +41,21 @@ namespace BRAVONOR.im
                     if (mlist.Count > 0)
                     {
                         ChatMessage cm = new ChatMessage();
-                        cm.Id = AdminPage.chatmsg.FindAll(a=>{return a.Vistorid== MyUserStr;}).Count + 1;
-                        cm.EnterID = enterid;
-                        cm.SessionID = "0";
-                        cm.Userid = ToUserStr;
-                        cm.Vistorid = MyUserStr;
-                        cm.MsgType = 1;
-                        cm.Content = FormatSpliteStr;
-                        cm.Fontcss = "宋体|14|#000000";
-                        cm.RecordState = 0;
-                        cm.Chattime = System.DateTime.Now.ToString();
-                        cm.LogDate = System.DateTime.Now.ToShortDateString();
-                        AdminPage.chatmsg.Add(cm);
+                        lock (AdminPage.chatmsg)
+                        {
+                            cm.Id = AdminPage.chatmsg.FindAll(a=>{return a.Vistorid== MyUserStr;}).Count + 1;
+                            cm.EnterID = enterid;
+                            cm.SessionID = "0";
+                            cm.Userid = ToUserStr;
+                            cm.Vistorid = MyUserStr;
+                            cm.MsgType = 1;
+                            cm.Content = FormatSpliteStr;
+                            cm.Fontcss = "宋体|14|#000000";
+                            cm.RecordState = 0;
+                            cm.Chattime = System.DateTime.Now.ToString();
+                            cm.LogDate = System.DateTime.Now.ToShortDateString();
+                            AdminPage.chatmsg.Add(cm);
+                        }
                     }
 
                     #endregion

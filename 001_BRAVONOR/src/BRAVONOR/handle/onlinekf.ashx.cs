@@ -36,6 +36,7 @@ namespace BRAVONOR.handle
             string userupdatesql = string.Format("update tbl_user set updatetime=now() where logname='{0}' ", logname.Replace("'", "''"));
             CommonMethod.EexcuteSql(userupdatesql); 
 
+            lock (AdminPage.wbvi)
             if (AdminPage.wbvi != null && AdminPage.wbvi.Count > 0)
             {
                 AdminPage.wbvi.Sort((web_vistor a, web_vistor b) => b.FirstVistorTime.CompareTo(a.FirstVistorTime));

@@ -50,6 +50,8 @@ namespace BRAVONOR.handle
             }
             ds.Dispose();
             //从ip列表取出包含此访客的ip对象，通过相应的sessionid加消息到此list
+            lock (AdminPage.wbvi)
+            {
             List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
             string sessionid = "";
             if (vistorid2.Count > 0)
@@ -58,6 +60,8 @@ namespace BRAVONOR.handle
             }
 
             ChatMessage chatmsg = new ChatMessage();
+            lock (AdminPage.chatmsg)
+            {
             chatmsg.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == vistorid).Count + 1;
             chatmsg.EnterID = Convert.ToInt32(enterid);
             chatmsg.SessionID = sessionid.ToString();
@@ -70,12 +74,14 @@ namespace BRAVONOR.handle
             chatmsg.Chattime = DateTime.Now.ToString();
             chatmsg.LogDate = DateTime.Now.ToShortDateString();
             AdminPage.chatmsg.Add(chatmsg);
+            }
             if (vistorid2.Count > 0)
             {
                 AdminPage.wbvi.Remove(vistorid2[0]);
                 vistorid2[0].Num = vistorid2[0].Num + 1;
                 vistorid2[0].TempMsg = "";
                 AdminPage.wbvi.Add(vistorid2[0]);
+            }
             }
             return "ok";
         }
@@ -103,6 +109,8 @@ namespace BRAVONOR.handle
             ds.Dispose();
 
             //发送请求（2邀请，1安排服务），写入邀请信息到访客属性
+            lock (AdminPage.wbvi)
+            {
             List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
             if (yqtype == "2")
             {
@@ -121,6 +129,7 @@ namespace BRAVONOR.handle
                 vistorid2[0].Userid = name;
                 vistorid2[0].content = content;
                 AdminPage.wbvi.Add(vistorid2[0]);
+            }
             }
             return "ok";
 

@@ -49,6 +49,8 @@ namespace BRAVONOR.handle
             }
             ds.Dispose();
 
+            lock (AdminPage.wbvi)
+            {
             List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
             {
                 return s.Vistorid2 == vistorid;
@@ -61,6 +63,8 @@ namespace BRAVONOR.handle
                 sessionid = wodeesunior[0].SessionID.ToString();
             }
             ChatMessage mycls = new ChatMessage();
+            lock (AdminPage.chatmsg)
+            {
             mycls.Id = AdminPage.chatmsg.FindAll(delegate(ChatMessage s)
             {
                 return s.Vistorid == vistorid;
@@ -77,12 +81,14 @@ namespace BRAVONOR.handle
 
             mycls.LogDate = DateTime.Now.ToShortDateString();
             AdminPage.chatmsg.Add(mycls);
+            }
             if (wodeesunior.Count > 0)
             {
                 AdminPage.wbvi.Remove(wodeesunior[0]);
                 wodeesunior[0].Num = wodeesunior[0].Num + 1;
                 wodeesunior[0].TempMsg = "";
                 AdminPage.wbvi.Add(wodeesunior[0]);
+            }
             }
             return "ok";
         }
@@ -111,6 +117,8 @@ namespace BRAVONOR.handle
             ds.Dispose();
 
 
+            lock (AdminPage.wbvi)
+            {
             List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
             {
                 return s.Vistorid2 == vistorid;
@@ -132,6 +140,7 @@ namespace BRAVONOR.handle
                 wodeesunior[0].Userid = username;
                 wodeesunior[0].content = msg;
                 AdminPage.wbvi.Add(wodeesunior[0]);
+            }
             }
             return "ok";
         }
