@@ -37,6 +37,7 @@ namespace BRAVONOR.handle
             string userupdatesql = "update tbl_user set updatetime=now() where logname=@logname";
             MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, userupdatesql, new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = logname });
 
+            lock (AdminPage.wbvi)
             if (AdminPage.wbvi != null && AdminPage.wbvi.Count > 0)
             {
                 AdminPage.wbvi.Sort((web_vistor a, web_vistor b) => b.FirstVistorTime.CompareTo(a.FirstVistorTime));
