@@ -52,36 +52,36 @@ namespace BRAVONOR.handle
             //从ip列表取出包含此访客的ip对象，通过相应的sessionid加消息到此list
             lock (AdminPage.wbvi)
             {
-            List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
-            string sessionid = "";
-            if (vistorid2.Count > 0)
-            {
-                sessionid = vistorid2[0].SessionID.ToString();
-            }
+                List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
+                string sessionid = "";
+                if (vistorid2.Count > 0)
+                {
+                    sessionid = vistorid2[0].SessionID.ToString();
+                }
 
-            ChatMessage chatmsg = new ChatMessage();
-            lock (AdminPage.chatmsg)
-            {
-            chatmsg.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == vistorid).Count + 1;
-            chatmsg.EnterID = Convert.ToInt32(enterid);
-            chatmsg.SessionID = sessionid.ToString();
-            chatmsg.Userid = name; //无用字段
-            chatmsg.Vistorid = vistorid; //无用字段
-            chatmsg.MsgType = 0; //0是提示，1是访客
-            chatmsg.Content = content;
-            chatmsg.Fontcss = style;
-            chatmsg.RecordState = 0;
-            chatmsg.Chattime = DateTime.Now.ToString();
-            chatmsg.LogDate = DateTime.Now.ToShortDateString();
-            AdminPage.chatmsg.Add(chatmsg);
-            }
-            if (vistorid2.Count > 0)
-            {
-                AdminPage.wbvi.Remove(vistorid2[0]);
-                vistorid2[0].Num = vistorid2[0].Num + 1;
-                vistorid2[0].TempMsg = "";
-                AdminPage.wbvi.Add(vistorid2[0]);
-            }
+                ChatMessage chatmsg = new ChatMessage();
+                lock (AdminPage.chatmsg)
+                {
+                    chatmsg.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == vistorid).Count + 1;
+                    chatmsg.EnterID = Convert.ToInt32(enterid);
+                    chatmsg.SessionID = sessionid.ToString();
+                    chatmsg.Userid = name; //无用字段
+                    chatmsg.Vistorid = vistorid; //无用字段
+                    chatmsg.MsgType = 0; //0是提示，1是访客
+                    chatmsg.Content = content;
+                    chatmsg.Fontcss = style;
+                    chatmsg.RecordState = 0;
+                    chatmsg.Chattime = DateTime.Now.ToString();
+                    chatmsg.LogDate = DateTime.Now.ToShortDateString();
+                    AdminPage.chatmsg.Add(chatmsg);
+                }
+                if (vistorid2.Count > 0)
+                {
+                    AdminPage.wbvi.Remove(vistorid2[0]);
+                    vistorid2[0].Num = vistorid2[0].Num + 1;
+                    vistorid2[0].TempMsg = "";
+                    AdminPage.wbvi.Add(vistorid2[0]);
+                }
             }
             return "ok";
         }
@@ -110,29 +110,29 @@ namespace BRAVONOR.handle
             //发送请求（2邀请，1安排服务），写入邀请信息到访客属性
             lock (AdminPage.wbvi)
             {
-            List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
-            if (vistorid2.Count == 0)
-            {
-                return "";
-            }
-            if (yqtype == "2")
-            {
-                AdminPage.wbvi.Remove(vistorid2[0]);
-                vistorid2[0].State = 1;
-                vistorid2[0].Type = 2;
-                vistorid2[0].Userid = name;
-                vistorid2[0].content = content;
-                AdminPage.wbvi.Add(vistorid2[0]);
-            }
-            else
-            {
-                AdminPage.wbvi.Remove(vistorid2[0]);
-                vistorid2[0].State = 100;
-                vistorid2[0].Type = 1;
-                vistorid2[0].Userid = name;
-                vistorid2[0].content = content;
-                AdminPage.wbvi.Add(vistorid2[0]);
-            }
+                List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
+                if (vistorid2.Count == 0)
+                {
+                    return "";
+                }
+                if (yqtype == "2")
+                {
+                    AdminPage.wbvi.Remove(vistorid2[0]);
+                    vistorid2[0].State = 1;
+                    vistorid2[0].Type = 2;
+                    vistorid2[0].Userid = name;
+                    vistorid2[0].content = content;
+                    AdminPage.wbvi.Add(vistorid2[0]);
+                }
+                else
+                {
+                    AdminPage.wbvi.Remove(vistorid2[0]);
+                    vistorid2[0].State = 100;
+                    vistorid2[0].Type = 1;
+                    vistorid2[0].Userid = name;
+                    vistorid2[0].content = content;
+                    AdminPage.wbvi.Add(vistorid2[0]);
+                }
             }
             return "ok";
 

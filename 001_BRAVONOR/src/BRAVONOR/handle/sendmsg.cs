@@ -50,44 +50,44 @@ namespace BRAVONOR.handle
 
             lock (AdminPage.wbvi)
             {
-            List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
-            {
-                return s.Vistorid2 == vistorid;
-            });
+                List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
+                {
+                    return s.Vistorid2 == vistorid;
+                });
 
-            string sessionid = "";
+                string sessionid = "";
 
-            if (wodeesunior.Count > 0)
-            {
-                sessionid = wodeesunior[0].SessionID.ToString();
-            }
-            ChatMessage mycls = new ChatMessage();
-            lock (AdminPage.chatmsg)
-            {
-            mycls.Id = AdminPage.chatmsg.FindAll(delegate(ChatMessage s)
-            {
-                return s.Vistorid == vistorid;
-            }).Count + 1;
-            mycls.EnterID = Convert.ToInt32(enterid);
-            mycls.SessionID = sessionid.ToString();
-            mycls.Userid = username;
-            mycls.Vistorid = vistorid;
-            mycls.MsgType = 0;
-            mycls.Content = msg;
-            mycls.Fontcss = fontcss;
-            mycls.RecordState = 0;
-            mycls.Chattime = DateTime.Now.ToString();
+                if (wodeesunior.Count > 0)
+                {
+                    sessionid = wodeesunior[0].SessionID.ToString();
+                }
+                ChatMessage mycls = new ChatMessage();
+                lock (AdminPage.chatmsg)
+                {
+                    mycls.Id = AdminPage.chatmsg.FindAll(delegate(ChatMessage s)
+                    {
+                        return s.Vistorid == vistorid;
+                    }).Count + 1;
+                    mycls.EnterID = Convert.ToInt32(enterid);
+                    mycls.SessionID = sessionid.ToString();
+                    mycls.Userid = username;
+                    mycls.Vistorid = vistorid;
+                    mycls.MsgType = 0;
+                    mycls.Content = msg;
+                    mycls.Fontcss = fontcss;
+                    mycls.RecordState = 0;
+                    mycls.Chattime = DateTime.Now.ToString();
 
-            mycls.LogDate = DateTime.Now.ToShortDateString();
-            AdminPage.chatmsg.Add(mycls);
-            }
-            if (wodeesunior.Count > 0)
-            {
-                AdminPage.wbvi.Remove(wodeesunior[0]);
-                wodeesunior[0].Num = wodeesunior[0].Num + 1;
-                wodeesunior[0].TempMsg = "";
-                AdminPage.wbvi.Add(wodeesunior[0]);
-            }
+                    mycls.LogDate = DateTime.Now.ToShortDateString();
+                    AdminPage.chatmsg.Add(mycls);
+                }
+                if (wodeesunior.Count > 0)
+                {
+                    AdminPage.wbvi.Remove(wodeesunior[0]);
+                    wodeesunior[0].Num = wodeesunior[0].Num + 1;
+                    wodeesunior[0].TempMsg = "";
+                    AdminPage.wbvi.Add(wodeesunior[0]);
+                }
             }
             return "ok";
         }
@@ -117,32 +117,32 @@ namespace BRAVONOR.handle
 
             lock (AdminPage.wbvi)
             {
-            List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
-            {
-                return s.Vistorid2 == vistorid;
-            });
-            if (wodeesunior.Count == 0)
-            {
-                return "";
-            }
-            if (yqtype == "2")
-            {
-                AdminPage.wbvi.Remove(wodeesunior[0]);
-                wodeesunior[0].State = 1;
-                wodeesunior[0].Type = 2;
-                wodeesunior[0].Userid = username;
-                wodeesunior[0].content = msg;
-                AdminPage.wbvi.Add(wodeesunior[0]);
-            }
-            else
-            {
-                AdminPage.wbvi.Remove(wodeesunior[0]);
-                wodeesunior[0].State = 100;
-                wodeesunior[0].Type = 1;
-                wodeesunior[0].Userid = username;
-                wodeesunior[0].content = msg;
-                AdminPage.wbvi.Add(wodeesunior[0]);
-            }
+                List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
+                {
+                    return s.Vistorid2 == vistorid;
+                });
+                if (wodeesunior.Count == 0)
+                {
+                    return "";
+                }
+                if (yqtype == "2")
+                {
+                    AdminPage.wbvi.Remove(wodeesunior[0]);
+                    wodeesunior[0].State = 1;
+                    wodeesunior[0].Type = 2;
+                    wodeesunior[0].Userid = username;
+                    wodeesunior[0].content = msg;
+                    AdminPage.wbvi.Add(wodeesunior[0]);
+                }
+                else
+                {
+                    AdminPage.wbvi.Remove(wodeesunior[0]);
+                    wodeesunior[0].State = 100;
+                    wodeesunior[0].Type = 1;
+                    wodeesunior[0].Userid = username;
+                    wodeesunior[0].content = msg;
+                    AdminPage.wbvi.Add(wodeesunior[0]);
+                }
             }
             return "ok";
         }
