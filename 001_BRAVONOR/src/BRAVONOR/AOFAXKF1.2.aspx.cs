@@ -18,7 +18,7 @@ namespace BRAVONOR
                 MyAccess.writeLogo("AOFAXKF1-url：", Request.Url.Host);
                 hostaddr1 = "http://www.vendor.example/";
             }
-            else if (Request.Url.AbsolutePath.Substring(0, 6) == "/RENROVEL" && Request.Url.AbsolutePath.Split('/')[1] == "AOFAXKF1.aspx")
+            else if (Request.Url.AbsolutePath.Substring(0, 6) == "/AOFAX" && Request.Url.AbsolutePath.Split('/')[1] == "AOFAXKF1.aspx")
             {
                 //如果是AOFAX
                 hostaddr1 = "http://" + Request.Url.Host + ":" + Request.Url.Port + "/";
