@@ -35,7 +35,7 @@ namespace DBUtility
 
                 if (!string.IsNullOrEmpty(condition))
                 {
-                    sb.AppendFormat(" where {0} order by {1}{2}) and {0}",
+                    sb.AppendFormat(" where {0} order by {1}{2}) and ({0})",
                                          condition, fldSort, fldDirStr);
                 }
                 else
@@ -142,7 +142,7 @@ namespace DBUtility
 		{
 			SqlCommand cmd = new SqlCommand();
 			PrepareCommand(cmd, trans.Connection, trans, cmdType, cmdText, cmdParms);
-			SqlDataReader rdr = cmd.ExecuteReader( CommandBehavior.CloseConnection );
+			SqlDataReader rdr = cmd.ExecuteReader();
 			cmd.Parameters.Clear();
 			return rdr;
 		}
