@@ -129,9 +129,11 @@ namespace SqlServerDAL
             {
                 Userid = PowerTalkConsultHelper.GetString(dr["Userid"]),
                 Vistorid = PowerTalkConsultHelper.GetString(dr["Vistorid"]),
+                MsgType = PowerTalkConsultHelper.GetInt(dr["MsgType"]),
                 Content = PowerTalkConsultHelper.GetString(dr["Content"]),
                 Fontcss = PowerTalkConsultHelper.GetString(dr["Fontcss"]),
-                RecordState = PowerTalkConsultHelper.GetInt(dr["RecordState"])
+                RecordState = PowerTalkConsultHelper.GetInt(dr["RecordState"]),
+                Chattime = PowerTalkConsultHelper.GetInt(dr["Chattime"])
             };
         }
 

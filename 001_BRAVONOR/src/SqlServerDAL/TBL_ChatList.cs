@@ -133,9 +133,11 @@ namespace SqlServerDAL
 			Model.TBL_ChatList model=new Model.TBL_ChatList();
 			model.Userid=PowerTalkConsultHelper.GetString(dr["Userid"]);
 			model.Vistorid=PowerTalkConsultHelper.GetString(dr["Vistorid"]);
+			model.MsgType=PowerTalkConsultHelper.GetInt(dr["MsgType"]);
 			model.Content=PowerTalkConsultHelper.GetString(dr["Content"]);
 			model.Fontcss=PowerTalkConsultHelper.GetString(dr["Fontcss"]);
 			model.RecordState=PowerTalkConsultHelper.GetInt(dr["RecordState"]);
+			model.Chattime=PowerTalkConsultHelper.GetInt(dr["Chattime"]);
 			return model;
 		}
 		
