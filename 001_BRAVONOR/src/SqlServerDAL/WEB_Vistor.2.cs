@@ -144,6 +144,16 @@ namespace SqlServerDAL
         {
             Model.WEB_Vistor model = new Model.WEB_Vistor();
             model.Vistorid = PowerTalkConsultHelper.GetString(dr["Vistorid"]);
+            model.EnterID = PowerTalkConsultHelper.GetInt(dr["EnterID"]);
+            model.Vistorid2 = PowerTalkConsultHelper.GetString(dr["Vistorid2"]);
+            model.Name = PowerTalkConsultHelper.GetString(dr["Name"]);
+            model.Userid = PowerTalkConsultHelper.GetString(dr["Userid"]);
+            model.Srcurl = PowerTalkConsultHelper.GetString(dr["Srcurl"]);
+            model.Keyword = PowerTalkConsultHelper.GetString(dr["Keyword"]);
+            model.Time = PowerTalkConsultHelper.GetString(dr["Time"]);
+            model.Webpage = PowerTalkConsultHelper.GetString(dr["Webpage"]);
+            model.IP = PowerTalkConsultHelper.GetString(dr["IP"]);
+            model.VistorCity = PowerTalkConsultHelper.GetString(dr["VistorCity"]);
             return model;
         }
 

@@ -104,10 +104,18 @@ namespace SqlServerDAL
 		/// </summary>
 		private Model.WEB_Vistor GetModel(DbDataReader dr)
 		{
-			// Only Vistorid is read. Every other property keeps its default, so GetModel, GetList
-			// and GetPageList results carry just that field.
 			Model.WEB_Vistor model=new Model.WEB_Vistor();
 			model.Vistorid = PowerTalkConsultHelper.GetString(dr["Vistorid"]);
+			model.EnterID = PowerTalkConsultHelper.GetInt(dr["EnterID"]);
+			model.Vistorid2 = PowerTalkConsultHelper.GetString(dr["Vistorid2"]);
+			model.Name = PowerTalkConsultHelper.GetString(dr["Name"]);
+			model.Userid = PowerTalkConsultHelper.GetString(dr["Userid"]);
+			model.Srcurl = PowerTalkConsultHelper.GetString(dr["Srcurl"]);
+			model.Keyword = PowerTalkConsultHelper.GetString(dr["Keyword"]);
+			model.Time = PowerTalkConsultHelper.GetString(dr["Time"]);
+			model.Webpage = PowerTalkConsultHelper.GetString(dr["Webpage"]);
+			model.IP = PowerTalkConsultHelper.GetString(dr["IP"]);
+			model.VistorCity = PowerTalkConsultHelper.GetString(dr["VistorCity"]);
 			return model;
 		}
 
