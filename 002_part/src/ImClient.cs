@@ -291,8 +291,9 @@ public class ImClient
     /// <returns></returns>
     public Guid[]  GetChanClientList(string chan)
     {
-        // Guid.Parse throws FormatException on any field that is not a GUID.
-        return _redis.HKeys(_redisPrefix + "Chanlist" + chan).Select(a => Guid.Parse(a)).ToArray();
+        // The clientIDs of the channel's hash on each device; Guid.Parse throws FormatException on
+        // any value that is not a GUID.
+        return viewdevice.SelectMany(d => _redis.HVals(_redisPrefix + "Chan" + chan + "-" + d)).Select(a => Guid.Parse(a)).ToArray();
     }
     /// <summary>
     /// 清除在线成员中不在线的客户
@@ -2050,9 +2051,9 @@ public class ImClient
     {
         try
         {
-            // Reads the onetimestampunreadchan field named after MyUserID from the friend's device
-            // hash. A missing field gives "".
-            string onetimestampunreadprivate = Convert.ToString(_redis.HGet(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice, "onetimestampunreadchan" + MyUserID));
+            // Reads the onetimestampunreadprivate field named after MyUserID from the friend's
+            // device hash. A missing field gives "".
+            string onetimestampunreadprivate = Convert.ToString(_redis.HGet(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice, "onetimestampunreadprivate" + MyUserID));
             if (string.IsNullOrEmpty(onetimestampunreadprivate))
             {
                 onetimestampunreadprivate = "";

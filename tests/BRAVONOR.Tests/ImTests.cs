@@ -106,6 +106,8 @@ namespace BRAVONOR.Tests
                 Assert.Equal(new[] { cids[0], cids[2] }, toB.Select(m => (string)m["cid"]));
                 Assert.Equal("你好 2", (string)toB[1]["msg"]["content"]);
                 Assert.Equal(b, (string)toB[1]["tomemberuserid"]);
+                // The first unread message of the conversation, as the private marker holds it.
+                Assert.Equal((string)toB[0]["timestamp"], (string)toB[1]["onetimestampunread"]);
                 Assert.Equal(new[] { cids[1], cids[3] }, Queue(a, device).Select(m => (string)m["cid"]));
                 Assert.Equal(2, Redis.HGet<int>(P + "MemberList" + b + "-" + device, "unreadprivate" + a));
                 Assert.Equal(2, Redis.HGet<int>(P + "MemberList" + b + "-" + device, "unreaddepartment3"));
