@@ -99,6 +99,14 @@ namespace BRAVONOR.Tests
             Assert.Contains(CoderUtils.string2ASCII("售前"), body);
             Assert.Contains("hsdiv0", body);
 
+            // more than 100 agents, in a department with an apostrophe: the whole list is built
+            int d3 = Convert.ToInt32(Db.Scalar("insert into TBL_Dept(deptname) values('VIP''s'); select last_insert_id()"));
+            Db.Execute("insert into tbl_user(EnterID,logname,viewname,department,state) select @p0, concat('wm', seq, @p1), 'm', @p2, 0 from seq_1_to_101", c, Run, d3);
+            string many = Web.GetBody("AOFAXKF.aspx", "arg=WA" + Run);
+            foreach (System.Data.DataRow r in Db.Rows("select id from tbl_user where EnterID=@p0 and department=@p1", c, d3).Rows)
+                Assert.Contains("openwindow(" + r["id"] + ")", many);
+            Assert.Contains("hz6d_bottom_logo", many);
+
             // an unknown or missing agent: company 0, no list, the offline icon
             foreach (string q in new[] { "arg=nobody" + Run, "" })
             {

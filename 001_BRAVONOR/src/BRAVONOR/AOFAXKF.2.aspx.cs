@@ -132,13 +132,13 @@ namespace BRAVONOR
                     //遍历所有部门
                     foreach (DataRow dr in departDs.Tables[0].Rows)
                     {
-                        DataRow[] foundRow = dstree.Tables[0].Select("department ='" + dr["department"] + "' and (state=1 or state=2)");
+                        DataRow[] foundRow = dstree.Tables[0].Select("department ='" + dr["department"].ToString().Replace("'", "''") + "' and (state=1 or state=2)");
                         for (int i = 0; i < foundRow.Length; i++)
                         {
                             dtTemp.ImportRow(foundRow[i]);
                         }
 
-                        DataRow[] foundRow2 = dstree.Tables[0].Select("department ='" + dr["department"] + "' and state=0");
+                        DataRow[] foundRow2 = dstree.Tables[0].Select("department ='" + dr["department"].ToString().Replace("'", "''") + "' and state=0");
                         for (int i = 0; i < foundRow2.Length; i++)
                         {
                             dtTemp.ImportRow(foundRow2[i]);
@@ -146,7 +146,7 @@ namespace BRAVONOR
                     }
 
                     TreeNode Tn = new TreeNode();
-                    string[] idarr = new string[100];
+                    string[] idarr = new string[dtTemp.Rows.Count];
                     int dept = 0;
                     foreach (DataRow dr in dtTemp.Rows)
                     {
