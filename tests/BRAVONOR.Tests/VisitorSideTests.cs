@@ -257,6 +257,11 @@ namespace BRAVONOR.Tests
             Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=1&yqtype=1&vistorid=" + v + "&msg=" + Uri.EscapeDataString("请稍候") + "&logname=pa" + Run));
             Assert.Equal("var a = {'project':[{'name':'1'},{'name':'" + CoderUtils.string2ASCII("请稍候") + "'}]};", Yq(v));
 
+            // an agent name with an apostrophe stays inside the script's quotes
+            Db.Execute("update tbl_user set name=@p0 where logname=@p1", "O'Brien", "pa" + Run);
+            Assert.Equal("ok", Web.GetBody("handle/sendmsg.ashx", "type=1&yqtype=2&vistorid=" + v + "&msg=hi&logname=pa" + Run));
+            Assert.Equal("var a = {'project':[{'name':'2'},{'name':'O\\u0027Brien'}]};", Yq(v));
+
             Assert.Equal(NoInvite, Yq("never" + Run));
         }
 

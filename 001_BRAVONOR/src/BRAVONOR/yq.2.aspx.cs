@@ -62,7 +62,7 @@ namespace BRAVONOR
                     if (k.Count > 0)
                     {
                         stype = k[0].Type.ToString();
-                        yqcontent = k[0].Type == 2 ? k[0].Userid : k[0].content;
+                        yqcontent = k[0].Type == 2 ? HttpUtility.JavaScriptStringEncode(k[0].Userid) : k[0].content;
                         if (yqcontent != "" && k[0].Type != 2)
                         {
                             yqcontent = CoderUtils.string2ASCII(yqcontent);
