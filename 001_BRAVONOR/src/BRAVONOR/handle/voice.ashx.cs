@@ -1,13 +1,19 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Text;
 using System.Web;
 using System.Web.Services;
-using static MISTravelApi.Util.MyEnum;
+using System.IO;
+using System.Text;
+using System.Data;
+using System.Data.SqlClient;
+using System.Data.OleDb;
+using System.Net;
+using System.Globalization;
 
 namespace BRAVONOR.handle
 {
+    /// <summary>
+    /// Summary description for voice
+    /// </summary>
     [WebService(Namespace = "http://tempuri.org/")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
     public class voice : IHttpHandler
@@ -15,43 +21,111 @@ namespace BRAVONOR.handle
 
         public void ProcessRequest(HttpContext context)
         {
-          
+            context.Response.ContentType = "text/plain";
 
+            try
+            {
+                if (context.Request.Files.Count <= 0)
+                {
+                    context.Response.Write("file not exist");
+                    context.Response.End();
+                }
+
+                HttpPostedFile file = context.Request.Files[0];
+                string fileNameTmp = HttpContext.Current.Server.UrlDecode(HttpUtility.UrlEncode(file.FileName, System.Text.Encoding.UTF8)); // 源文件名称
+                string fileType = "amr"; // 语音消息以amr格式保存, 由转换服务生成mp3
+                string logname = HttpContext.Current.Server.UrlDecode(context.Request["logname"].ToString());
+                string logname1 = HttpContext.Current.Server.UrlDecode(context.Request["logname1"].ToString());
+                string time = HttpContext.Current.Server.UrlDecode(context.Request["time"].ToString());
+                double voiceTime;
+                if (!double.TryParse(time, NumberStyles.Float, CultureInfo.InvariantCulture, out voiceTime))
+                {
+                    time = "0";
+                }
+                string fileName;
+                string filePath;
+                string webFolderName = DateTime.Now.ToString("yyyyMMdd");// 日期做为文件夹限制子文件数量
+                string webPath = "/upfiles/" + webFolderName + "/";
+                string serverPath = HttpContext.Current.Server.MapPath(webPath);// 服务器保存目录(绝对)
+                if (!Directory.Exists(serverPath))
+                {
+                    Directory.CreateDirectory(serverPath);
+                }
+                fileName = DateTime.Now.ToString("HHmmssffff") + "." + fileType; // 存放文件名(确保不重名)
+                filePath = Path.Combine(serverPath, fileName);
+
+                file.SaveAs(filePath);
+                string sql = "select * from tbl_user where logname='" + logname.Replace("'", "''") + "'";
+                DataSet ds = CommonMethod.ExecuteDataSet(sql);
+                string Host = context.Request.Url.Host;
+                string fol = webFolderName;
+                string fname = fileName;
+
+                string ret = AmrToMp3(fol, fname, "http://" + Host + ":8090/VoiceContent/voice?foldername=" + webFolderName + "&voicename=" + fileName.Split(new char[] { '.' })[0], "foldername=" + webFolderName + "&voicename=" + fileName.Split(new char[] { '.' })[0]);
+                //写日志
+                MyAccess.writeLogo("上传结果:", ret);
+                string ft;
+                if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+                {
+                    string EnterID = ds.Tables[0].Rows[0]["EnterID"].ToString();
+                    ft = "[VOC]http://" + Host + ":8081/upfiles/" + webFolderName + "/" + fileName.Replace("amr", "mp3") + "[/VOC]";
+                    sql = "insert into  tbl_enterchatlist(EnterID,Type,MsgType,Userid,Userid1,Content,Fontcss,Chattime,LogDate,VoiceTime)values(" + EnterID + ",0,2,'" + logname.Replace("'", "''") + "','" + logname1.Replace("'", "''") + "','" + ft + "','" + MyCode.gb2312_iso8859("宋体|14|#0000FF") + "','" + DateTime.Now.ToString() + "','" + DateTime.Now.ToShortDateString() + "'," + time + ");";
+                    if (CommonMethod.EexcuteSql(sql) > 0)
+                    {
+                        context.Response.Write("ok");
+                    }
+                    else
+                    {
+                        context.Response.Write("no");
+                    }
+                }
+                ds.Dispose();
+            }
+            catch (Exception ex)
+            {
+                MyAccess.writeLogo("Android语音消息接口发生异常:", ex.Message.ToString());
+            }
         }
-      
         public string AmrToMp3(string foldername, string filename, string url, string para)
         {
-            string result = "";
-
+            string ret = "";
             try
             {
-                HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;//实例化URL 根据URL地址爬取信息
-                request.Method = "POST";//采用POST方式
-                request.ContentType = "application/x-www-form-urlencoded";
-                request.ContentLength = System.Text.Encoding.UTF8.GetByteCount(para);
-                using (StreamWriter writer = new StreamWriter(request.GetRequestStream()))
+                string sParameter = url;
+
+
+                //创建一个新的WebHttpRequest对象。
+
+                HttpWebRequest myWebHttpRequest = WebRequest.Create(sParameter) as HttpWebRequest;
+                myWebHttpRequest.Method = "POST";
+                
+                myWebHttpRequest.ContentType = "application/x-www-form-urlencoded";
+                myWebHttpRequest.ContentLength = (long)Encoding.UTF8.GetByteCount(para);
+
+                using (StreamWriter stOut = new StreamWriter(myWebHttpRequest.GetRequestStream()))
                 {
-                    writer.Write(para);
+                    stOut.Write(para);
                 }
-                HttpWebResponse response = request.GetResponse() as HttpWebResponse;//打开URI指向的资源  请求的结果由此得到
-                string returnStr = "";
-                using (System.IO.Stream stream = response.GetResponseStream())
+
+                HttpWebResponse myHttpWebResponse = myWebHttpRequest.GetResponse() as HttpWebResponse;
+                //获取返回数据。
+                string sWebResponse = "";
+                using (Stream responseStream = myHttpWebResponse.GetResponseStream())
                 {
-                    using (System.IO.StreamReader streamReader = new System.IO.StreamReader(stream))
+                    using (StreamReader myStreamReader = new StreamReader(responseStream))
                     {
-                        returnStr = streamReader.ReadToEnd();
+                        sWebResponse = myStreamReader.ReadToEnd();
                     }
-
                 }
+                ret = sWebResponse;
 
-                result = returnStr;
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                MyAccess.WriteLog("——AmrToMp3()异常——", "————异常原因：" + exp.ToString() + "————", "Server");
+
             }
-            return result;
-        }
+            return ret;
+        }//AmrToMp3
 
         public bool IsReusable
         {
@@ -61,57 +135,4 @@ namespace BRAVONOR.handle
             }
         }
     }
-
-
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    public class uploadfile : IHttpHandler
-    {
-
-        public void ProcessRequest(HttpContext context)
-        {
-            context.Response.ContentType = "text/plain";
-            string result = SavePictureAndReturn(context);
-            context.Response.Write(result);
-        }
-
-
-        private string SavePictureAndReturn(HttpContext context)
-        {
-            string iData = context.Request["picdata"];
-            byte[] photo = null;
-            photo = Convert.FromBase64String(iData);
-            try
-            {
-                string extendName = context.Request["extendName"];
-            }
-            catch (Exception e)
-            {
-                MyAccess.WriteLog("——SavePictureAndReturn()异常——", "————异常原因：" + e.ToString() + "————", "Server");
-            }
-            string dirname = DateTime.Now.ToString("yyyyMMdd");
-            string dir = "/upfiles/" + dirname + "/";
-            string targetDir = HttpContext.Current.Server.MapPath(dir);
-            if (!System.IO.Directory.Exists(targetDir))
-            {
-                System.IO.Directory.CreateDirectory(targetDir);
-            }
-            string targetUrl = DateTime.Now.ToString("HHmmssffff") + ".jpg";
-            System.IO.File.WriteAllBytes(System.IO.Path.Combine(targetDir, targetUrl), photo);
-            return dir + targetUrl;
-
-
-        }
-
-        public bool IsReusable
-        {
-            get
-            {
-                return false;
-            }
-        }
-
-    }
-
-
 }

@@ -1,6 +1,0 @@
-namespace BRAVONOR
-{
-    public partial class sendmsg : System.Web.UI.Page
-    {
-    }
-}
