@@ -6,7 +6,7 @@ using static BRAVONOR.Tests.Names;
 
 namespace BRAVONOR.Tests
 {
-    /// <summary>The database helpers, the text conversions and vote.aspx (issue 2).</summary>
+    /// <summary>The database helpers, the text conversions and vote.aspx.</summary>
     public class BuildTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 namespace BRAVONOR.Tests
 {
     /// <summary>
-    /// Issue 7: the dial-task API (AutoDailTask.ashx), the task and trunk handlers, the work-order
+    /// The dial-task API (AutoDailTask.ashx), the task and trunk handlers, the work-order
     /// notice and the Weibo webhook. Each test makes its own rows with a per-run suffix.
     /// </summary>
     public class DialTaskTests

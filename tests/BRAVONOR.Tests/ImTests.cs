@@ -13,7 +13,7 @@ using static BRAVONOR.Tests.Names;
 
 namespace BRAVONOR.Tests
 {
-    /// <summary>The IM commands of imcontrol.aspx (ImClient through ImHelper) and SendMsgServer.asmx (issue 8).</summary>
+    /// <summary>The IM commands of imcontrol.aspx (ImClient through ImHelper) and SendMsgServer.asmx.</summary>
     public class ImTests
     {
         const string P = "wsim_ws";   // ImClient's key prefix for PathMatch "/ws"

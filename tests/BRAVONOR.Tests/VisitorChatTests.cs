@@ -9,7 +9,7 @@ using static BRAVONOR.Tests.Names;
 namespace BRAVONOR.Tests
 {
     /// <summary>
-    /// Issue 4: the visitor's chat (IM_Isonline, PowerTalk_IM_ChatResponse, IM/GetChatRecord,
+    /// The visitor's chat (IM_Isonline, PowerTalk_IM_ChatResponse, IM/GetChatRecord,
     /// IM_TempChat + IM/GetTempChat, IM/KhMessage, IM/PoseKfleave, vote) and the idle sweep that
     /// Global.asax starts. Agent lines come from the agent console (handle/sendmsg.ashx?type=0). The
     /// chat lives in the site's AppDomain: it is seen through the pages and the rows the sweep writes.
