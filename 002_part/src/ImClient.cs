@@ -767,11 +767,11 @@ public class ImClient
             jObj.Add(new JProperty("SenderAvatar", _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "avatar") ?? ""));
             // senderNick, cid, opetype, msg, thirdpartyType and type must all be present. A
             // missing one throws, and the call is logged and returns "fail".
-            string senderfrom = ((JToken)(jObj["senderNick"])).ToString();
-            string qjcid = ((JToken)(jObj["cid"])).ToString();//CID
-            string qjopetype = ((JToken)(jObj["opetype"])).ToString();//消息类型 add  revoke
+            string senderfrom = jObj["senderNick"].ToString();
+            string qjcid = jObj["cid"].ToString();//CID
+            string qjopetype = jObj["opetype"].ToString();//消息类型 add  revoke
             // msg is parsed as a JSON object. If it has no content property, the preview is empty.
-            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(((JToken)(jObj["msg"])).ToString());
+            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(jObj["msg"].ToString());
             string qjContent = qjmsgobj.ContainsKey("content") ? qjmsgobj["content"].ToString() : "";
             int unReadCounts = 20;
             // The offline queue cap in effect is 10 entries per user and device.
@@ -781,11 +781,11 @@ public class ImClient
             var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
             var useravatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
             var userdept = _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "department");
-            if (((JToken)(jObj["thirdpartyType"])).ToString() == "wechat")
+            if (jObj["thirdpartyType"].ToString() == "wechat")
             {
                 if (jObj.ContainsKey("TouserEnterID_af"))
                 {
-                    jObj.Add(new JProperty("TouserEnterID", ((JToken)jObj["TouserEnterID_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserEnterID", jObj["TouserEnterID_af"].ToString()));
 
                 }
                 else
@@ -796,7 +796,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserNick_af"))
                 {
-                    jObj.Add(new JProperty("TouserNick", ((JToken)jObj["TouserNick_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserNick", jObj["TouserNick_af"].ToString()));
 
                 }
                 else
@@ -806,7 +806,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserAvatar_af"))
                 {
-                    jObj.Add(new JProperty("TouserAvatar", ((JToken)jObj["TouserAvatar_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserAvatar", jObj["TouserAvatar_af"].ToString()));
 
                 }
                 else
@@ -873,7 +873,7 @@ public class ImClient
             // Recipients without an EnterID, outside wechat, take this path, and nothing is pushed
             // to them. Any opetype other than "add" returns success after only AddNewPrivateChat
             // has run.
-            if (((JToken)(jObj["thirdpartyType"])).ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
+            if (jObj["thirdpartyType"].ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
             {
                 //5存一份  接收的及 发送的
 
@@ -975,12 +975,12 @@ public class ImClient
                             {
                                 sText2 = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(_redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First().Item2)["timestamp"].ToString();
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText2 ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText2 ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1064,12 +1064,12 @@ public class ImClient
 
                             }
 
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1247,7 +1247,7 @@ public class ImClient
                                 var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
                                 sText = tg["timestamp"].ToString();
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 // The marker field is keyed by the sender's own id.
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText ?? "");
@@ -1255,7 +1255,7 @@ public class ImClient
 
 
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1340,10 +1340,10 @@ public class ImClient
             jObj["timestamp"] = time;
             jObj.Add(new JProperty("SenderEnterID", _redis.HGet(_redisPrefix + "MemberList" + (fstype == "wechat" ? toUserID : SenderUserID), "EnterID") ?? ""));
             jObj.Add(new JProperty("SenderAvatar", _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "avatar") ?? ""));
-            string senderfrom = ((JToken)(jObj["senderNick"])).ToString();
-            string qjcid = ((JToken)(jObj["cid"])).ToString();//CID
-            string qjopetype = ((JToken)(jObj["opetype"])).ToString();//消息类型 add  revoke
-            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(((JToken)(jObj["msg"])).ToString());
+            string senderfrom = jObj["senderNick"].ToString();
+            string qjcid = jObj["cid"].ToString();//CID
+            string qjopetype = jObj["opetype"].ToString();//消息类型 add  revoke
+            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(jObj["msg"].ToString());
             string qjContent = qjmsgobj.ContainsKey("content") ? qjmsgobj["content"].ToString() : "";
             int unReadCounts = 20;
             unReadCounts = 10;
@@ -1352,11 +1352,11 @@ public class ImClient
             var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
             var useravatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
             var userdept = _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "department");
-            if (((JToken)(jObj["thirdpartyType"])).ToString() == "wechat")
+            if (jObj["thirdpartyType"].ToString() == "wechat")
             {
                 if (jObj.ContainsKey("TouserEnterID_af"))
                 {
-                    jObj.Add(new JProperty("TouserEnterID", ((JToken)jObj["TouserEnterID_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserEnterID", jObj["TouserEnterID_af"].ToString()));
 
                 }
                 else
@@ -1366,7 +1366,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserNick_af"))
                 {
-                    jObj.Add(new JProperty("TouserNick", ((JToken)jObj["TouserNick_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserNick", jObj["TouserNick_af"].ToString()));
 
                 }
                 else
@@ -1376,7 +1376,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserAvatar_af"))
                 {
-                    jObj.Add(new JProperty("TouserAvatar", ((JToken)jObj["TouserAvatar_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserAvatar", jObj["TouserAvatar_af"].ToString()));
 
                 }
                 else
@@ -1420,7 +1420,7 @@ public class ImClient
             jObj["sender"] = SenderwebsocketId;
             jObj["usertype"] = fstype;
             AddNewPrivateChat(SenderUserID, toUserID, message, fromdevice);
-            if (((JToken)(jObj["thirdpartyType"])).ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
+            if (jObj["thirdpartyType"].ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
             {
                 //5存一份  接收的及 发送的
 
@@ -1496,12 +1496,12 @@ public class ImClient
                                 {
                                     sText2 = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(_redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First().Item2)["timestamp"].ToString();
                                 }
-                                if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                                if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                                 {
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText2 ?? "");
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                                 }
-                                if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                                if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                                 {
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText2 ?? "");
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1583,12 +1583,12 @@ public class ImClient
                          
                             }
 
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1740,14 +1740,14 @@ public class ImClient
                                 sText = tg["timestamp"].ToString();
 
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
 
 
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -2590,9 +2590,9 @@ public class ImClient
             if (string.IsNullOrEmpty(strHost)) { return; }
             if (string.IsNullOrEmpty(strContext)) { return; }
             var jObj = JObject.Parse(strContext);
-            var sendid = ((JToken)(jObj["SenderUserID"])) != null ? ((JToken)(jObj["SenderUserID"])).ToString() : "";
-            var stype = ((JToken)(jObj["type"])) != null ? ((JToken)(jObj["type"])).ToString() : "";
-            var toUserID = ((JToken)(jObj["ToUserID"])) != null ? ((JToken)(jObj["ToUserID"])).ToString() : "";
+            var sendid = jObj["SenderUserID"] != null ? jObj["SenderUserID"].ToString() : "";
+            var stype = jObj["type"] != null ? jObj["type"].ToString() : "";
+            var toUserID = jObj["ToUserID"] != null ? jObj["ToUserID"].ToString() : "";
 
 
             // Friend messages to TA001 are not archived.
