@@ -561,11 +561,11 @@ public class ImClient
         {
             string thisuserid = item.Item1.ToString();
             string Nick = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "username");
-            string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
+            string avatar = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
             string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "signremark");
             Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
             // A missing avatar falls back to a fixed image under the uploadUrl setting.
-            s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+            avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
             SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
             string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.Item1.ToString());
             string[] lststamp = null;
@@ -591,7 +591,7 @@ public class ImClient
             if (readflag == "1")
             {
                 chanReadMember.readcounts++;
-                lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
             }
         }
         foreach (var item in mbers)
@@ -601,10 +601,10 @@ public class ImClient
             if (SenderUserID != item && "all" != item)
             {
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + item, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + item, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
                 string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.ToString());
                 string[] lststamp = null;
@@ -626,7 +626,7 @@ public class ImClient
                 if (readflag == "0" && item != "all")
                 {
                     chanReadMember.unreadcounts++;
-                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
             }
 
@@ -642,15 +642,15 @@ public class ImClient
     {
         List<ChanReadMember> lstRetlist = new List<ChanReadMember>();
         // There is one entry per CID the sender stored on this device, oldest first.
-        foreach (var members in _redis.HGetAll<string>(_redisPrefix + "Chan" + chanID + "Member" + SenderUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).OrderBy(t => t.Item1).Select(u => u.Item2).ToArray())
+        foreach (var cid in _redis.HGetAll<string>(_redisPrefix + "Chan" + chanID + "Member" + SenderUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).OrderBy(t => t.Item1).Select(u => u.Item2).ToArray())
         {
             ChanReadMember chanReadMember = new ChanReadMember();
             List<object> lstunread = new List<object>();
             List<object> lstread = new List<object>();
             chanReadMember.chanid = chanID;
-            chanReadMember.cid = members;
+            chanReadMember.cid = cid;
             //已读人员
-            var allcids = _redis.HGetAll<string>(_redisPrefix + "ChatCID" + members);
+            var allcids = _redis.HGetAll<string>(_redisPrefix + "ChatCID" + cid);
             // Read receipts are the entries whose value contains "-1".
             var items = allcids.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains("-1")).OrderBy(a => a.Item2);
 
@@ -658,12 +658,12 @@ public class ImClient
             {
                 string thisuserid = item.Item1.ToString();
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
-                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + members, item.Item1.ToString());
+                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.Item1.ToString());
                 string[] lststamp = null;
                 string readflag = "";
                 if (string.IsNullOrEmpty(timestamp))
@@ -686,7 +686,7 @@ public class ImClient
                 if (readflag == "1")
                 {
                     chanReadMember.readcounts++;
-                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
 
             }
@@ -696,12 +696,12 @@ public class ImClient
             {
                 string thisuserid = item.Item1.ToString();
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
-                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + members, item.Item1.ToString());
+                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.Item1.ToString());
                 string[] lststamp = null;
                 string readflag = "";
                 if (timestamp.Contains("-"))
@@ -720,7 +720,7 @@ public class ImClient
                 if (readflag == "0" && item.Item1 != "all")
                 {
                     chanReadMember.unreadcounts++;
-                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
 
             }
@@ -1850,33 +1850,33 @@ public class ImClient
             // The fromdevice argument is overwritten, so both device types are always included.
             fromdevice = viewdevice[i].ToString();
             //获取会话CID
-            foreach (var members in _redis.HGetAll<string>(_redisPrefix + "Private" + SenderUserID + "To" + toUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray())
+            foreach (var cid in _redis.HGetAll<string>(_redisPrefix + "Private" + SenderUserID + "To" + toUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray())
             {
                 ChanReadMember chanReadMember = new ChanReadMember();
                 List<object> lstunread = new List<object>();
                 List<object> lstread = new List<object>();
                 chanReadMember.chanid = toUserID;
-                chanReadMember.cid = members;
+                chanReadMember.cid = cid;
                 chanReadMember.msgtype = "privatemsg";
                 //先是未读
                 string thisuserid = toUserID;
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/img/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/img/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
 
                 // A status other than "0" or "1", including a missing one, lands in neither list.
-                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + members, toUserID) == "0")
+                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + cid, toUserID) == "0")
                 {
                     chanReadMember.unreadcounts++;
-                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
-                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + members, toUserID) == "1")
+                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + cid, toUserID) == "1")
                 {
                     chanReadMember.readcounts++;
-                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
 
                 chanReadMember.unreadlist = lstunread;
@@ -2078,8 +2078,8 @@ public class ImClient
         {
             //获取本人对应部门 对方绑定dept+userid  
             var unreaddepart = "";
-            // x keeps the caller's device, because fromdevice is reassigned in the loop.
-            var x = fromdevice;
+            // callerDevice keeps the caller's device, because fromdevice is reassigned in the loop.
+            var callerDevice = fromdevice;
             for (var i = 0; i < viewdevice.Length; i++)
             {
                 fromdevice = viewdevice[i].ToString();
@@ -2087,7 +2087,7 @@ public class ImClient
 
                 // This is the same department field the send paths increment, keyed by the
                 // sender's department.
-                var us_class = _redis.HGet(_redisPrefix + "MemberList" + SenduserID, "department");
+                var senderDept = _redis.HGet(_redisPrefix + "MemberList" + SenduserID, "department");
                 // The count is read before the reset so the department counter can be lowered by
                 // the same amount. For example, unreadprivate 3 and unreaddepartment 5 leave the
                 // department at 2.
@@ -2098,7 +2098,7 @@ public class ImClient
                 _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreadprivateTA001", 0);
                 if (itemcount > 0)
                 {
-                    _redis.HIncrBy(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreaddepartment" + us_class, -itemcount);
+                    _redis.HIncrBy(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreaddepartment" + senderDept, -itemcount);
                 }
                 var cid = _redis.HVals(_redisPrefix + "Private" + SenduserID + "To" + ToUserID + "-" + fromdevice);
                 foreach (var thiscid in cid)
@@ -2110,7 +2110,7 @@ public class ImClient
             }
             //清除未读
 
-            ImHelper.Resetunreadmarkprivate(ToUserID, SenduserID, x);
+            ImHelper.Resetunreadmarkprivate(ToUserID, SenduserID, callerDevice);
             // Returns the department JSON of the last device in viewdevice, or null on error.
             return unreaddepart;
         }
@@ -2348,8 +2348,8 @@ public class ImClient
     {
         // The timestamp argument is replaced by the current time in milliseconds.
         timestamp = Convert.ToString(ToUnixTimestampByMilliseconds(DateTime.Now));
-        // x keeps the caller's device, because fromdevice is reassigned in the loop.
-        var x = fromdevice;
+        // callerDevice keeps the caller's device, because fromdevice is reassigned in the loop.
+        var callerDevice = fromdevice;
         try
         {
 
@@ -2379,7 +2379,7 @@ public class ImClient
             }
 
             //清除未读
-            ImHelper.Resetunreadmarkchan(MyUserID, ChanID, x);
+            ImHelper.Resetunreadmarkchan(MyUserID, ChanID, callerDevice);
             // Always returns 0, also on error.
             return 0;
         }
@@ -2522,17 +2522,17 @@ public class ImClient
     {
         try
         {
-            string bkey;
+            string department;
             int unreadcount = 0;
-            bkey = _redis.HGet(_redisPrefix + "MemberList" + SendUserID, "department");
-            unreadcount = Convert.ToInt32(_redis.HGet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + bkey));
+            department = _redis.HGet(_redisPrefix + "MemberList" + SendUserID, "department");
+            unreadcount = Convert.ToInt32(_redis.HGet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + department));
             if (unreadcount < 0)
             {
                 unreadcount = 0;
-                _redis.HSet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + bkey, 0);
+                _redis.HSet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + department, 0);
             }
             // Returns {"dept":…,"count":…}, or "" on error.
-            return JsonConvert.SerializeObject(new { dept = bkey, count = unreadcount });
+            return JsonConvert.SerializeObject(new { dept = department, count = unreadcount });
         }
         catch (Exception e)
         {
@@ -2550,8 +2550,8 @@ public class ImClient
         try
         {
             // Uses the user's own department, read from its profile hash.
-            var bkey = _redis.HGet(_redisPrefix + "MemberList" + FriendUserID, "department");
-            _redis.HSet(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice, "unreaddepartment" + bkey, 0);
+            var department = _redis.HGet(_redisPrefix + "MemberList" + FriendUserID, "department");
+            _redis.HSet(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice, "unreaddepartment" + department, 0);
             return 0;
 
         }
@@ -2562,26 +2562,26 @@ public class ImClient
     }
     public long NotifyMsgArrived(string UserID, string fromdevice, object msgObj, string timestamp)
     {
-        long rm10;
-        string fts = "";
+        long removed;
+        string ackTimestamp = "";
         if (string.IsNullOrEmpty(timestamp))
         {
             IDictionary<string, object> jObj = JsonConvert.DeserializeObject<IDictionary<string, object>>(msgObj as string);
             // Returns -1 when there is no timestamp to match.
             if (!jObj.ContainsKey("timestamp")) { return -1; }
-            fts = jObj["timestamp"].ToString();
+            ackTimestamp = jObj["timestamp"].ToString();
         }
         else
         {
-            fts = timestamp;
+            ackTimestamp = timestamp;
         }
         // Acknowledgment: removes the delivered entry from the offline queue by its timestamp key.
-        rm10 = _redis.HDel(_redisPrefix + "Offlinemsg" + UserID + "-" + fromdevice, fts);
+        removed = _redis.HDel(_redisPrefix + "Offlinemsg" + UserID + "-" + fromdevice, ackTimestamp);
         // Returns the number of fields removed, which is 1 for a single match.
-        if (rm10 > 0) { return rm10; }//删除则不推送
+        if (removed > 0) { return removed; }//删除则不推送
         // When nothing was removed, the timestamp is published on MsgArrived, and Redis returns
         // the number of subscribers that received it.
-        return _redis.Publish(_redisPrefix +"MsgArrived", fts);
+        return _redis.Publish(_redisPrefix +"MsgArrived", ackTimestamp);
     }
     void saveChat(string strHost, string strContext)
     {
@@ -2835,18 +2835,18 @@ public class ImClient
                     if (!string.IsNullOrEmpty(timestamp))
                     {
                         // Today's date at midnight.
-                        DateTime startTime = DateTime.ParseExact(DateTime.Now.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
+                        DateTime today = DateTime.ParseExact(DateTime.Now.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
                         // Keys must parse as millisecond integers. A non-numeric key throws, the
                         // error message is returned, and later entries are left unchecked.
-                        DateTime endTime = ToLocalTimeDateByMilliseconds(Int64.Parse(timestamp));
+                        DateTime msgTime = ToLocalTimeDateByMilliseconds(Int64.Parse(timestamp));
 
                         // The message's local date at midnight.
-                        DateTime StartDT = DateTime.ParseExact(endTime.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
-                        TimeSpan ts1 = startTime - StartDT;
+                        DateTime msgDate = DateTime.ParseExact(msgTime.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
+                        TimeSpan age = today - msgDate;
                         // Compares whole calendar days. With Days 7, an entry 8 days old is
                         // deleted and one 7 days old is kept. Today's entries are never deleted,
                         // even for a negative Days.
-                        if (ts1.Days > 0 && ts1.Days > Days)
+                        if (age.Days > 0 && age.Days > Days)
                         {
                             count++;
                             _redis.HDel(_redisPrefix + "Offlinemsg" + userid + "-" + fromdevice, timestamp);
