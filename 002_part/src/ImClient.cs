@@ -773,9 +773,9 @@ public class ImClient
             // msg is parsed as a JSON object. If it has no content property, the preview is empty.
             var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(jObj["msg"].ToString());
             string qjContent = qjmsgobj.ContainsKey("content") ? qjmsgobj["content"].ToString() : "";
-            int unReadCounts = 20;
+            int maxMessages = 20;
             // The offline queue cap in effect is 10 entries per user and device.
-            unReadCounts = 10;
+            maxMessages = 10;
             //获取目的用户信息
             var userenterid = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "EnterID");
             var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
@@ -925,29 +925,29 @@ public class ImClient
                         // oldest is dropped before the new one is stored, so the size stays the
                         // same: 10 → 9 → 10.
                         var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                        if (Convert.ToInt32(itemcount) >= unReadCounts)
+                        if (Convert.ToInt32(itemcount) >= maxMessages)
                         {
                             // Flags that the recipient's queue overflowed for this sender.
                             _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
                             // Ascending key order puts the oldest entry first, and that is the
                             // entry evicted.
-                            var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).OrderBy(a => a.Key).Select(a => (a.Key, a.Value)).ToArray().First();
-                            string maxtimestampval = maxtimestamp.Item1;
-                            var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                            var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).OrderBy(a => a.Key).Select(a => (a.Key, a.Value)).ToArray().First();
+                            string oldestKey = oldest.Item1;
+                            var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                             string sdelteltime = "";
                             // The evicted entry must carry type and opetype, or the
                             // ConcurrentDictionary indexer throws KeyNotFoundException. Chan
                             // entries record the drop time under their ToUserID, private ones
                             // under their SenderUserID.
-                            if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                sdelteltime = oldestMsg["ToUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                             }
-                            if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                sdelteltime = oldestMsg["SenderUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
 
@@ -1004,10 +1004,10 @@ public class ImClient
             {
                 jObj["todevice"] = viewdevice[i];
                 // An empty clientID on a device is taken to mean the recipient is offline there.
-                var usersenderwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
+                var userwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
                 var userstatus = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "status");
                 //5存一份  接收的及 发送的对应进入未读
-                if (string.IsNullOrEmpty(usersenderwebsocketId))
+                if (string.IsNullOrEmpty(userwebsocketId))
                 {
 #region 该人不存在
                     // Commands queued on the pipe only run at EndPipe, while the direct _redis
@@ -1022,22 +1022,22 @@ public class ImClient
                         }
 
                         var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                        if (Convert.ToInt32(itemcount) >= unReadCounts)
+                        if (Convert.ToInt32(itemcount) >= maxMessages)
                         {
                             _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
-                            var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
-                            string maxtimestampval = maxtimestamp.Item1;
-                            var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                            var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
+                            string oldestKey = oldest.Item1;
+                            var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                             string sdelteltime = "";
-                            if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                sdelteltime = oldestMsg["ToUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                             }
-                            if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                sdelteltime = oldestMsg["SenderUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
                             pipe.EndPipe();
@@ -1127,13 +1127,13 @@ public class ImClient
                         // The whole queue is sent oldest first, including the entry just stored.
                         // This method does not remove entries; NotifyMsgArrived deletes one by its
                         // timestamp key.
-                        var arrwebsocketId = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                        var offlineMsgs = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
                         saveChat(_authserver, JsonConvert.SerializeObject(jObj));
                         // Records that this message was archived, so the fallback archive after
                         // the loop is skipped.
                         islocal = true;
-                        var clientId = new[] { usersenderwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
-                        foreach (var item in arrwebsocketId)
+                        var clientId = new[] { userwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
+                        foreach (var item in offlineMsgs)
                         {
                             SendMessage(ToClientGuid(SenderwebsocketId), clientId, item, isReceipt);
                         }
@@ -1166,26 +1166,26 @@ public class ImClient
                     {
                         // The sender's other device has no clientID, so the message goes into the
                         // sender's own offline queue for it.
-                        var itemcon = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
-                        var itemcid = itemcon.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                        var queue = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
+                        var queuedMsgs = queue.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
 
                         if (qjopetype == "revoke")
                         {
                             // A revoke deletes the oldest queued entry whose JSON text contains
                             // the revoked cid.
-                            var recallcid = itemcon.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
-                            if (recallcid.Length != 0)
+                            var revokedMsgs = queue.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                            if (revokedMsgs.Length != 0)
                             {
-                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(recallcid[0])["timestamp"].ToString();
+                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(revokedMsgs[0])["timestamp"].ToString();
                                 _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], recalltimestamp);
                             }
                         }
-                        // itemcid was read before the revoke deletion, so it can still list the
+                        // queuedMsgs was read before the revoke deletion, so it can still list the
                         // entry just removed. At 10 entries the oldest is dropped and the
                         // first-unread marker moves to the next one.
-                        if (itemcid.Length >= unReadCounts)
+                        if (queuedMsgs.Length >= maxMessages)
                         {
-                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                             var firsttimestamp = first["timestamp"].ToString();
                             _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], firsttimestamp);
 
@@ -1209,8 +1209,8 @@ public class ImClient
 
                             }
 
-                            // itemcid[1] exists because the length is at least 10 in this branch.
-                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[1]);
+                            // queuedMsgs[1] exists because the length is at least 10 in this branch.
+                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[1]);
                             var secondtimestamp = second["timestamp"].ToString();
                             if (second["type"].ToString() == "chanmsg" && second["opetype"].ToString() == "add")
                             {
@@ -1238,13 +1238,13 @@ public class ImClient
                         {
                             var sText = "";
                             //如果是第一条为开始
-                            if (itemcid.Length == 0)
+                            if (queuedMsgs.Length == 0)
                             {
                                 sText = $"{jObj["timestamp"]}";
                             }
                             else
                             {
-                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                                 sText = tg["timestamp"].ToString();
                             }
                             if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
@@ -1345,8 +1345,8 @@ public class ImClient
             string qjopetype = jObj["opetype"].ToString();//消息类型 add  revoke
             var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(jObj["msg"].ToString());
             string qjContent = qjmsgobj.ContainsKey("content") ? qjmsgobj["content"].ToString() : "";
-            int unReadCounts = 20;
-            unReadCounts = 10;
+            int maxMessages = 20;
+            maxMessages = 10;
             //获取目的用户信息
             var userenterid = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "EnterID");
             var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
@@ -1456,22 +1456,22 @@ public class ImClient
 
                             jObj["todevice"] = viewdevice[i];
                             var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                            if (Convert.ToInt32(itemcount) >= unReadCounts)
+                            if (Convert.ToInt32(itemcount) >= maxMessages)
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
-                                var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
-                                string maxtimestampval = maxtimestamp.Item1;
-                                var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                                _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                                var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
+                                string oldestKey = oldest.Item1;
+                                var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                                _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                                 string sdelteltime = "";
-                                if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                                if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                                 {
-                                    sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                    sdelteltime = oldestMsg["ToUserID"].ToString();
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                                 }
-                                if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                                if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                                 {
-                                     sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                     sdelteltime = oldestMsg["SenderUserID"].ToString();
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                                 }
 
@@ -1527,10 +1527,10 @@ public class ImClient
             for (var i = 0; i < viewdevice.Length; i++)
             {
                 jObj["todevice"] = viewdevice[i];
-                var usersenderwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
+                var userwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
                 var userstatus = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "status");
                 //5存一份  接收的及 发送的对应进入未读
-                if (string.IsNullOrEmpty(usersenderwebsocketId))
+                if (string.IsNullOrEmpty(userwebsocketId))
                 {
                     // Commands queued on this pipe only run at EndPipe, while the direct _redis
                     // calls inside run at once. So the HLen below does not yet see this message's
@@ -1541,22 +1541,22 @@ public class ImClient
                         pipe.HIncrBy(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreaddepartment" + userdept, 1);
 
                         var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                        if (Convert.ToInt32(itemcount) >= unReadCounts)
+                        if (Convert.ToInt32(itemcount) >= maxMessages)
                         {
                             _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
-                            var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
-                            string maxtimestampval = maxtimestamp.Item1;
-                            var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                            var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
+                            string oldestKey = oldest.Item1;
+                            var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                             string sdelteltime = "";
-                            if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                sdelteltime = oldestMsg["ToUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                             }
-                            if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                sdelteltime = oldestMsg["SenderUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
                             // Flushing the queued increments first makes the counters read below
@@ -1638,11 +1638,11 @@ public class ImClient
                     // The whole queue is sent oldest first, including the entry just stored. This
                     // method does not remove entries; NotifyMsgArrived deletes one by its
                     // timestamp key.
-                    var arrwebsocketId = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                    var offlineMsgs = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
                     saveChat(_authserver, JsonConvert.SerializeObject(jObj));
                     islocal = true;
-                    var clientId = new[] { usersenderwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
-                    foreach (var item in arrwebsocketId)
+                    var clientId = new[] { userwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
+                    foreach (var item in offlineMsgs)
                     {
                         SendMessage(ToClientGuid(SenderwebsocketId), clientId, item, isReceipt);
                     }
@@ -1667,23 +1667,23 @@ public class ImClient
                     //mylastwebsocketId为空证明自己也离线
                     if (string.IsNullOrEmpty(mylastwebsocketId))
                     {
-                        var itemcon = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
-                        var itemcid = itemcon.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                        var queue = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
+                        var queuedMsgs = queue.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
 
                         if (qjopetype == "revoke")
                         {
-                            var recallcid = itemcon.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
-                            if (recallcid.Length != 0)
+                            var revokedMsgs = queue.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                            if (revokedMsgs.Length != 0)
                             {
-                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(recallcid[0])["timestamp"].ToString();
+                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(revokedMsgs[0])["timestamp"].ToString();
                                 _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], recalltimestamp);
                             }
                         }
                         // At 10 entries the oldest own-queue entry is dropped, and the
                         // first-unread marker moves to the second one.
-                        if (itemcid.Length >= unReadCounts)
+                        if (queuedMsgs.Length >= maxMessages)
                         {
-                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                             var firsttimestamp = first["timestamp"].ToString();
                             _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], firsttimestamp);
 
@@ -1703,7 +1703,7 @@ public class ImClient
                                 }
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
-                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[1]);
+                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[1]);
                             var secondtimestamp = second["timestamp"].ToString();
                             if (second["type"].ToString() == "chanmsg" && second["opetype"].ToString() == "add")
                             {
@@ -1730,13 +1730,13 @@ public class ImClient
                         {
                             var sText = "";
                             //如果是第一条为开始
-                            if (itemcid.Length == 0)
+                            if (queuedMsgs.Length == 0)
                             {
                                 sText = $"{jObj["timestamp"]}";
                             }
                             else
                             {
-                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                                 sText = tg["timestamp"].ToString();
 
                             }
@@ -1807,7 +1807,7 @@ public class ImClient
     {
         if (SenderUserID == toUserID) { return; }//自己的话不保存会话表
         // Keeps at most 10 CIDs per sender, recipient and device.
-        int unReadCounts = 10;
+        int maxMessages = 10;
         // The message is parsed again from the caller's original string. So the timestamp here is
         // the one the client sent, not the server time the caller wrote into its own copy. A
         // message without timestamp or cid throws, and the caller returns "fail".
@@ -1820,7 +1820,7 @@ public class ImClient
         var valkeys = items.Select(u => u.Item2).ToArray();
         // At 10 entries the oldest CID is removed before the new one is added, so the count stays
         // at 10.
-        if (valkeys.Length >= unReadCounts)
+        if (valkeys.Length >= maxMessages)
         {
             _redis.HDel(_redisPrefix + "Private" + SenderUserID + "To" + toUserID + "-" + fromdevice, arrkeys[0]);
             // The evicted CID's message body and receipt status go with it.
