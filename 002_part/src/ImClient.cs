@@ -535,8 +535,7 @@ public class ImClient
                 // A receipt counts as read when its value contains "-1". ResetUnreadChanMsg writes
                 // values of the form "{ms}-1".
                 var items = _redis.HGetAll<string>(_redisPrefix + "ChatCID" + item).Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains("-1")).OrderBy(a => a.Item2);
-                var readcounts = items.ToList().Count;
-                chanReadMember.readcounts = readcounts;
+                chanReadMember.readcounts = items.ToList().Count;
                 // Only counts are returned here; the lists stay null.
                 chanReadMember.unreadlist = null;
                 chanReadMember.readlist = null;
@@ -2019,8 +2018,7 @@ public class ImClient
         try
         {
             // Returns the whole per-device hash, clientID and counters included, or null on error.
-            var unreads = _redis.HGetAll(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice);
-            return unreads;
+            return _redis.HGetAll(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice);
         }
         catch (Exception e)
         {
@@ -2164,13 +2162,12 @@ public class ImClient
     {
         try
         {
-            int iunreadcount = 0;
             if (GetDeleteUnreadPrivateMsgs(SenduserID, ToUserID, fromdevice) > 0)
             {
                 _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "deleteunreadprivate" + SenduserID, 0);
             }
             // Always returns 0.
-            return iunreadcount;
+            return 0;
         }
         catch (Exception e)
         {
@@ -2188,12 +2185,11 @@ public class ImClient
     {
         try
         {
-            int iunreadcount = 0;
             if (Getunreadmarkprivate(MyUserID, FriendUserID, fromdevice) > 0)
             {
                 _redis.HSet(_redisPrefix + "MemberList" + MyUserID + "-" + fromdevice, "unreadmarkprivate" + FriendUserID, 0);
             }
-            return iunreadcount;
+            return 0;
         }
         catch (Exception e)
         {
@@ -2212,12 +2208,11 @@ public class ImClient
     {
         try
         {
-            int iunreadcount = 0;
             // Clears both counters for this device only. The department counter and the read
             // receipts are left untouched.
             _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreadprivate" + SenduserID, 0);
             _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "deleteunreadprivate" + SenduserID, 0);
-            return iunreadcount;
+            return 0;
 
         }
         catch (Exception e)
@@ -2599,11 +2594,10 @@ public class ImClient
             if (stype == "friend" && toUserID == "TA001") { return; }
 
             var sHosturl = "http://" + strHost + "/SvrProcess.ashx?MethodName=PelnelioAddChat";
-            var sSendData = strContext;
             var sResponse = "";
             // SendResult catches its own errors and returns false, which is ignored here. HTTP
             // failures therefore never reach the caller; only parse errors are rethrown.
-            SendResult(sHosturl, "", sSendData, ref sResponse, "POST");
+            SendResult(sHosturl, "", strContext, ref sResponse, "POST");
         }
         catch (Exception e)
         {
@@ -2619,9 +2613,8 @@ public class ImClient
             if (string.IsNullOrEmpty(strContext)) { return; }
             // Posts to the same endpoint as saveChat, without the TA001 filter.
             var sHosturl = "http://" + strHost + "/SvrProcess.ashx?MethodName=PelnelioAddChat";
-            var sSendData = strContext;
             var sResponse = "";
-            SendResult(sHosturl, "", sSendData, ref sResponse, "POST");
+            SendResult(sHosturl, "", strContext, ref sResponse, "POST");
         }
         catch (Exception e)
         {
