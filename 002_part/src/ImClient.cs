@@ -535,8 +535,7 @@ public class ImClient
                 // A receipt counts as read when its value contains "-1". ResetUnreadChanMsg writes
                 // values of the form "{ms}-1".
                 var items = _redis.HGetAll<string>(_redisPrefix + "ChatCID" + item).Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains("-1")).OrderBy(a => a.Item2);
-                var readcounts = items.ToList().Count;
-                chanReadMember.readcounts = readcounts;
+                chanReadMember.readcounts = items.ToList().Count;
                 // Only counts are returned here; the lists stay null.
                 chanReadMember.unreadlist = null;
                 chanReadMember.readlist = null;
@@ -561,11 +560,11 @@ public class ImClient
         {
             string thisuserid = item.Item1.ToString();
             string Nick = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "username");
-            string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
+            string avatar = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
             string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "signremark");
             Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
             // A missing avatar falls back to a fixed image under the uploadUrl setting.
-            s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+            avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
             SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
             string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.Item1.ToString());
             string[] lststamp = null;
@@ -591,7 +590,7 @@ public class ImClient
             if (readflag == "1")
             {
                 chanReadMember.readcounts++;
-                lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
             }
         }
         foreach (var item in mbers)
@@ -601,10 +600,10 @@ public class ImClient
             if (SenderUserID != item && "all" != item)
             {
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + item, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + item, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
                 string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.ToString());
                 string[] lststamp = null;
@@ -626,7 +625,7 @@ public class ImClient
                 if (readflag == "0" && item != "all")
                 {
                     chanReadMember.unreadcounts++;
-                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
             }
 
@@ -642,15 +641,15 @@ public class ImClient
     {
         List<ChanReadMember> lstRetlist = new List<ChanReadMember>();
         // There is one entry per CID the sender stored on this device, oldest first.
-        foreach (var members in _redis.HGetAll<string>(_redisPrefix + "Chan" + chanID + "Member" + SenderUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).OrderBy(t => t.Item1).Select(u => u.Item2).ToArray())
+        foreach (var cid in _redis.HGetAll<string>(_redisPrefix + "Chan" + chanID + "Member" + SenderUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).OrderBy(t => t.Item1).Select(u => u.Item2).ToArray())
         {
             ChanReadMember chanReadMember = new ChanReadMember();
             List<object> lstunread = new List<object>();
             List<object> lstread = new List<object>();
             chanReadMember.chanid = chanID;
-            chanReadMember.cid = members;
+            chanReadMember.cid = cid;
             //已读人员
-            var allcids = _redis.HGetAll<string>(_redisPrefix + "ChatCID" + members);
+            var allcids = _redis.HGetAll<string>(_redisPrefix + "ChatCID" + cid);
             // Read receipts are the entries whose value contains "-1".
             var items = allcids.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains("-1")).OrderBy(a => a.Item2);
 
@@ -658,12 +657,12 @@ public class ImClient
             {
                 string thisuserid = item.Item1.ToString();
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
-                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + members, item.Item1.ToString());
+                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.Item1.ToString());
                 string[] lststamp = null;
                 string readflag = "";
                 if (string.IsNullOrEmpty(timestamp))
@@ -686,7 +685,7 @@ public class ImClient
                 if (readflag == "1")
                 {
                     chanReadMember.readcounts++;
-                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
 
             }
@@ -696,12 +695,12 @@ public class ImClient
             {
                 string thisuserid = item.Item1.ToString();
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + item.Item1, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/headimg/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/headimg/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
-                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + members, item.Item1.ToString());
+                string timestamp = _redis.HGet(_redisPrefix + "ChatCID" + cid, item.Item1.ToString());
                 string[] lststamp = null;
                 string readflag = "";
                 if (timestamp.Contains("-"))
@@ -720,7 +719,7 @@ public class ImClient
                 if (readflag == "0" && item.Item1 != "all")
                 {
                     chanReadMember.unreadcounts++;
-                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
 
             }
@@ -767,25 +766,25 @@ public class ImClient
             jObj.Add(new JProperty("SenderAvatar", _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "avatar") ?? ""));
             // senderNick, cid, opetype, msg, thirdpartyType and type must all be present. A
             // missing one throws, and the call is logged and returns "fail".
-            string senderfrom = ((JToken)(jObj["senderNick"])).ToString();
-            string qjcid = ((JToken)(jObj["cid"])).ToString();//CID
-            string qjopetype = ((JToken)(jObj["opetype"])).ToString();//消息类型 add  revoke
+            string senderfrom = jObj["senderNick"].ToString();
+            string qjcid = jObj["cid"].ToString();//CID
+            string qjopetype = jObj["opetype"].ToString();//消息类型 add  revoke
             // msg is parsed as a JSON object. If it has no content property, the preview is empty.
-            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(((JToken)(jObj["msg"])).ToString());
+            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(jObj["msg"].ToString());
             string qjContent = qjmsgobj.ContainsKey("content") ? qjmsgobj["content"].ToString() : "";
-            int unReadCounts = 20;
+            int maxMessages = 20;
             // The offline queue cap in effect is 10 entries per user and device.
-            unReadCounts = 10;
+            maxMessages = 10;
             //获取目的用户信息
             var userenterid = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "EnterID");
             var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
             var useravatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
             var userdept = _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "department");
-            if (((JToken)(jObj["thirdpartyType"])).ToString() == "wechat")
+            if (jObj["thirdpartyType"].ToString() == "wechat")
             {
                 if (jObj.ContainsKey("TouserEnterID_af"))
                 {
-                    jObj.Add(new JProperty("TouserEnterID", ((JToken)jObj["TouserEnterID_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserEnterID", jObj["TouserEnterID_af"].ToString()));
 
                 }
                 else
@@ -796,7 +795,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserNick_af"))
                 {
-                    jObj.Add(new JProperty("TouserNick", ((JToken)jObj["TouserNick_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserNick", jObj["TouserNick_af"].ToString()));
 
                 }
                 else
@@ -806,7 +805,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserAvatar_af"))
                 {
-                    jObj.Add(new JProperty("TouserAvatar", ((JToken)jObj["TouserAvatar_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserAvatar", jObj["TouserAvatar_af"].ToString()));
 
                 }
                 else
@@ -873,7 +872,7 @@ public class ImClient
             // Recipients without an EnterID, outside wechat, take this path, and nothing is pushed
             // to them. Any opetype other than "add" returns success after only AddNewPrivateChat
             // has run.
-            if (((JToken)(jObj["thirdpartyType"])).ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
+            if (jObj["thirdpartyType"].ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
             {
                 //5存一份  接收的及 发送的
 
@@ -925,29 +924,29 @@ public class ImClient
                         // oldest is dropped before the new one is stored, so the size stays the
                         // same: 10 → 9 → 10.
                         var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                        if (Convert.ToInt32(itemcount) >= unReadCounts)
+                        if (Convert.ToInt32(itemcount) >= maxMessages)
                         {
                             // Flags that the recipient's queue overflowed for this sender.
                             _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
                             // Ascending key order puts the oldest entry first, and that is the
                             // entry evicted.
-                            var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).OrderBy(a => a.Key).Select(a => (a.Key, a.Value)).ToArray().First();
-                            string maxtimestampval = maxtimestamp.Item1;
-                            var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                            var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).OrderBy(a => a.Key).Select(a => (a.Key, a.Value)).ToArray().First();
+                            string oldestKey = oldest.Item1;
+                            var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                             string sdelteltime = "";
                             // The evicted entry must carry type and opetype, or the
                             // ConcurrentDictionary indexer throws KeyNotFoundException. Chan
                             // entries record the drop time under their ToUserID, private ones
                             // under their SenderUserID.
-                            if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                sdelteltime = oldestMsg["ToUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                             }
-                            if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                sdelteltime = oldestMsg["SenderUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
 
@@ -975,12 +974,12 @@ public class ImClient
                             {
                                 sText2 = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(_redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First().Item2)["timestamp"].ToString();
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText2 ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText2 ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1004,10 +1003,10 @@ public class ImClient
             {
                 jObj["todevice"] = viewdevice[i];
                 // An empty clientID on a device is taken to mean the recipient is offline there.
-                var usersenderwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
+                var userwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
                 var userstatus = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "status");
                 //5存一份  接收的及 发送的对应进入未读
-                if (string.IsNullOrEmpty(usersenderwebsocketId))
+                if (string.IsNullOrEmpty(userwebsocketId))
                 {
 #region 该人不存在
                     // Commands queued on the pipe only run at EndPipe, while the direct _redis
@@ -1022,22 +1021,22 @@ public class ImClient
                         }
 
                         var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                        if (Convert.ToInt32(itemcount) >= unReadCounts)
+                        if (Convert.ToInt32(itemcount) >= maxMessages)
                         {
                             _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
-                            var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
-                            string maxtimestampval = maxtimestamp.Item1;
-                            var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                            var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
+                            string oldestKey = oldest.Item1;
+                            var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                             string sdelteltime = "";
-                            if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                sdelteltime = oldestMsg["ToUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                             }
-                            if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                sdelteltime = oldestMsg["SenderUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
                             pipe.EndPipe();
@@ -1064,12 +1063,12 @@ public class ImClient
 
                             }
 
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1127,13 +1126,13 @@ public class ImClient
                         // The whole queue is sent oldest first, including the entry just stored.
                         // This method does not remove entries; NotifyMsgArrived deletes one by its
                         // timestamp key.
-                        var arrwebsocketId = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                        var offlineMsgs = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
                         saveChat(_authserver, JsonConvert.SerializeObject(jObj));
                         // Records that this message was archived, so the fallback archive after
                         // the loop is skipped.
                         islocal = true;
-                        var clientId = new[] { usersenderwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
-                        foreach (var item in arrwebsocketId)
+                        var clientId = new[] { userwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
+                        foreach (var item in offlineMsgs)
                         {
                             SendMessage(ToClientGuid(SenderwebsocketId), clientId, item, isReceipt);
                         }
@@ -1166,26 +1165,26 @@ public class ImClient
                     {
                         // The sender's other device has no clientID, so the message goes into the
                         // sender's own offline queue for it.
-                        var itemcon = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
-                        var itemcid = itemcon.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                        var queue = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
+                        var queuedMsgs = queue.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
 
                         if (qjopetype == "revoke")
                         {
                             // A revoke deletes the oldest queued entry whose JSON text contains
                             // the revoked cid.
-                            var recallcid = itemcon.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
-                            if (recallcid.Length != 0)
+                            var revokedMsgs = queue.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                            if (revokedMsgs.Length != 0)
                             {
-                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(recallcid[0])["timestamp"].ToString();
+                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(revokedMsgs[0])["timestamp"].ToString();
                                 _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], recalltimestamp);
                             }
                         }
-                        // itemcid was read before the revoke deletion, so it can still list the
+                        // queuedMsgs was read before the revoke deletion, so it can still list the
                         // entry just removed. At 10 entries the oldest is dropped and the
                         // first-unread marker moves to the next one.
-                        if (itemcid.Length >= unReadCounts)
+                        if (queuedMsgs.Length >= maxMessages)
                         {
-                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                             var firsttimestamp = first["timestamp"].ToString();
                             _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], firsttimestamp);
 
@@ -1209,8 +1208,8 @@ public class ImClient
 
                             }
 
-                            // itemcid[1] exists because the length is at least 10 in this branch.
-                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[1]);
+                            // queuedMsgs[1] exists because the length is at least 10 in this branch.
+                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[1]);
                             var secondtimestamp = second["timestamp"].ToString();
                             if (second["type"].ToString() == "chanmsg" && second["opetype"].ToString() == "add")
                             {
@@ -1238,16 +1237,16 @@ public class ImClient
                         {
                             var sText = "";
                             //如果是第一条为开始
-                            if (itemcid.Length == 0)
+                            if (queuedMsgs.Length == 0)
                             {
                                 sText = $"{jObj["timestamp"]}";
                             }
                             else
                             {
-                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                                 sText = tg["timestamp"].ToString();
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 // The marker field is keyed by the sender's own id.
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText ?? "");
@@ -1255,7 +1254,7 @@ public class ImClient
 
 
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1340,23 +1339,23 @@ public class ImClient
             jObj["timestamp"] = time;
             jObj.Add(new JProperty("SenderEnterID", _redis.HGet(_redisPrefix + "MemberList" + (fstype == "wechat" ? toUserID : SenderUserID), "EnterID") ?? ""));
             jObj.Add(new JProperty("SenderAvatar", _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "avatar") ?? ""));
-            string senderfrom = ((JToken)(jObj["senderNick"])).ToString();
-            string qjcid = ((JToken)(jObj["cid"])).ToString();//CID
-            string qjopetype = ((JToken)(jObj["opetype"])).ToString();//消息类型 add  revoke
-            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(((JToken)(jObj["msg"])).ToString());
+            string senderfrom = jObj["senderNick"].ToString();
+            string qjcid = jObj["cid"].ToString();//CID
+            string qjopetype = jObj["opetype"].ToString();//消息类型 add  revoke
+            var qjmsgobj = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(jObj["msg"].ToString());
             string qjContent = qjmsgobj.ContainsKey("content") ? qjmsgobj["content"].ToString() : "";
-            int unReadCounts = 20;
-            unReadCounts = 10;
+            int maxMessages = 20;
+            maxMessages = 10;
             //获取目的用户信息
             var userenterid = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "EnterID");
             var usernick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
             var useravatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
             var userdept = _redis.HGet(_redisPrefix + "MemberList" + SenderUserID, "department");
-            if (((JToken)(jObj["thirdpartyType"])).ToString() == "wechat")
+            if (jObj["thirdpartyType"].ToString() == "wechat")
             {
                 if (jObj.ContainsKey("TouserEnterID_af"))
                 {
-                    jObj.Add(new JProperty("TouserEnterID", ((JToken)jObj["TouserEnterID_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserEnterID", jObj["TouserEnterID_af"].ToString()));
 
                 }
                 else
@@ -1366,7 +1365,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserNick_af"))
                 {
-                    jObj.Add(new JProperty("TouserNick", ((JToken)jObj["TouserNick_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserNick", jObj["TouserNick_af"].ToString()));
 
                 }
                 else
@@ -1376,7 +1375,7 @@ public class ImClient
                 }
                 if (jObj.ContainsKey("TouserAvatar_af"))
                 {
-                    jObj.Add(new JProperty("TouserAvatar", ((JToken)jObj["TouserAvatar_af"]).ToString()));
+                    jObj.Add(new JProperty("TouserAvatar", jObj["TouserAvatar_af"].ToString()));
 
                 }
                 else
@@ -1420,7 +1419,7 @@ public class ImClient
             jObj["sender"] = SenderwebsocketId;
             jObj["usertype"] = fstype;
             AddNewPrivateChat(SenderUserID, toUserID, message, fromdevice);
-            if (((JToken)(jObj["thirdpartyType"])).ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
+            if (jObj["thirdpartyType"].ToString() != "wechat" && string.IsNullOrEmpty(userenterid))
             {
                 //5存一份  接收的及 发送的
 
@@ -1456,22 +1455,22 @@ public class ImClient
 
                             jObj["todevice"] = viewdevice[i];
                             var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                            if (Convert.ToInt32(itemcount) >= unReadCounts)
+                            if (Convert.ToInt32(itemcount) >= maxMessages)
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
-                                var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
-                                string maxtimestampval = maxtimestamp.Item1;
-                                var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                                _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                                var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
+                                string oldestKey = oldest.Item1;
+                                var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                                _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                                 string sdelteltime = "";
-                                if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                                if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                                 {
-                                    sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                    sdelteltime = oldestMsg["ToUserID"].ToString();
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                                 }
-                                if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                                if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                                 {
-                                     sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                     sdelteltime = oldestMsg["SenderUserID"].ToString();
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                                 }
 
@@ -1496,12 +1495,12 @@ public class ImClient
                                 {
                                     sText2 = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(_redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First().Item2)["timestamp"].ToString();
                                 }
-                                if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                                if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                                 {
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText2 ?? "");
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                                 }
-                                if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                                if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                                 {
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText2 ?? "");
                                     _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1527,10 +1526,10 @@ public class ImClient
             for (var i = 0; i < viewdevice.Length; i++)
             {
                 jObj["todevice"] = viewdevice[i];
-                var usersenderwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
+                var userwebsocketId = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "clientID");
                 var userstatus = _redis.HGet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "status");
                 //5存一份  接收的及 发送的对应进入未读
-                if (string.IsNullOrEmpty(usersenderwebsocketId))
+                if (string.IsNullOrEmpty(userwebsocketId))
                 {
                     // Commands queued on this pipe only run at EndPipe, while the direct _redis
                     // calls inside run at once. So the HLen below does not yet see this message's
@@ -1541,22 +1540,22 @@ public class ImClient
                         pipe.HIncrBy(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreaddepartment" + userdept, 1);
 
                         var itemcount = _redis.HLen(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]);
-                        if (Convert.ToInt32(itemcount) >= unReadCounts)
+                        if (Convert.ToInt32(itemcount) >= maxMessages)
                         {
                             _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "unreadmarkprivate" + SenderUserID, 1);
-                            var maxtimestamp = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
-                            string maxtimestampval = maxtimestamp.Item1;
-                            var revmaxmsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(maxtimestamp.Item2);
-                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], maxtimestampval);
+                            var oldest = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Key).ToArray().First();
+                            string oldestKey = oldest.Item1;
+                            var oldestMsg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(oldest.Item2);
+                            _redis.HDel(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i], oldestKey);
                             string sdelteltime = "";
-                            if (revmaxmsg["type"].ToString() == "chanmsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "chanmsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["ToUserID"].ToString();
+                                sdelteltime = oldestMsg["ToUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + sdelteltime, $"{time}");
                             }
-                            if (revmaxmsg["type"].ToString() == "privatemsg" && revmaxmsg["opetype"].ToString() == "add")
+                            if (oldestMsg["type"].ToString() == "privatemsg" && oldestMsg["opetype"].ToString() == "add")
                             {
-                                sdelteltime = revmaxmsg["SenderUserID"].ToString();
+                                sdelteltime = oldestMsg["SenderUserID"].ToString();
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
                             // Flushing the queued increments first makes the counters read below
@@ -1583,12 +1582,12 @@ public class ImClient
                          
                             }
 
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sTextorigin ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + toUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1638,11 +1637,11 @@ public class ImClient
                     // The whole queue is sent oldest first, including the entry just stored. This
                     // method does not remove entries; NotifyMsgArrived deletes one by its
                     // timestamp key.
-                    var arrwebsocketId = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                    var offlineMsgs = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + toUserID + "-" + viewdevice[i]).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
                     saveChat(_authserver, JsonConvert.SerializeObject(jObj));
                     islocal = true;
-                    var clientId = new[] { usersenderwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
-                    foreach (var item in arrwebsocketId)
+                    var clientId = new[] { userwebsocketId }.Where(a => !string.IsNullOrEmpty(a)).Select(a => { Guid.TryParse(a, out var guid); return guid; }).ToArray();
+                    foreach (var item in offlineMsgs)
                     {
                         SendMessage(ToClientGuid(SenderwebsocketId), clientId, item, isReceipt);
                     }
@@ -1667,23 +1666,23 @@ public class ImClient
                     //mylastwebsocketId为空证明自己也离线
                     if (string.IsNullOrEmpty(mylastwebsocketId))
                     {
-                        var itemcon = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
-                        var itemcid = itemcon.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                        var queue = _redis.HGetAll<string>(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i]);
+                        var queuedMsgs = queue.Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
 
                         if (qjopetype == "revoke")
                         {
-                            var recallcid = itemcon.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
-                            if (recallcid.Length != 0)
+                            var revokedMsgs = queue.Select(a => (a.Key, a.Value)).Where(a => a.Item2.Contains(qjcid)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray();
+                            if (revokedMsgs.Length != 0)
                             {
-                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(recallcid[0])["timestamp"].ToString();
+                                var recalltimestamp = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(revokedMsgs[0])["timestamp"].ToString();
                                 _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], recalltimestamp);
                             }
                         }
                         // At 10 entries the oldest own-queue entry is dropped, and the
                         // first-unread marker moves to the second one.
-                        if (itemcid.Length >= unReadCounts)
+                        if (queuedMsgs.Length >= maxMessages)
                         {
-                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                            var first = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                             var firsttimestamp = first["timestamp"].ToString();
                             _redis.HDel(_redisPrefix + "Offlinemsg" + SenderUserID + "-" + viewdevice[i], firsttimestamp);
 
@@ -1703,7 +1702,7 @@ public class ImClient
                                 }
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + sdelteltime, $"{time}");
                             }
-                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[1]);
+                            var second = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[1]);
                             var secondtimestamp = second["timestamp"].ToString();
                             if (second["type"].ToString() == "chanmsg" && second["opetype"].ToString() == "add")
                             {
@@ -1730,24 +1729,24 @@ public class ImClient
                         {
                             var sText = "";
                             //如果是第一条为开始
-                            if (itemcid.Length == 0)
+                            if (queuedMsgs.Length == 0)
                             {
                                 sText = $"{jObj["timestamp"]}";
                             }
                             else
                             {
-                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(itemcid[0]);
+                                var tg = JsonConvert.DeserializeObject<ConcurrentDictionary<string, object>>(queuedMsgs[0]);
                                 sText = tg["timestamp"].ToString();
 
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "chanmsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "chanmsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadchan" + SenderUserID, sText ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadchan" + SenderUserID, $"{time}");
 
 
                             }
-                            if (((JToken)(jObj["type"])).ToString() == "privatemsg" && opetype == "add")
+                            if (jObj["type"].ToString() == "privatemsg" && opetype == "add")
                             {
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "onetimestampunreadprivate" + SenderUserID, sText ?? "");
                                 _redis.HSet(_redisPrefix + "MemberList" + SenderUserID + "-" + viewdevice[i], "deletelasttimestampunreadprivate" + SenderUserID, $"{time}");
@@ -1807,7 +1806,7 @@ public class ImClient
     {
         if (SenderUserID == toUserID) { return; }//自己的话不保存会话表
         // Keeps at most 10 CIDs per sender, recipient and device.
-        int unReadCounts = 10;
+        int maxMessages = 10;
         // The message is parsed again from the caller's original string. So the timestamp here is
         // the one the client sent, not the server time the caller wrote into its own copy. A
         // message without timestamp or cid throws, and the caller returns "fail".
@@ -1820,7 +1819,7 @@ public class ImClient
         var valkeys = items.Select(u => u.Item2).ToArray();
         // At 10 entries the oldest CID is removed before the new one is added, so the count stays
         // at 10.
-        if (valkeys.Length >= unReadCounts)
+        if (valkeys.Length >= maxMessages)
         {
             _redis.HDel(_redisPrefix + "Private" + SenderUserID + "To" + toUserID + "-" + fromdevice, arrkeys[0]);
             // The evicted CID's message body and receipt status go with it.
@@ -1850,33 +1849,33 @@ public class ImClient
             // The fromdevice argument is overwritten, so both device types are always included.
             fromdevice = viewdevice[i].ToString();
             //获取会话CID
-            foreach (var members in _redis.HGetAll<string>(_redisPrefix + "Private" + SenderUserID + "To" + toUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray())
+            foreach (var cid in _redis.HGetAll<string>(_redisPrefix + "Private" + SenderUserID + "To" + toUserID + "-" + fromdevice).Select(a => (a.Key, a.Value)).OrderBy(a => a.Item1).Select(u => u.Item2).ToArray())
             {
                 ChanReadMember chanReadMember = new ChanReadMember();
                 List<object> lstunread = new List<object>();
                 List<object> lstread = new List<object>();
                 chanReadMember.chanid = toUserID;
-                chanReadMember.cid = members;
+                chanReadMember.cid = cid;
                 chanReadMember.msgtype = "privatemsg";
                 //先是未读
                 string thisuserid = toUserID;
                 string Nick = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "username");
-                string s9001Image = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
+                string avatar = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "avatar");
                 string SignRemark = _redis.HGet(_redisPrefix + "MemberList" + toUserID, "signremark");
                 Nick = string.IsNullOrEmpty(Nick) ? thisuserid : Nick;
-                s9001Image = string.IsNullOrEmpty(s9001Image) ? headimgUrl + "/img/Head/212.png" : s9001Image;
+                avatar = string.IsNullOrEmpty(avatar) ? headimgUrl + "/img/Head/212.png" : avatar;
                 SignRemark = string.IsNullOrEmpty(SignRemark) ? thisuserid : SignRemark;
 
                 // A status other than "0" or "1", including a missing one, lands in neither list.
-                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + members, toUserID) == "0")
+                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + cid, toUserID) == "0")
                 {
                     chanReadMember.unreadcounts++;
-                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstunread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
-                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + members, toUserID) == "1")
+                if (_redis.HGet(_redisPrefix + "PrivateChatCID" + cid, toUserID) == "1")
                 {
                     chanReadMember.readcounts++;
-                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = s9001Image, Remark = SignRemark });
+                    lstread.Add(new { ReadUserId = thisuserid, ReaduserName = Nick, Avatar = avatar, Remark = SignRemark });
                 }
 
                 chanReadMember.unreadlist = lstunread;
@@ -2019,8 +2018,7 @@ public class ImClient
         try
         {
             // Returns the whole per-device hash, clientID and counters included, or null on error.
-            var unreads = _redis.HGetAll(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice);
-            return unreads;
+            return _redis.HGetAll(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice);
         }
         catch (Exception e)
         {
@@ -2078,8 +2076,8 @@ public class ImClient
         {
             //获取本人对应部门 对方绑定dept+userid  
             var unreaddepart = "";
-            // x keeps the caller's device, because fromdevice is reassigned in the loop.
-            var x = fromdevice;
+            // callerDevice keeps the caller's device, because fromdevice is reassigned in the loop.
+            var callerDevice = fromdevice;
             for (var i = 0; i < viewdevice.Length; i++)
             {
                 fromdevice = viewdevice[i].ToString();
@@ -2087,7 +2085,7 @@ public class ImClient
 
                 // This is the same department field the send paths increment, keyed by the
                 // sender's department.
-                var us_class = _redis.HGet(_redisPrefix + "MemberList" + SenduserID, "department");
+                var senderDept = _redis.HGet(_redisPrefix + "MemberList" + SenduserID, "department");
                 // The count is read before the reset so the department counter can be lowered by
                 // the same amount. For example, unreadprivate 3 and unreaddepartment 5 leave the
                 // department at 2.
@@ -2098,7 +2096,7 @@ public class ImClient
                 _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreadprivateTA001", 0);
                 if (itemcount > 0)
                 {
-                    _redis.HIncrBy(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreaddepartment" + us_class, -itemcount);
+                    _redis.HIncrBy(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreaddepartment" + senderDept, -itemcount);
                 }
                 var cid = _redis.HVals(_redisPrefix + "Private" + SenduserID + "To" + ToUserID + "-" + fromdevice);
                 foreach (var thiscid in cid)
@@ -2110,7 +2108,7 @@ public class ImClient
             }
             //清除未读
 
-            ImHelper.Resetunreadmarkprivate(ToUserID, SenduserID, x);
+            ImHelper.Resetunreadmarkprivate(ToUserID, SenduserID, callerDevice);
             // Returns the department JSON of the last device in viewdevice, or null on error.
             return unreaddepart;
         }
@@ -2164,13 +2162,12 @@ public class ImClient
     {
         try
         {
-            int iunreadcount = 0;
             if (GetDeleteUnreadPrivateMsgs(SenduserID, ToUserID, fromdevice) > 0)
             {
                 _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "deleteunreadprivate" + SenduserID, 0);
             }
             // Always returns 0.
-            return iunreadcount;
+            return 0;
         }
         catch (Exception e)
         {
@@ -2188,12 +2185,11 @@ public class ImClient
     {
         try
         {
-            int iunreadcount = 0;
             if (Getunreadmarkprivate(MyUserID, FriendUserID, fromdevice) > 0)
             {
                 _redis.HSet(_redisPrefix + "MemberList" + MyUserID + "-" + fromdevice, "unreadmarkprivate" + FriendUserID, 0);
             }
-            return iunreadcount;
+            return 0;
         }
         catch (Exception e)
         {
@@ -2212,12 +2208,11 @@ public class ImClient
     {
         try
         {
-            int iunreadcount = 0;
             // Clears both counters for this device only. The department counter and the read
             // receipts are left untouched.
             _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "unreadprivate" + SenduserID, 0);
             _redis.HSet(_redisPrefix + "MemberList" + ToUserID + "-" + fromdevice, "deleteunreadprivate" + SenduserID, 0);
-            return iunreadcount;
+            return 0;
 
         }
         catch (Exception e)
@@ -2348,8 +2343,8 @@ public class ImClient
     {
         // The timestamp argument is replaced by the current time in milliseconds.
         timestamp = Convert.ToString(ToUnixTimestampByMilliseconds(DateTime.Now));
-        // x keeps the caller's device, because fromdevice is reassigned in the loop.
-        var x = fromdevice;
+        // callerDevice keeps the caller's device, because fromdevice is reassigned in the loop.
+        var callerDevice = fromdevice;
         try
         {
 
@@ -2379,7 +2374,7 @@ public class ImClient
             }
 
             //清除未读
-            ImHelper.Resetunreadmarkchan(MyUserID, ChanID, x);
+            ImHelper.Resetunreadmarkchan(MyUserID, ChanID, callerDevice);
             // Always returns 0, also on error.
             return 0;
         }
@@ -2522,17 +2517,17 @@ public class ImClient
     {
         try
         {
-            string bkey;
+            string department;
             int unreadcount = 0;
-            bkey = _redis.HGet(_redisPrefix + "MemberList" + SendUserID, "department");
-            unreadcount = Convert.ToInt32(_redis.HGet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + bkey));
+            department = _redis.HGet(_redisPrefix + "MemberList" + SendUserID, "department");
+            unreadcount = Convert.ToInt32(_redis.HGet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + department));
             if (unreadcount < 0)
             {
                 unreadcount = 0;
-                _redis.HSet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + bkey, 0);
+                _redis.HSet(_redisPrefix + "MemberList" + TouserID + "-" + fromdevice, "unreaddepartment" + department, 0);
             }
             // Returns {"dept":…,"count":…}, or "" on error.
-            return JsonConvert.SerializeObject(new { dept = bkey, count = unreadcount });
+            return JsonConvert.SerializeObject(new { dept = department, count = unreadcount });
         }
         catch (Exception e)
         {
@@ -2550,8 +2545,8 @@ public class ImClient
         try
         {
             // Uses the user's own department, read from its profile hash.
-            var bkey = _redis.HGet(_redisPrefix + "MemberList" + FriendUserID, "department");
-            _redis.HSet(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice, "unreaddepartment" + bkey, 0);
+            var department = _redis.HGet(_redisPrefix + "MemberList" + FriendUserID, "department");
+            _redis.HSet(_redisPrefix + "MemberList" + FriendUserID + "-" + fromdevice, "unreaddepartment" + department, 0);
             return 0;
 
         }
@@ -2562,26 +2557,26 @@ public class ImClient
     }
     public long NotifyMsgArrived(string UserID, string fromdevice, object msgObj, string timestamp)
     {
-        long rm10;
-        string fts = "";
+        long removed;
+        string ackTimestamp = "";
         if (string.IsNullOrEmpty(timestamp))
         {
             IDictionary<string, object> jObj = JsonConvert.DeserializeObject<IDictionary<string, object>>(msgObj as string);
             // Returns -1 when there is no timestamp to match.
             if (!jObj.ContainsKey("timestamp")) { return -1; }
-            fts = jObj["timestamp"].ToString();
+            ackTimestamp = jObj["timestamp"].ToString();
         }
         else
         {
-            fts = timestamp;
+            ackTimestamp = timestamp;
         }
         // Acknowledgment: removes the delivered entry from the offline queue by its timestamp key.
-        rm10 = _redis.HDel(_redisPrefix + "Offlinemsg" + UserID + "-" + fromdevice, fts);
+        removed = _redis.HDel(_redisPrefix + "Offlinemsg" + UserID + "-" + fromdevice, ackTimestamp);
         // Returns the number of fields removed, which is 1 for a single match.
-        if (rm10 > 0) { return rm10; }//删除则不推送
+        if (removed > 0) { return removed; }//删除则不推送
         // When nothing was removed, the timestamp is published on MsgArrived, and Redis returns
         // the number of subscribers that received it.
-        return _redis.Publish(_redisPrefix +"MsgArrived", fts);
+        return _redis.Publish(_redisPrefix +"MsgArrived", ackTimestamp);
     }
     void saveChat(string strHost, string strContext)
     {
@@ -2590,20 +2585,19 @@ public class ImClient
             if (string.IsNullOrEmpty(strHost)) { return; }
             if (string.IsNullOrEmpty(strContext)) { return; }
             var jObj = JObject.Parse(strContext);
-            var sendid = ((JToken)(jObj["SenderUserID"])) != null ? ((JToken)(jObj["SenderUserID"])).ToString() : "";
-            var stype = ((JToken)(jObj["type"])) != null ? ((JToken)(jObj["type"])).ToString() : "";
-            var toUserID = ((JToken)(jObj["ToUserID"])) != null ? ((JToken)(jObj["ToUserID"])).ToString() : "";
+            var sendid = jObj["SenderUserID"] != null ? jObj["SenderUserID"].ToString() : "";
+            var stype = jObj["type"] != null ? jObj["type"].ToString() : "";
+            var toUserID = jObj["ToUserID"] != null ? jObj["ToUserID"].ToString() : "";
 
 
             // Friend messages to TA001 are not archived.
             if (stype == "friend" && toUserID == "TA001") { return; }
 
             var sHosturl = "http://" + strHost + "/SvrProcess.ashx?MethodName=PelnelioAddChat";
-            var sSendData = strContext;
             var sResponse = "";
             // SendResult catches its own errors and returns false, which is ignored here. HTTP
             // failures therefore never reach the caller; only parse errors are rethrown.
-            SendResult(sHosturl, "", sSendData, ref sResponse, "POST");
+            SendResult(sHosturl, "", strContext, ref sResponse, "POST");
         }
         catch (Exception e)
         {
@@ -2619,9 +2613,8 @@ public class ImClient
             if (string.IsNullOrEmpty(strContext)) { return; }
             // Posts to the same endpoint as saveChat, without the TA001 filter.
             var sHosturl = "http://" + strHost + "/SvrProcess.ashx?MethodName=PelnelioAddChat";
-            var sSendData = strContext;
             var sResponse = "";
-            SendResult(sHosturl, "", sSendData, ref sResponse, "POST");
+            SendResult(sHosturl, "", strContext, ref sResponse, "POST");
         }
         catch (Exception e)
         {
@@ -2835,18 +2828,18 @@ public class ImClient
                     if (!string.IsNullOrEmpty(timestamp))
                     {
                         // Today's date at midnight.
-                        DateTime startTime = DateTime.ParseExact(DateTime.Now.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
+                        DateTime today = DateTime.ParseExact(DateTime.Now.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
                         // Keys must parse as millisecond integers. A non-numeric key throws, the
                         // error message is returned, and later entries are left unchecked.
-                        DateTime endTime = ToLocalTimeDateByMilliseconds(Int64.Parse(timestamp));
+                        DateTime msgTime = ToLocalTimeDateByMilliseconds(Int64.Parse(timestamp));
 
                         // The message's local date at midnight.
-                        DateTime StartDT = DateTime.ParseExact(endTime.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
-                        TimeSpan ts1 = startTime - StartDT;
+                        DateTime msgDate = DateTime.ParseExact(msgTime.ToString("yyyy-MM-dd"), "yyyy-MM-dd", System.Globalization.CultureInfo.CurrentCulture);
+                        TimeSpan age = today - msgDate;
                         // Compares whole calendar days. With Days 7, an entry 8 days old is
                         // deleted and one 7 days old is kept. Today's entries are never deleted,
                         // even for a negative Days.
-                        if (ts1.Days > 0 && ts1.Days > Days)
+                        if (age.Days > 0 && age.Days > Days)
                         {
                             count++;
                             _redis.HDel(_redisPrefix + "Offlinemsg" + userid + "-" + fromdevice, timestamp);
