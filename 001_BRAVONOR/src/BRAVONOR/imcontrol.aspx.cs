@@ -13,18 +13,12 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using MySql.Data.MySqlClient;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Management;
-using System.Windows.Forms;
-using System.Web;
 using System.Web.Services;
 using Newtonsoft.Json;
-using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Google.Protobuf;
-using Google.Protobuf.WellKnownTypes;
 using System.Net.Http.Headers;
 
 namespace BRAVONOR
