@@ -461,13 +461,13 @@ namespace BRAVONOR
             }
             try
             {
-                string senduserid = "";
+                string senderNick = "";
                 string fromdevice = "1";
                 string opertype = "add";
                 string newcid = "";
                 string timestamp = "";
                 string strUrl = "";
-                string ff = "";
+                string senderLogname = "";
                 if (String.IsNullOrEmpty(parwebsocketid))
                 {
                     Initialization();
@@ -482,31 +482,31 @@ namespace BRAVONOR
 
                 strUrl = "http://" + this.Request.Url.Host + ":" + this.Request.Url.Port + "/imcontrol.aspx?cmd=send-privatemsg&fromdevicetype=2 ";
 
-                ff = sendLogname.Trim();
+                senderLogname = sendLogname.Trim();
                 //忽略大小写
                 if (String.IsNullOrEmpty(sendusername))
                 {
-                    string ff1 = ff.ToUpper();
+                    string logNameUpper = senderLogname.ToUpper();
                     string sql1 = "select * from tbl_user where UPPER(logname) = @LogNameUpper";
 
                     MySqlParameter[] parameters11 = {
-                            new MySqlParameter("@LogNameUpper",ff1)
+                            new MySqlParameter("@LogNameUpper",logNameUpper)
                     };
                     var ds1 = MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, sql1, parameters11);
                     if (ds1 != null && ds1.Tables.Count > 0 && ds1.Tables[0].Rows.Count > 0)
                     {
-                        senduserid = ds1.Tables[0].Rows[0]["name"].ToString().Trim();
+                        senderNick = ds1.Tables[0].Rows[0]["name"].ToString().Trim();
                     }
                 }
                 else
                 {
-                    senduserid = sendusername;
+                    senderNick = sendusername;
                 }
                 string opstate = "";
                 if (string.IsNullOrEmpty(parwebsocketid))
                 {
 
-                    opstate = setredis(ff);
+                    opstate = setredis(senderLogname);
 
                 }
                 if (!String.IsNullOrEmpty(opstate))
@@ -518,7 +518,7 @@ namespace BRAVONOR
                         IDictionary<string, object> reusltobj = serializer.DeserializeObject(opstate) as IDictionary<string, object>;
                         websocketId = reusltobj["websocketId"].ToString();
                         WebSocketManager.EnsureConnected(reusltobj["server"].ToString(), websocketId);
-                        joinChan(websocketId, ff);
+                        joinChan(websocketId, senderLogname);
                     }
                     catch (Exception be)
                     {
@@ -538,12 +538,12 @@ namespace BRAVONOR
                     string parame = "";
                     if (type == "")
                     {
-                        parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senduserid) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
+                        parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(senderLogname) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(senderLogname) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senderNick) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
 
                     }
                     else if (type == "seat")
                     {
-                        parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senduserid) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
+                        parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(senderLogname) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(senderLogname) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senderNick) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\",\"IsSeat\":\"" + type + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
 
                     }
                     MyAccess.WriteLog("sendmsg.aspx-->sendprivatemsg-->parame:", parame, "Client");
@@ -566,36 +566,36 @@ namespace BRAVONOR
             try
             {
                 string websocketId = "";
-                string senduserid = "";
+                string senderNick = "";
                 string fromdevice = "1";
                 string opertype = "add";
                 string newcid = "";
                 string timestamp = "";
                 string strUrl = "";
-                string ff = "";
+                string senderLogname = "";
                 newcid = "af" + Guid.NewGuid().ToString();
                 timestamp = BRAVONOR.Common.Com.DateTimeToLongTimeStamp(DateTime.Now).ToString();
 
                 strUrl = "http://" + this.Request.Url.Host + ":" + this.Request.Url.Port + "/imcontrol.aspx?cmd=send-privatemsg&fromdevicetype=2 ";
 
-                ff = sendLogname.Trim();
+                senderLogname = sendLogname.Trim();
                 //忽略大小写
 
                 if (String.IsNullOrEmpty(sendusername))
                 {
                     string sql1 = "select * from  tbl_user where  UPPER(logname)= @LogNameUpper ";
                     MySqlParameter[] parameters1 = {
-                            new MySqlParameter("@LogNameUpper", ff.ToUpper())
+                            new MySqlParameter("@LogNameUpper", senderLogname.ToUpper())
                     };
                     var ds1 = MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, sql1, parameters1);
                     if (ds1 != null && ds1.Tables.Count > 0 && ds1.Tables[0].Rows.Count > 0)
                     {
-                        senduserid = ds1.Tables[0].Rows[0]["name"].ToString().Trim();
+                        senderNick = ds1.Tables[0].Rows[0]["name"].ToString().Trim();
                     }
                 }
                 else
                 {
-                    senduserid = sendusername;
+                    senderNick = sendusername;
                 }
 
                 websocketId = parwebsocketid;
@@ -603,7 +603,7 @@ namespace BRAVONOR
                 {
                     string parame = "";
 
-                    parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(ff) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senduserid) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
+                    parame = "{\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(senderLogname) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"message\":{\"type\":\"privatemsg\",\"sender\":\"" + HttpUtility.JavaScriptStringEncode(websocketId) + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(senderLogname) + "\",\"senderNick\":\"" + HttpUtility.JavaScriptStringEncode(senderNick) + "\",\"ToUserID\":\"" + HttpUtility.JavaScriptStringEncode(toUserID) + "\",\"chan\":\"" + HttpUtility.JavaScriptStringEncode(chan) + "\",\"timestamp\":" + timestamp + ",\"fromdevice\":\"" + fromdevice + "\",\"msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\"},\"cid\":\"" + HttpUtility.JavaScriptStringEncode(newcid) + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"},\"fromdevice\":\"" + fromdevice + "\",\"opetype\":\"" + opertype + "\",\"thirdpartyType\":\"EP\"}";
 
 
                     result = HttpUtils.HttpUtils.Post(strUrl, parame, 10000);
@@ -701,10 +701,10 @@ namespace BRAVONOR
         }
         private void deleteRedis()
         {
-            int number1 = 0;//到期天数
-            int number2 = 20; ;
-            int number3 = 20;
-            int number4 = 0;//移动端到期天数
+            int pcDays = 0;//到期天数
+            int pcNumber = 20; ;
+            int appNumber = 20;
+            int appDays = 0;//移动端到期天数
 
             ImHelper.Initialization("");
 
@@ -712,10 +712,10 @@ namespace BRAVONOR
             DataSet ds3 = MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, sql3);
             if (ds3 != null && ds3.Tables.Count > 0 && ds3.Tables[0].Rows.Count > 0)
             {
-                number1 = Convert.ToInt32(ds3.Tables[0].Rows[0]["day_pc"].ToString());
-                number2 = Convert.ToInt32(ds3.Tables[0].Rows[0]["number_pc"].ToString());
-                number4 = Convert.ToInt32(ds3.Tables[0].Rows[0]["day_app"].ToString());
-                number3 = Convert.ToInt32(ds3.Tables[0].Rows[0]["number_app"].ToString());
+                pcDays = Convert.ToInt32(ds3.Tables[0].Rows[0]["day_pc"].ToString());
+                pcNumber = Convert.ToInt32(ds3.Tables[0].Rows[0]["number_pc"].ToString());
+                appDays = Convert.ToInt32(ds3.Tables[0].Rows[0]["day_app"].ToString());
+                appNumber = Convert.ToInt32(ds3.Tables[0].Rows[0]["number_app"].ToString());
             }
             string sql4 = "select id,logname,EnterID,state from tbl_user order by id asc";
 
@@ -732,8 +732,8 @@ namespace BRAVONOR
                         string sessionname = dr["logname"].ToString();
                         if (!String.IsNullOrEmpty(sessionname))
                         {
-                            ImHelper.DeleteRedisExpireData(sessionname.Trim(), "1", number1, number2);//删除pc端
-                            ImHelper.DeleteRedisExpireData(sessionname.Trim(), "2", number4, number3);//删除移动端
+                            ImHelper.DeleteRedisExpireData(sessionname.Trim(), "1", pcDays, pcNumber);//删除pc端
+                            ImHelper.DeleteRedisExpireData(sessionname.Trim(), "2", appDays, appNumber);//删除移动端
                         }
                     }
                 }
