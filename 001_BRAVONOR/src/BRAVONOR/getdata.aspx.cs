@@ -25,10 +25,10 @@ namespace BRAVONOR
             string strSql = "select * from tbl_channelbind where Userid = @logname";
             DataTable dt = MyEnum.DBDB.ExecuteQuery(CommandType.Text, strSql, new MySqlParameter("@logname", logname)).Tables[0];
 
-            string straudiantel = "";
-            int Trunks = 0;
-            string str_Udafeldsaudiantel = "";
-            int isok = 0;
+            string trunkNumbers = "";
+            int existingIndex = 0;
+            string roamTrunkNumbers = "";
+            int trunkCount = 0;
             string sql = "";
             string sql2 = "";
             string strRoamTrunks = "";
@@ -54,18 +54,18 @@ namespace BRAVONOR
                     .Where(r => !r.IsNull("TrunksType") && Convert.ToInt32(r["TrunksType"]) != 3)
                     .ToArray())
                 {
-                    if (!duplicateCheck.TryGetValue(r["no"].ToString(), out Trunks))
+                    if (!duplicateCheck.TryGetValue(r["no"].ToString(), out existingIndex))
                     {
-                        straudiantel += r["no"].ToString() + ",";
-                        duplicateCheck.Add(r["no"].ToString(), isok);
-                        isok++;
+                        trunkNumbers += r["no"].ToString() + ",";
+                        duplicateCheck.Add(r["no"].ToString(), trunkCount);
+                        trunkCount++;
                     }
                 }
             }
 
-            if (straudiantel.Length > 0)
+            if (trunkNumbers.Length > 0)
             {
-                straudiantel = straudiantel.Substring(0, straudiantel.Length - 1);
+                trunkNumbers = trunkNumbers.Substring(0, trunkNumbers.Length - 1);
                 sql = ",Trunks";
                 sql2 = ",@trunks";
             }
@@ -78,13 +78,13 @@ namespace BRAVONOR
                     .Where(r => !r.IsNull("TrunksType") && Convert.ToInt32(r["TrunksType"]) == 3)
                     .ToArray())
                 {
-                    str_Udafeldsaudiantel += r["no"].ToString() + ",";
+                    roamTrunkNumbers += r["no"].ToString() + ",";
                 }
             }
 
-            if (str_Udafeldsaudiantel.Length > 0)
+            if (roamTrunkNumbers.Length > 0)
             {
-                str_Udafeldsaudiantel = str_Udafeldsaudiantel.Substring(0, str_Udafeldsaudiantel.Length - 1);
+                roamTrunkNumbers = roamTrunkNumbers.Substring(0, roamTrunkNumbers.Length - 1);
                 strRoamTrunks = ",RoamTrunks";
                 strRoamTrunks2 = ",@roamtrunks";
             }
@@ -109,7 +109,7 @@ namespace BRAVONOR
                 )";
 
 
-            int a = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, inserttask,
+            int taskRows = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, inserttask,
                 new MySqlParameter("@enterid", enterid),
                 new MySqlParameter("@taskname", taskname),
                 new MySqlParameter("@startTimeVal", MySqlDbType.VarChar) { Value = "00:01" },
@@ -117,12 +117,12 @@ namespace BRAVONOR
                 new MySqlParameter("@picksort", picksort),
                 new MySqlParameter("@logname", logname),
                 new MySqlParameter("@strguid", strguid),
-                new MySqlParameter("@trunks", straudiantel),
-                new MySqlParameter("@roamtrunks", str_Udafeldsaudiantel));
+                new MySqlParameter("@trunks", trunkNumbers),
+                new MySqlParameter("@roamtrunks", roamTrunkNumbers));
 
             // The detail and user rows are written only when the task insert reports affected
             // rows. The method returns true whether or not that happened.
-            if (a > 0)
+            if (taskRows > 0)
             {
                 // The new task's id is read back through the Rowid written above. If no row
                 // matches, taskid stays "0" and the detail and user rows are inserted with TaskID
@@ -169,8 +169,8 @@ namespace BRAVONOR
 
                 
 
-                string sql55555 = "update tbl_autodialtaskdetail set Khname=FROM_BASE64(Khname) where Rowid=@strguid and Khname=@khname and FROM_BASE64(Khname)!=''";
-                MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql55555, new MySqlParameter("@strguid", strguid), new MySqlParameter("@khname", khname));
+                string decodeKhnameSql = "update tbl_autodialtaskdetail set Khname=FROM_BASE64(Khname) where Rowid=@strguid and Khname=@khname and FROM_BASE64(Khname)!=''";
+                MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, decodeKhnameSql, new MySqlParameter("@strguid", strguid), new MySqlParameter("@khname", khname));
             }
             return true;
         }
