@@ -305,8 +305,7 @@ namespace BRAVONOR
             // Marks every order notice as handled (status 1), and returns the number of rows
             // changed.
             string strsql = "update tbl_ordernotice set `status`=1 where 1=1 ";
-            int i = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, strsql);
-            return i;
+            return MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, strsql);
         }
 
         public int SendSMSInfo(string phone, string content, string logname)
@@ -599,7 +598,6 @@ namespace BRAVONOR
             string functionsinfo = "";
             string rightsinfo = "";
             string namequanxian = "";
-            string sendtophone = "";
             string localuserid;
 
             localuserid = "";
@@ -626,7 +624,6 @@ namespace BRAVONOR
                 functionsinfo = ds1.Tables[0].Rows[0]["functions"].ToString().Trim();
                 rightsinfo = ds1.Tables[0].Rows[0]["rights"].ToString().Trim();
                 namequanxian = ds1.Tables[0].Rows[0]["name"].ToString().Trim();
-                sendtophone = namequanxian;
             }
 
 
@@ -655,12 +652,11 @@ namespace BRAVONOR
 
             if (!string.IsNullOrEmpty(strsaleuserid) || !string.IsNullOrEmpty(strseat))
             {
-                string refinestr = strvisitorname;
                 String islocalwrite = "";
                 // This "own calls only" rule applies only when the call has no visitor name yet
                 // and a name is being supplied. It needs LinManPower to be at least 11 characters,
                 // with position 9 at "0" or "1" and position 10 at "0".
-                if (string.IsNullOrEmpty(refinestr) && !string.IsNullOrEmpty(name))
+                if (string.IsNullOrEmpty(strvisitorname) && !string.IsNullOrEmpty(name))
                 {
                     if (strLinManPower.Length > 10)
                     {
@@ -721,7 +717,7 @@ namespace BRAVONOR
                     }
                     // A display name containing "管理员" is exempt from this edit block and from the
                     // one for contacts owned by others.
-                    if (strLinManPower.Length > 10 && strLinManPower.Substring(1, 1) == "2" && bid != "0" && userid.Trim() == localuserid.Trim() && sendtophone.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
+                    if (strLinManPower.Length > 10 && strLinManPower.Substring(1, 1) == "2" && bid != "0" && userid.Trim() == localuserid.Trim() && namequanxian.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
                     {
                         json = "归属本人禁止编辑";
                         return json;
@@ -732,7 +728,7 @@ namespace BRAVONOR
                         json = "归属它人禁止添加";
                         return json;
                     }
-                    if (LinManPower2.Length == 3 && LinManPower2.Substring(1, 1) == "1" && bid != "0" && userid.Trim() != localuserid.Trim() && sendtophone.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
+                    if (LinManPower2.Length == 3 && LinManPower2.Substring(1, 1) == "1" && bid != "0" && userid.Trim() != localuserid.Trim() && namequanxian.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
                     {
                         json = "归属它人禁止编辑";
                         return json;
