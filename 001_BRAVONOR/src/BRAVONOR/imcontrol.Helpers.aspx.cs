@@ -39,8 +39,6 @@ namespace BRAVONOR
         public string transferupdateallocationuserid(string openid, string allocationuserid,string cid,string tfromdevicetype,string tlogname)
         {
             string shareusers = "";//share_user
-            string templogname = "";
-            templogname = tlogname;
             try
             {
                 string sql = "UPDATE tbl_wxuser SET allocationuserid = @allocationuserid WHERE openid = @openid";
@@ -80,7 +78,7 @@ namespace BRAVONOR
                 strSql1.Append(" FROM tbl_enterchatlist t1 WHERE    t1.type = 0 AND ( (t1.Userid = @templogname AND t1.Userid1=@openid AND t1.status =0) OR (t1.Userid = @openid AND t1.Userid1=@templogname AND t1.status in(0,2))) ORDER BY t1.chattimestamp desc limit 0,30 ");
                 MySqlParameter[] parameters1 = {
                     new MySqlParameter("@cid", MySqlDbType.VarChar,100) {Value = cid},
-                    new MySqlParameter("@templogname", MySqlDbType.VarChar,100) {Value = templogname},
+                    new MySqlParameter("@templogname", MySqlDbType.VarChar,100) {Value = tlogname},
                     new MySqlParameter("@openid", MySqlDbType.VarChar,100) {Value = openid}
                 };
                 MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, strSql1.ToString(), parameters1);
