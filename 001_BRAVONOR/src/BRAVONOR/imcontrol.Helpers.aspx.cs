@@ -647,7 +647,7 @@ namespace BRAVONOR
         /// <returns></returns>
         public string HttpDownload(string Path, string cid, string enterID, string SenderUserID, string SenderEnterID, string ToUserID)
         {
-            string downloadurl = "";
+            string cloudUserCount = "";
             try
             {
                 string str = "select count(1) as cc from tbl_user where cloudlogname = @SenderUserID or cloudlogname = @ToUserID";
@@ -658,10 +658,10 @@ namespace BRAVONOR
                 DataSet ds = MyEnum.DBDB.ExecuteQuery(CommandType.Text, str, para);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
-                    downloadurl = (ds.Tables[0].Rows[0]["cc"]).ToString();
+                    cloudUserCount = (ds.Tables[0].Rows[0]["cc"]).ToString();
                 }
                 //如果坐席内网均在云端，直接HttpcloudDownload
-                if (downloadurl == "2")
+                if (cloudUserCount == "2")
                 {
                     return HttpcloudDownload(Path, cid, enterID, SenderUserID, SenderEnterID, ToUserID);//云下载
                 }
@@ -682,8 +682,8 @@ namespace BRAVONOR
             string url = "";
             string localpath = "";
             string httppath = "";
-            string localdirpath = "";
-            string localfilename = "";
+            string fileName = "";
+            string fileKind = "";
             string originalurl = "";
             string localservelocalpath = "";
             string video_poster = "";
@@ -708,7 +708,7 @@ namespace BRAVONOR
                     Path = Regex.Replace(Path, "(^img\\[)|(\\]$)", "");
                     Path = Path.Replace("../../../..", "");
                     httppath = "upload/image";
-                    localfilename = "image";
+                    fileKind = "image";
                 }
                 else if (Path.Contains("upload/file"))
                 {
@@ -719,21 +719,21 @@ namespace BRAVONOR
                     Path = Regex.Replace(Regex.Replace(Path, "(^file\\()|(\\)$)", ""), "\\)\\[([\\s\\S]*?)\\]", "");
                     Path = Path.Replace("../../../..", "");
                     httppath = "upload/file";
-                    localfilename = "file";
+                    fileKind = "file";
                 }
                 else if (Path.Contains("upload/audio"))
                 {
                     Path = Regex.Replace(Path, "(^audio\\[)|(\\]$)", "");
                     Path = Path.Replace("../../../..", "");
                     httppath = "upload/audio";
-                    localfilename = "audio";
+                    fileKind = "audio";
                 }
                 else if (Path.Contains("upload/video"))
                 {
                     Path = Regex.Replace(Path, "(^video\\[)|(\\]$)", "");
                     Path = Path.Replace("../../../..", "");
                     httppath = "upload/video";
-                    localfilename = "video";
+                    fileKind = "video";
                     string fileExtension = System.IO.Path.GetExtension(Path);
                     // The poster is the video path with its extension swapped for .jpg. For
                     // example, "/upload/video/a.mp4" gives "/upload/video/a.jpg".
@@ -754,7 +754,7 @@ namespace BRAVONOR
                     Path = Regex.Replace(Path, "(^img\\[)|(\\]$)", "");
                     Path = Path.Replace("../../../..", "");
                     httppath = "upload/screenshot";
-                    localfilename = "image";
+                    fileKind = "image";
                 }
                 else
                 {
@@ -772,11 +772,11 @@ namespace BRAVONOR
                 // the URL uses.
                 if (fileurl.IndexOf("\\") > -1)
                 {
-                    localdirpath = fileurl.Substring(fileurl.LastIndexOf("\\") + 1);
+                    fileName = fileurl.Substring(fileurl.LastIndexOf("\\") + 1);
                 }
                 else
                 {
-                    localdirpath = fileurl.Substring(fileurl.LastIndexOf("/") + 1);
+                    fileName = fileurl.Substring(fileurl.LastIndexOf("/") + 1);
                 }
                 if (!localpath.EndsWith("/") && !localpath.EndsWith("\\"))
                 {
@@ -789,7 +789,7 @@ namespace BRAVONOR
                 }
 
                 string localfolder = localpath;
-                localpath += localdirpath;
+                localpath += fileName;
                 // The name came from message content, so the joined path must still resolve inside
                 // the target folder before anything is written.
                 if (!IsPathInFolder(localpath, localfolder))
@@ -797,7 +797,7 @@ namespace BRAVONOR
                     return "fail";
                 }
 
-                if (localfilename == "image")//原图及缩略图(或原图)
+                if (fileKind == "image")//原图及缩略图(或原图)
                 {
                     // The original is saved beside the thumbnail under the unprefixed name.
                     // Without the prefix, both downloads go to the same file.
@@ -813,10 +813,10 @@ namespace BRAVONOR
                     // The thumbnail or plain file is fetched first. A failure here or in either
                     // follow-up download returns "fail", and files already written stay on disk.
                     client.DownloadFile(fileurl, localpath);//原文件(或缩略图)
-                    if (localfilename == "image")//原文件(或缩略图)
+                    if (fileKind == "image")//原文件(或缩略图)
                         client.DownloadFile(originalurl, localservelocalpath);//原文件
                     //视频截图只有上传缩略图，截图不原图
-                    else if (localfilename == "video" && !String.IsNullOrEmpty(video_poster))
+                    else if (fileKind == "video" && !String.IsNullOrEmpty(video_poster))
                         client.DownloadFile(video_poster, video_poster_local);//视频截图
                 }
                 catch (Exception ex)
@@ -867,14 +867,14 @@ namespace BRAVONOR
                 // does not insert the same messages again.
                 if (ds1 != null && ds1.Tables.Count > 0 && ds1.Tables[0].Rows.Count == 0)
                 {
-                    string asd = BRAVONOR.Common.Com.getChatInApplicationprogram("webapi");
+                    string webApiApp = BRAVONOR.Common.Com.getChatInApplicationprogram("webapi");
                     string testRequestJson = "{\"cid\":\"" + cid + "\"}";
-                    string asdss = url + "/" + asd;
+                    string webApiUrl = url + "/" + webApiApp;
                     //获取坐席信息
 
                     string send_content = BRAVONOR.HttpUtils.HttpUtils.Post("http://192.168.1.195:8091/WebApi" + "/SvrProcess.ashx?MethodName=getEnterchatlistbycid", testRequestJson, 10000);
-                    var array = BRAVONOR.Common.Com.ToDataTable1(send_content);
-                    foreach (DataRow Row in array.Rows)
+                    var chatTable = BRAVONOR.Common.Com.ToDataTable1(send_content);
+                    foreach (DataRow Row in chatTable.Rows)
                     {
                         insertSql = "insert into tbl_enterchatlist(EnterID,Type,MsgType,Userid,Userid1,Content,Fontcss";
                         insertSql += ",Chattime,LogDate,VoiceTime,SendTime,groupid,status,fromdevice,cid,chattimestamp";
