@@ -186,8 +186,8 @@ namespace BRAVONOR
                 phone = DesDecrypt(Regex.Replace(phone, " ", "+"), GetKeyMd5Hash(phonekey));
 
             string result = "-1";
-            string kq = phone.ToString();
-            string[] num = kq.Split(',');
+            string phoneList = phone.ToString();
+            string[] num = phoneList.Split(',');
             try
             {
                 if (phone.Length == 3)
@@ -463,13 +463,13 @@ namespace BRAVONOR
 
         public static String DesDecrypt(String toDecrypt, Byte[] privateKey)
         {
-            Byte[] toEncryptArray = Convert.FromBase64String(toDecrypt);
+            Byte[] toDecryptArray = Convert.FromBase64String(toDecrypt);
             TripleDESCryptoServiceProvider txDES = new TripleDESCryptoServiceProvider();
             txDES.Key = privateKey;
             txDES.Mode = CipherMode.ECB;
             txDES.Padding = PaddingMode.PKCS7;
             ICryptoTransform cTransform = txDES.CreateDecryptor();
-            Byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            Byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
             txDES.Clear();
             return UTF8Encoding.UTF8.GetString(resultArray);
         }
