@@ -246,16 +246,14 @@ namespace BRAVONOR
                 {
                     // Rotation is applied after drawing, so a 90 or 270 degree EXIF turn swaps the
                     // saved width and height.
-                    var getimgRotate1 = getimgRotate(originalImagePath);
-                    bitmap.RotateFlip(getimgRotate1);
+                    bitmap.RotateFlip(getimgRotate(originalImagePath));
 
                     bitmap.Save(thumbnailPath, jpegICIinfo, ep);
                 }
 
                 else
                 {//其他格式按原图片格式保存
-                    var getimgRotate1 = getimgRotate(originalImagePath);
-                    bitmap.RotateFlip(getimgRotate1);
+                    bitmap.RotateFlip(getimgRotate(originalImagePath));
                     bitmap.Save(thumbnailPath, imageFormat);
                 }
 
@@ -458,8 +456,7 @@ namespace BRAVONOR
                     ImageHeight = Convert.ToInt32(MyImage.Height * Percent);
                     using (System.Drawing.Image MyCreatedImage = MyImage.GetThumbnailImage(ImageWidth, ImageHeight, Callback, System.IntPtr.Zero))
                     {
-                        var getimgRotate1 = getimgRotate(ImageFileName);
-                        MyCreatedImage.RotateFlip(getimgRotate1);
+                        MyCreatedImage.RotateFlip(getimgRotate(ImageFileName));
                         // The result is always saved as JPEG, whatever the source format.
                         MyCreatedImage.Save(targetFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
                     }
