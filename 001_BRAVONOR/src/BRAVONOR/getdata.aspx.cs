@@ -25,10 +25,10 @@ namespace BRAVONOR
             string strSql = "select * from tbl_channelbind where Userid = @logname";
             DataTable dt = MyEnum.DBDB.ExecuteQuery(CommandType.Text, strSql, new MySqlParameter("@logname", logname)).Tables[0];
 
-            string straudiantel = "";
-            int Trunks = 0;
-            string str_Udafeldsaudiantel = "";
-            int isok = 0;
+            string trunkNumbers = "";
+            int existingIndex = 0;
+            string roamTrunkNumbers = "";
+            int trunkCount = 0;
             string sql = "";
             string sql2 = "";
             string strRoamTrunks = "";
@@ -54,18 +54,18 @@ namespace BRAVONOR
                     .Where(r => !r.IsNull("TrunksType") && Convert.ToInt32(r["TrunksType"]) != 3)
                     .ToArray())
                 {
-                    if (!duplicateCheck.TryGetValue(r["no"].ToString(), out Trunks))
+                    if (!duplicateCheck.TryGetValue(r["no"].ToString(), out existingIndex))
                     {
-                        straudiantel += r["no"].ToString() + ",";
-                        duplicateCheck.Add(r["no"].ToString(), isok);
-                        isok++;
+                        trunkNumbers += r["no"].ToString() + ",";
+                        duplicateCheck.Add(r["no"].ToString(), trunkCount);
+                        trunkCount++;
                     }
                 }
             }
 
-            if (straudiantel.Length > 0)
+            if (trunkNumbers.Length > 0)
             {
-                straudiantel = straudiantel.Substring(0, straudiantel.Length - 1);
+                trunkNumbers = trunkNumbers.Substring(0, trunkNumbers.Length - 1);
                 sql = ",Trunks";
                 sql2 = ",@trunks";
             }
@@ -78,13 +78,13 @@ namespace BRAVONOR
                     .Where(r => !r.IsNull("TrunksType") && Convert.ToInt32(r["TrunksType"]) == 3)
                     .ToArray())
                 {
-                    str_Udafeldsaudiantel += r["no"].ToString() + ",";
+                    roamTrunkNumbers += r["no"].ToString() + ",";
                 }
             }
 
-            if (str_Udafeldsaudiantel.Length > 0)
+            if (roamTrunkNumbers.Length > 0)
             {
-                str_Udafeldsaudiantel = str_Udafeldsaudiantel.Substring(0, str_Udafeldsaudiantel.Length - 1);
+                roamTrunkNumbers = roamTrunkNumbers.Substring(0, roamTrunkNumbers.Length - 1);
                 strRoamTrunks = ",RoamTrunks";
                 strRoamTrunks2 = ",@roamtrunks";
             }
@@ -109,7 +109,7 @@ namespace BRAVONOR
                 )";
 
 
-            int a = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, inserttask,
+            int taskRows = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, inserttask,
                 new MySqlParameter("@enterid", enterid),
                 new MySqlParameter("@taskname", taskname),
                 new MySqlParameter("@startTimeVal", MySqlDbType.VarChar) { Value = "00:01" },
@@ -117,12 +117,12 @@ namespace BRAVONOR
                 new MySqlParameter("@picksort", picksort),
                 new MySqlParameter("@logname", logname),
                 new MySqlParameter("@strguid", strguid),
-                new MySqlParameter("@trunks", straudiantel),
-                new MySqlParameter("@roamtrunks", str_Udafeldsaudiantel));
+                new MySqlParameter("@trunks", trunkNumbers),
+                new MySqlParameter("@roamtrunks", roamTrunkNumbers));
 
             // The detail and user rows are written only when the task insert reports affected
             // rows. The method returns true whether or not that happened.
-            if (a > 0)
+            if (taskRows > 0)
             {
                 // The new task's id is read back through the Rowid written above. If no row
                 // matches, taskid stays "0" and the detail and user rows are inserted with TaskID
@@ -169,8 +169,8 @@ namespace BRAVONOR
 
                 
 
-                string sql55555 = "update tbl_autodialtaskdetail set Khname=FROM_BASE64(Khname) where Rowid=@strguid and Khname=@khname and FROM_BASE64(Khname)!=''";
-                MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql55555, new MySqlParameter("@strguid", strguid), new MySqlParameter("@khname", khname));
+                string decodeKhnameSql = "update tbl_autodialtaskdetail set Khname=FROM_BASE64(Khname) where Rowid=@strguid and Khname=@khname and FROM_BASE64(Khname)!=''";
+                MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, decodeKhnameSql, new MySqlParameter("@strguid", strguid), new MySqlParameter("@khname", khname));
             }
             return true;
         }
@@ -305,8 +305,7 @@ namespace BRAVONOR
             // Marks every order notice as handled (status 1), and returns the number of rows
             // changed.
             string strsql = "update tbl_ordernotice set `status`=1 where 1=1 ";
-            int i = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, strsql);
-            return i;
+            return MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, strsql);
         }
 
         public int SendSMSInfo(string phone, string content, string logname)
@@ -599,7 +598,6 @@ namespace BRAVONOR
             string functionsinfo = "";
             string rightsinfo = "";
             string namequanxian = "";
-            string sendtophone = "";
             string localuserid;
 
             localuserid = "";
@@ -626,7 +624,6 @@ namespace BRAVONOR
                 functionsinfo = ds1.Tables[0].Rows[0]["functions"].ToString().Trim();
                 rightsinfo = ds1.Tables[0].Rows[0]["rights"].ToString().Trim();
                 namequanxian = ds1.Tables[0].Rows[0]["name"].ToString().Trim();
-                sendtophone = namequanxian;
             }
 
 
@@ -655,12 +652,11 @@ namespace BRAVONOR
 
             if (!string.IsNullOrEmpty(strsaleuserid) || !string.IsNullOrEmpty(strseat))
             {
-                string refinestr = strvisitorname;
                 String islocalwrite = "";
                 // This "own calls only" rule applies only when the call has no visitor name yet
                 // and a name is being supplied. It needs LinManPower to be at least 11 characters,
                 // with position 9 at "0" or "1" and position 10 at "0".
-                if (string.IsNullOrEmpty(refinestr) && !string.IsNullOrEmpty(name))
+                if (string.IsNullOrEmpty(strvisitorname) && !string.IsNullOrEmpty(name))
                 {
                     if (strLinManPower.Length > 10)
                     {
@@ -721,7 +717,7 @@ namespace BRAVONOR
                     }
                     // A display name containing "管理员" is exempt from this edit block and from the
                     // one for contacts owned by others.
-                    if (strLinManPower.Length > 10 && strLinManPower.Substring(1, 1) == "2" && bid != "0" && userid.Trim() == localuserid.Trim() && sendtophone.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
+                    if (strLinManPower.Length > 10 && strLinManPower.Substring(1, 1) == "2" && bid != "0" && userid.Trim() == localuserid.Trim() && namequanxian.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
                     {
                         json = "归属本人禁止编辑";
                         return json;
@@ -732,7 +728,7 @@ namespace BRAVONOR
                         json = "归属它人禁止添加";
                         return json;
                     }
-                    if (LinManPower2.Length == 3 && LinManPower2.Substring(1, 1) == "1" && bid != "0" && userid.Trim() != localuserid.Trim() && sendtophone.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
+                    if (LinManPower2.Length == 3 && LinManPower2.Substring(1, 1) == "1" && bid != "0" && userid.Trim() != localuserid.Trim() && namequanxian.IndexOf("管理员") < 0)//只有查看权限 没有编辑权限
                     {
                         json = "归属它人禁止编辑";
                         return json;
