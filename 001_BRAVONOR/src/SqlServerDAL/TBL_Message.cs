@@ -33,8 +33,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_IP", DbType.String,model.IP),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_VistorCity", DbType.String,model.VistorCity)};
 			// The helper's result is returned unchanged, with no check added here.
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_Message_Add", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_Message_Add", parameters);
 		}
 		#endregion
 	}

@@ -25,8 +25,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Department", DbType.AnsiString,model.Department),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Extension", DbType.AnsiString,model.Extension),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_State", DbType.AnsiString,model.State)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_User_Add", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_User_Add", parameters);
 		}
 		/// <summary>
 		/// 更新一条数据
@@ -42,8 +41,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Department", DbType.AnsiString,model.Department),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Extension", DbType.AnsiString,model.Extension),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Id", DbType.Int32,model.Id)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_User_Update", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_User_Update", parameters);
 		}
 		
 		/// <summary>
@@ -53,8 +51,7 @@ namespace SqlServerDAL
 		{
 			DbParameter[] parameters = {
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Id", DbType.Int32,Id)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_User_Delete", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_TBL_User_Delete", parameters);
 		}
 		#endregion
 		

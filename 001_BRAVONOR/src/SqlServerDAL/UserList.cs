@@ -24,8 +24,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_PersonInfo", DbType.String,model.PersonInfo),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Company", DbType.AnsiString,model.Company),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_WebSite", DbType.AnsiString,model.WebSite)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_UserList_Add", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_UserList_Add", parameters);
 		}
 		/// <summary>
 		/// 更新一条数据
@@ -41,8 +40,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Company", DbType.AnsiString,model.Company),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_WebSite", DbType.AnsiString,model.WebSite),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_ID", DbType.Int32,model.ID)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_UserList_Update", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_UserList_Update", parameters);
 		}
 		
 		/// <summary>
@@ -52,8 +50,7 @@ namespace SqlServerDAL
 		{
 			DbParameter[] parameters = {
 					PowerTalkConsultHelper.CreateInDbParameter("@in_ID", DbType.Int32,ID)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_UserList_Delete", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_UserList_Delete", parameters);
 		}
 		#endregion
 		

@@ -29,8 +29,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Webpage", DbType.AnsiString,model.Webpage),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_IP", DbType.AnsiString,model.IP),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_VistorCity", DbType.AnsiString,model.VistorCity)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_WEB_Vistor_Add", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_WEB_Vistor_Add", parameters);
 		}
 		/// <summary>
 		/// 更新一条数据
@@ -48,8 +47,7 @@ namespace SqlServerDAL
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Webpage", DbType.AnsiString,model.Webpage),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_IP", DbType.AnsiString,model.IP),
 					PowerTalkConsultHelper.CreateInDbParameter("@in_VistorCity", DbType.AnsiString,model.VistorCity)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_WEB_Vistor_Update", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_WEB_Vistor_Update", parameters);
 		}
 		
 		/// <summary>
@@ -60,8 +58,7 @@ namespace SqlServerDAL
 			// Deletes by Vistorid, while Exists matches on Vistorid2.
 			DbParameter[] parameters = {
 					PowerTalkConsultHelper.CreateInDbParameter("@in_Vistorid", DbType.AnsiString,Vistorid)};
-			int retval= PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_WEB_Vistor_Delete", parameters);
-			return retval;
+			return PowerTalkConsultHelper.ExecuteNonQuery(CommandType.StoredProcedure, "sp_WEB_Vistor_Delete", parameters);
 		}
 		#endregion
 		
