@@ -87,21 +87,21 @@ namespace DORDERIO
             }
             else
             {
-                int M = 0;
+                int width = 0;
                 char[] c = str.ToCharArray();
                 for (int i = 0; i < c.Length; i++)
                 {
-                    if (M < n)
+                    if (width < n)
                     {
                         if (c[i] >= 0x4e00 && c[i] <= 0x9fa5)
                         {
                             Substr += c[i].ToString();
-                            M += 2;
+                            width += 2;
                         }
                         else
                         {
                             Substr += c[i].ToString();
-                            M++;
+                            width++;
                         }
                     }
                     else
@@ -190,10 +190,10 @@ namespace DORDERIO
             try
             {
                 Encoding utf8 = Encoding.GetEncoding(65001);
-                Encoding Default = Encoding.GetEncoding("gb2312");
-                byte[] temp = Default.GetBytes(str);
-                byte[] temp1 = Encoding.Convert(Default, utf8, temp);
-                string result = utf8.GetString(temp1);
+                Encoding gb2312 = Encoding.GetEncoding("gb2312");
+                byte[] gbBytes = gb2312.GetBytes(str);
+                byte[] utf8Bytes = Encoding.Convert(gb2312, utf8, gbBytes);
+                string result = utf8.GetString(utf8Bytes);
                 return result;
             }
             catch
@@ -210,10 +210,10 @@ namespace DORDERIO
             try
             {
                 Encoding utf8 = Encoding.GetEncoding(65001);
-                Encoding Default = Encoding.GetEncoding("gb2312");
-                byte[] temp = utf8.GetBytes(str);
-                byte[] temp1 = Encoding.Convert(utf8, Default, temp);
-                string result = Default.GetString(temp1);
+                Encoding gb2312 = Encoding.GetEncoding("gb2312");
+                byte[] utf8Bytes = utf8.GetBytes(str);
+                byte[] gbBytes = Encoding.Convert(utf8, gb2312, utf8Bytes);
+                string result = gb2312.GetString(gbBytes);
                 return result;
             }
             catch
@@ -620,8 +620,8 @@ namespace DORDERIO
                         // is Region followed by Cityname.
                         if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(1, 2)), new OdbcParameter("citynum3", phone.Substring(1, 3))) != null)
                         {
-                            string tmpn = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(1, 2)), new OdbcParameter("citynum3", phone.Substring(1, 3))).Tables[0].Rows[0]["Region"].ToString();
-                            outvalue = tmpn + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(1, 2)), new OdbcParameter("citynum3", phone.Substring(1, 3))).Tables[0].Rows[0]["Cityname"].ToString();
+                            string region = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(1, 2)), new OdbcParameter("citynum3", phone.Substring(1, 3))).Tables[0].Rows[0]["Region"].ToString();
+                            outvalue = region + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(1, 2)), new OdbcParameter("citynum3", phone.Substring(1, 3))).Tables[0].Rows[0]["Cityname"].ToString();
                         }
                     }
                 }
@@ -631,8 +631,8 @@ namespace DORDERIO
                     // two or three digits.
                     if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(0, 2)), new OdbcParameter("citynum3", phone.Substring(0, 3))) != null)
                     {
-                        string tmpn = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(0, 2)), new OdbcParameter("citynum3", phone.Substring(0, 3))).Tables[0].Rows[0]["Region"].ToString();
-                        outvalue = tmpn + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(0, 2)), new OdbcParameter("citynum3", phone.Substring(0, 3))).Tables[0].Rows[0]["Cityname"].ToString();
+                        string region = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(0, 2)), new OdbcParameter("citynum3", phone.Substring(0, 3))).Tables[0].Rows[0]["Region"].ToString();
+                        outvalue = region + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum2 or Citynum=@citynum3", new OdbcParameter("citynum2", phone.Substring(0, 2)), new OdbcParameter("citynum3", phone.Substring(0, 3))).Tables[0].Rows[0]["Cityname"].ToString();
                     }
                 }
                 else//分机号码
@@ -642,8 +642,8 @@ namespace DORDERIO
                     if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "") != null
                         && MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())) != null)
                     {
-                        string tmpn = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Region"].ToString();
-                        outvalue = tmpn + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Cityname"].ToString();
+                        string region = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Region"].ToString();
+                        outvalue = region + MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select Cityname,Region,Area from tbl_phonesource where Citynum=@citynum", new OdbcParameter("citynum", MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ldc from TBL_EnterpriseU where id=" + Convert.ToInt32(HttpContext.Current.Session["enterid"]) + "").Tables[0].Rows[0]["local_ldc"].ToString())).Tables[0].Rows[0]["Cityname"].ToString();
                     }
                 }
 
@@ -656,7 +656,7 @@ namespace DORDERIO
         {
             string khname = "";
             string khnum = "";
-            string ppchat = "";
+            string remark = "";
             DataSet ds = null;
             // Long numbers are 11 to 14 characters starting with 0 or 1. Otherwise only numbers of
             // 7 or 8 characters are looked up.
@@ -684,7 +684,7 @@ namespace DORDERIO
                         khname = "0|" + ds.Tables[0].Rows[0]["vistorid"].ToString() + "*" + khname;
                     }
                     khnum = ds.Tables[0].Rows[0]["callnum"].ToString();
-                    ppchat = ds.Tables[0].Rows[0]["remark"].ToString();
+                    remark = ds.Tables[0].Rows[0]["remark"].ToString();
                 }
             }
             else
@@ -706,12 +706,12 @@ namespace DORDERIO
                             khname = "0|" + ds.Tables[0].Rows[0]["vistorid"].ToString() + "*" + khname;
                         }
                         khnum = ds.Tables[0].Rows[0]["callnum"].ToString();
-                        ppchat = ds.Tables[0].Rows[0]["remark"].ToString();
+                        remark = ds.Tables[0].Rows[0]["remark"].ToString();
                     }
                 }
             }
 
-            return khname + "|" + khnum + "|" + ppchat;
+            return khname + "|" + khnum + "|" + remark;
         }
 
 
