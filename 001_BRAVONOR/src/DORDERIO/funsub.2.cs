@@ -29,16 +29,16 @@ namespace DORDERIO
         /// <returns></returns>
         public static string Tosub(string a)
         {
-            string b = "";
+            string result = "";
             if (a == "0")
             {
-                b = "";
+                result = "";
             }
             else
             {
-                b = a;
+                result = a;
             }
-            return b;
+            return result;
         }
         /// <summary>
         /// 限制字符串长度
@@ -107,9 +107,7 @@ namespace DORDERIO
         /// <returns></returns>
         public static string Addfilesize(string a)
         {
-            string b = "";
-            b = a + "KB";
-            return b;
+            return a + "KB";
         }
         /// <summary>
             /// 将一个长字符串按照一个特定的字符分割成一个string数组
@@ -148,13 +146,13 @@ namespace DORDERIO
         /// <returns></returns>
         public static string hexstr2str(string hexstring)
         {
-            System.Text.Encoding utf = System.Text.Encoding.GetEncoding("GB2312");
+            System.Text.Encoding gb2312 = System.Text.Encoding.GetEncoding("GB2312");
             Byte[] bt = new byte[hexstring.Length / 2];
             for (int i = 0; i < hexstring.Length / 2; i++)
             {
                 bt[i] = Convert.ToByte("0x" + hexstring.Substring(i * 2, 2), 16);
             }
-            return utf.GetString(bt);
+            return gb2312.GetString(bt);
         }
         /// <summary>
         /// BIG5码转换成简体GB
@@ -188,14 +186,13 @@ namespace DORDERIO
         {
             try
             {
-                // Here fromEncoding is UTF-8 and toEncoding is GB2312. The text is encoded as
-                // GB2312 first, so characters GB2312 lacks are replaced by its fallback before
-                // conversion.
-                Encoding fromEncoding = Encoding.GetEncoding(65001);
-                Encoding toEncoding = Encoding.GetEncoding("gb2312");
-                byte[] fromBytes = toEncoding.GetBytes(str);
-                byte[] toBytes = Encoding.Convert(toEncoding,fromEncoding , fromBytes);
-                string returnStr = fromEncoding.GetString(toBytes);
+                // The text is encoded as GB2312 first, so characters GB2312 lacks are replaced by
+                // its fallback before conversion.
+                Encoding toEncoding = Encoding.GetEncoding(65001);
+                Encoding fromEncoding = Encoding.GetEncoding("gb2312");
+                byte[] fromBytes = fromEncoding.GetBytes(str);
+                byte[] toBytes = Encoding.Convert(fromEncoding,toEncoding , fromBytes);
+                string returnStr = toEncoding.GetString(toBytes);
                 return returnStr;
             }
             catch
@@ -556,19 +553,19 @@ namespace DORDERIO
                 // Needs an HTTP session holding enterid. A missing enterid converts to 0.
                 if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, "select local_ipcode from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])) != null)
                 {
-                    string iom = "";
-                    iom = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ipcode from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])).Tables[0].Rows[0]["local_ipcode"].ToString();
+                    string locvalue = "";
+                    locvalue = MyEnum.DBDB.ExecuteQuery(CommandType.Text, "select local_ipcode from TBL_EnterpriseU where id=" + Convert.ToInt32(System.Web.HttpContext.Current.Session["enterid"])).Tables[0].Rows[0]["local_ipcode"].ToString();
                     // A leading 97 is removed whatever the enterprise's local_ipcode is. The
                     // local_ipcode prefix is checked only when the number does not start with 97.
                     if (phone.Substring(0, 2) == "97")//主叫当是97开头的也要去掉
                     {
                         phone = phone.Substring(2);
                     }
-                    else if (phone.Length >= iom.Length)
+                    else if (phone.Length >= locvalue.Length)
                     {//这一步是用来取消查找被叫时替换的归属地拨号前导号
-                        if (phone.Substring(0, iom.Length) == iom)
+                        if (phone.Substring(0, locvalue.Length) == locvalue)
                         {
-                            phone = phone.Substring(iom.Length);
+                            phone = phone.Substring(locvalue.Length);
                         }
                     }
 
@@ -655,7 +652,7 @@ namespace DORDERIO
         public static String GetKhNameNum(string phone)
         {
             string custname = "";
-            string vistorid = "";
+            string callnum = "";
             string remark = "";
             DataSet ds = null;
 
@@ -674,11 +671,11 @@ namespace DORDERIO
                         custname = ds.Tables[0].Rows[0]["name"].ToString();
                         if (custname == "") custname = "1" + "|" + ds.Tables[0].Rows[0]["vistorid"].ToString();
                         else custname = "0" + "|" + ds.Tables[0].Rows[0]["vistorid"].ToString() + "*" + custname;
-                        vistorid = ds.Tables[0].Rows[0]["callnum"].ToString();
+                        callnum = ds.Tables[0].Rows[0]["callnum"].ToString();
                         remark = ds.Tables[0].Rows[0]["remark"].ToString();
                     }
                 }
-                return custname + "|" + vistorid + "|" + remark;
+                return custname + "|" + callnum + "|" + remark;
             }
             else if ((phone.Length == 7 || phone.Length == 8))
             {
@@ -693,14 +690,14 @@ namespace DORDERIO
                         custname = ds.Tables[0].Rows[0]["name"].ToString();
                         if (custname == "") custname = "1" + "|" + ds.Tables[0].Rows[0]["vistorid"].ToString();
                         else custname = "0" + "|" + ds.Tables[0].Rows[0]["vistorid"].ToString() + "*" + custname;
-                        vistorid = ds.Tables[0].Rows[0]["callnum"].ToString();
+                        callnum = ds.Tables[0].Rows[0]["callnum"].ToString();
                         remark = ds.Tables[0].Rows[0]["remark"].ToString();
                     }
                 }
-                return custname + "|" + vistorid + "|" + remark;
+                return custname + "|" + callnum + "|" + remark;
             }
 
-            return custname + "|" + vistorid + "|" + remark;
+            return custname + "|" + callnum + "|" + remark;
         }
 
         /// <summary>
@@ -748,7 +745,7 @@ namespace DORDERIO
             // from the same point.
             try
             {
-                ds = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql, paras.ToArray()) as DataSet;
+                ds = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql, paras.ToArray());
             }
             catch { return null; }
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
