@@ -56,8 +56,8 @@ namespace DBUtility
 
         public DbDataReader GetPageList( string connectionString, string tblName, int pageSize, int pageIndex, string fldSort, bool fldDir, string condition )
 		{
-			string tt = GetPagerSQL( tblName, pageSize, pageIndex, fldSort, fldDir, condition );			
-			return this.ExecuteReader( connectionString, CommandType.Text,tt, null);			
+			string sql = GetPagerSQL( tblName, pageSize, pageIndex, fldSort, fldDir, condition );			
+			return this.ExecuteReader( connectionString, CommandType.Text,sql, null);			
 		}
 
         public int GetCount( string connectionString, string tblName, string condition )
