@@ -34,29 +34,29 @@ namespace BLL
 		/// <summary>
 		/// 删除一条数据
 		/// </summary>
-		public void Delete(string Sender)
+		public void Delete(string Userid)
 		{
-            if (string.IsNullOrEmpty(Sender))
+            if (string.IsNullOrEmpty(Userid))
 				throw new Exception("参数不正确。");
-			dal.Delete(Sender);
+			dal.Delete(Userid);
 		}
 		/// <summary>
 		/// 是否存在该记录
 		/// </summary>
-		public bool Exists(string Sender)
+		public bool Exists(string Userid)
 		{
-            if (string.IsNullOrEmpty(Sender))
+            if (string.IsNullOrEmpty(Userid))
                 throw new Exception("参数不正确。");
-			return dal.Exists(Sender);
+			return dal.Exists(Userid);
 		}
 		/// <summary>
 		/// 得到一个对象实体
 		/// </summary>
-		public Model.TBL_ChatList GetModel(string Sender)
+		public Model.TBL_ChatList GetModel(string Userid)
 		{
-            if (string.IsNullOrEmpty(Sender))
+            if (string.IsNullOrEmpty(Userid))
                 throw new Exception("参数不正确。");
-			return dal.GetModel(Sender);
+			return dal.GetModel(Userid);
 		}
 
         /// <summary>

@@ -4,7 +4,7 @@ using Model;
 namespace BLL
 {
 	/// <summary>
-	/// Chat list records, looked up by Sender. Each method checks its input before calling the
+	/// Chat list records, looked up by Userid. Each method checks its input before calling the
 	/// store.
 	/// </summary>
 	public class TBL_ChatList
@@ -44,40 +44,40 @@ namespace BLL
 		/// <summary>
 		/// 删除一条数据
 		/// </summary>
-		public void Delete(string Sender)
+		public void Delete(string Userid)
 		{
-			// Null and empty Sender are rejected alike.
-			if (string.IsNullOrEmpty(Sender))
+			// Null and empty Userid are rejected alike.
+			if (string.IsNullOrEmpty(Userid))
 			{
 				throw new Exception("参数不正确。");
 			}
 
-			dal.Delete(Sender);
+			dal.Delete(Userid);
 		}
 		/// <summary>
 		/// 是否存在该记录
 		/// </summary>
-		public bool Exists(string Sender)
+		public bool Exists(string Userid)
 		{
-			if (string.IsNullOrEmpty(Sender))
+			if (string.IsNullOrEmpty(Userid))
 			{
 				throw new Exception("参数不正确。");
 			}
 
-			return dal.Exists(Sender);
+			return dal.Exists(Userid);
 		}
 
 		/// <summary>
 		/// 得到一个对象实体
 		/// </summary>
-		public Model.TBL_ChatList GetModel(string Sender)
+		public Model.TBL_ChatList GetModel(string Userid)
 		{
-			if (string.IsNullOrEmpty(Sender))
+			if (string.IsNullOrEmpty(Userid))
 			{
 				throw new Exception("参数不正确。");
 			}
 
-			return dal.GetModel(Sender);
+			return dal.GetModel(Userid);
 		}
 
 
