@@ -56,14 +56,14 @@ namespace BLL
 		/// <summary>
 		/// 是否存在该记录
 		/// </summary>
-		public bool Exists(string Vistorid)
+		public bool Exists(string Vistorid2)
 		{
-			if (string.IsNullOrEmpty(Vistorid))
+			if (string.IsNullOrEmpty(Vistorid2))
 			{
 				throw new Exception("参数不正确。");
 			}
 
-			return dal.Exists(Vistorid);
+			return dal.Exists(Vistorid2);
 		}
 
 		/// <summary>
