@@ -262,8 +262,8 @@ namespace BRAVONOR.Common
         /// <returns></returns>
         public static long DateTimeToLongTimeStamp(DateTime dateTime)
         {
-            long totalSeconds = (long)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
-            return totalSeconds;
+            long totalMilliseconds = (long)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            return totalMilliseconds;
         }
 
         /// <summary>
@@ -341,10 +341,10 @@ namespace BRAVONOR.Common
                         "Duration: ") + ("Duration: ").Length,
                         ("00:00:00").Length);
                         Match m = Regex.Match(outPut, @"(\d{2}):(\d{2}):(\d{2})");
-                        int ms = Convert.ToInt32(m.Groups[1].Value);
+                        int hh = Convert.ToInt32(m.Groups[1].Value);
                         int mi = Convert.ToInt32(m.Groups[2].Value);
                         int ss = Convert.ToInt32(m.Groups[3].Value);
-                        length = ms * 60 * 60 + mi * 60 + ss;
+                        length = hh * 60 * 60 + mi * 60 + ss;
                     }
 
                     return length;
@@ -634,11 +634,11 @@ namespace BRAVONOR.Common
             string redata = "";
             try
             {
-                string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
+                string IN_service_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
                 string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
-                string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "EncryptWithAes", IN_paramater, 10000);
-                JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
-                redata = ValueTypeJobject1["data"].ToString();
+                string Rep_data = HttpUtils.HttpUtils.Post(IN_service_url + "EncryptWithAes", IN_paramater, 10000);
+                JObject Rep_json = JObject.Parse(Rep_data);
+                redata = Rep_json["data"].ToString();
             }
             catch (Exception ex)
             {
@@ -657,11 +657,11 @@ namespace BRAVONOR.Common
             string redata = "";
             try
             {
-                string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
+                string IN_service_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
                 string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
-                string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "DecryptWithAes", IN_paramater, 10000);
-                JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
-                redata = ValueTypeJobject1["data"].ToString();
+                string Rep_data = HttpUtils.HttpUtils.Post(IN_service_url + "DecryptWithAes", IN_paramater, 10000);
+                JObject Rep_json = JObject.Parse(Rep_data);
+                redata = Rep_json["data"].ToString();
             }
             catch (Exception ex)
             {
@@ -680,11 +680,11 @@ namespace BRAVONOR.Common
             string redata = "";
             try
             {
-                string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
+                string IN_service_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
                 string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
-                string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "BEncryptWithAes", IN_paramater, 10000);
-                JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
-                redata = ValueTypeJobject1["data"].ToString();
+                string Rep_data = HttpUtils.HttpUtils.Post(IN_service_url + "BEncryptWithAes", IN_paramater, 10000);
+                JObject Rep_json = JObject.Parse(Rep_data);
+                redata = Rep_json["data"].ToString();
             }
             catch (Exception ex)
             {
@@ -703,11 +703,11 @@ namespace BRAVONOR.Common
             string redata = "";
             try
             {
-                string IN_WXservice_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
+                string IN_service_url = ConfigurationManager.AppSettings["Im_GetBasicData"].ToString();
                 string IN_paramater = "{\"content\":\"" + HttpUtility.JavaScriptStringEncode(strcontent) + "\"}";
-                string Rep_data = HttpUtils.HttpUtils.Post(IN_WXservice_url + "BDecryptWithAes", IN_paramater, 10000);
-                JObject ValueTypeJobject1 = JObject.Parse(Rep_data);
-                redata = ValueTypeJobject1["data"].ToString();
+                string Rep_data = HttpUtils.HttpUtils.Post(IN_service_url + "BDecryptWithAes", IN_paramater, 10000);
+                JObject Rep_json = JObject.Parse(Rep_data);
+                redata = Rep_json["data"].ToString();
             }
             catch (Exception ex)
             {
