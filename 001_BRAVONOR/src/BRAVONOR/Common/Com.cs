@@ -250,9 +250,7 @@ namespace BRAVONOR.Common
         /// <returns></returns>
         public static string DataTableToJsonWithJsonNet(System.Data.DataTable table)
         {
-            string JsonString = string.Empty;
-            JsonString = JsonConvert.SerializeObject(table);
-            return JsonString;
+            return JsonConvert.SerializeObject(table);
         }
 
         /// <summary>
