@@ -298,7 +298,7 @@ namespace BRAVONOR.Common
 
                     // For groups, touserid carries the group id, and "0" selects all active staff.
                     // The sender (logname) is excluded from the recipients.
-                    System.Data.DataTable dtcid = GetGeTuiuserCIDsbyGroupid(touserid, logname) as System.Data.DataTable;
+                    System.Data.DataTable dtcid = GetGeTuiuserCIDsbyGroupid(touserid, logname);
                     if (dtcid != null && dtcid.Rows.Count > 0)
                     {
                         for (int i = 0; i < dtcid.Rows.Count; i++)
@@ -463,11 +463,11 @@ namespace BRAVONOR.Common
         }
         public static string GetGeTuiuserstatus(string cid)
         {
-            string result = ""; string baseUrl = ""; string userstatus = "";
-            result = GetGeTuToken();
-            if (string.IsNullOrEmpty(result))
+            string token = ""; string baseUrl = ""; string userstatus = "";
+            token = GetGeTuToken();
+            if (string.IsNullOrEmpty(token))
             {
-                result = GetAppGeTuioken();
+                token = GetAppGeTuioken();
             }
 
             string request_id = Guid.NewGuid().ToString();//请求唯一标识号
@@ -480,7 +480,7 @@ namespace BRAVONOR.Common
                     baseUrl = ConfigurationManager.AppSettings["getuiapiurl"];
                 }
                 // GeTuiGet appends the CID to the path, so this requests ".../user/status/<cid>".
-                userstatus = GeTuiGet(baseUrl + AppID + "/user/status/", result, namevalue);
+                userstatus = GeTuiGet(baseUrl + AppID + "/user/status/", token, namevalue);
 
                 if (!string.IsNullOrEmpty(userstatus))
                 {
