@@ -29,7 +29,7 @@ namespace BRAVONOR.Common
         /// of the push that it repeats). GeTuioPush sets it back to 0 when its push ends.
         /// </summary>
         [ThreadStatic]
-        private static int num;
+        private static int retryCount;
 
         /// <summary>
         /// 获取个推token
@@ -426,10 +426,10 @@ namespace BRAVONOR.Common
                 if (result.Contains("(401) 未经授权"))
                 {
                     // At most three refreshes trigger a retry within one push, shared by the 401
-                    // branch and the 10001 branch; num is set back to 0 when the push ends.
-                    num = num + 1;
+                    // branch and the 10001 branch; retryCount is set back to 0 when the push ends.
+                    retryCount = retryCount + 1;
                     appSendToken = "";
-                    if (num < 4)
+                    if (retryCount < 4)
                     {
                         GetAppGeTuioken();
                         GeTuioPush(touserid, title, oldbody, gourl, type, logname, afmsgtype);
@@ -443,9 +443,9 @@ namespace BRAVONOR.Common
                     // expired and gets the same refresh and retry as a 401.
                     if (JsonConvert.DeserializeObject<GeTuisinglepushModel>(result.ToString()).code == 10001)//Token不存在或已过期 ,10002appid不存在或已使用，无权限访问该API
                     {
-                        num = num + 1;
+                        retryCount = retryCount + 1;
                         appSendToken = "";
-                        if (num < 4)
+                        if (retryCount < 4)
                         {
                             GetAppGeTuioken();
                             GeTuioPush(touserid, title, oldbody, gourl, type, logname, afmsgtype);
@@ -457,7 +457,7 @@ namespace BRAVONOR.Common
             catch (Exception ex)
             {
             }
-            num = 0;
+            retryCount = 0;
 
             return result;
         }
