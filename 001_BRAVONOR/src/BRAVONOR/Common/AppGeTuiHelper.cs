@@ -236,28 +236,27 @@ namespace BRAVONOR.Common
                                 break;
 
                         }
-                        string body1 = body;
 
                         //内容payload、消息体notification、第三方所需字段channel
                         title = "工号" + logname;
                         // The quotes are backslash-escaped so this object becomes a JSON string
                         // value when it is embedded in push_message. It is not a nested object.
-                        payloadobj = "{\\\"title\\\":\\\"" + title + "\\\",\\\"body\\\":\\\"" + body1 + "\\\",\\\"url\\\":\\\"" + gourl + "\\\"}";
+                        payloadobj = "{\\\"title\\\":\\\"" + title + "\\\",\\\"body\\\":\\\"" + body + "\\\",\\\"url\\\":\\\"" + gourl + "\\\"}";
 
                         // The ttl is in milliseconds: 7200000 ms = 2 hours for the service to hold
                         // an undelivered message. request_id is created once per call, so every
                         // recipient in the group loop shares it.
                         push_message = "{\"request_id\":\"" + request_id + "\",\"settings\":{\"ttl\":7200000},\"audience\":{\"cid\":[\"" + cid + "\"]}";
                         //下行到设备的通知消息体信息
-                        push_message += ",\"push_message\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body1 + "\",\"click_type\":\"payload\",\"payload\":\"" + payloadobj + "\"}}";
+                        push_message += ",\"push_message\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body + "\",\"click_type\":\"payload\",\"payload\":\"" + payloadobj + "\"}}";
                         //第三方所需字段channe
 
                         push_message += ",\"push_channel\":{ ";
-                        push_message += "\"android\":{\"ups\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body1 + "\",\"click_type\":\"startapp\"},\"options\": {\"HW\":{\"/message/android/category\": \"IM\",\"/message/android/notification/badge/class\": \"io.dcloud.PandoraEntry\",\"/message/android/notification/badge/add_num\": 1 },\"HO\":{\"/android/notification/importance\": \"NORMAL\",\"/android/notification/badge/badgeClass\": \"io.dcloud.PandoraEntry\",\"/android/notification/badge/addNum\": 1 },\"XM\":{\"/extra.channel_id\": \"127296\" },\"XMG\":{\"/extra.channel_id\": \"127296\" },\"OP\":{\"/channel_id\": \"AF826296\" },\"OPG\":{\"/channel_id\": \"AF826296\" },\"VV\":{\"/category\": \"IM\",\"/notifyType\": 4 }     }}}";
+                        push_message += "\"android\":{\"ups\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body + "\",\"click_type\":\"startapp\"},\"options\": {\"HW\":{\"/message/android/category\": \"IM\",\"/message/android/notification/badge/class\": \"io.dcloud.PandoraEntry\",\"/message/android/notification/badge/add_num\": 1 },\"HO\":{\"/android/notification/importance\": \"NORMAL\",\"/android/notification/badge/badgeClass\": \"io.dcloud.PandoraEntry\",\"/android/notification/badge/addNum\": 1 },\"XM\":{\"/extra.channel_id\": \"127296\" },\"XMG\":{\"/extra.channel_id\": \"127296\" },\"OP\":{\"/channel_id\": \"AF826296\" },\"OPG\":{\"/channel_id\": \"AF826296\" },\"VV\":{\"/category\": \"IM\",\"/notifyType\": 4 }     }}}";
 
-                        push_message += ",\"harmony\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body1 + "\",\"category\":\"IM\",\"click_type\":\"startapp\"}}";
+                        push_message += ",\"harmony\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body + "\",\"category\":\"IM\",\"click_type\":\"startapp\"}}";
 
-                        push_message += ",\"ios\":{\"type\":\"notify\",\"payload\":\"" + payloadobj + "\",\"aps\":{\"alert\":{\"title\":\"" + title + "\",\"body\":\"" + body1 + "\"},\"sound\":\"default\"},\"auto_badge\":\"+1\" }";
+                        push_message += ",\"ios\":{\"type\":\"notify\",\"payload\":\"" + payloadobj + "\",\"aps\":{\"alert\":{\"title\":\"" + title + "\",\"body\":\"" + body + "\"},\"sound\":\"default\"},\"auto_badge\":\"+1\" }";
                         push_message += "}";//通知消息的渠道属性
                         push_message += "}";
                         // A device reported online is pushed only when getuionlineispush is "1".
@@ -364,21 +363,20 @@ namespace BRAVONOR.Common
 
                             //内容payload、消息体notification、第三方所需字段channel
                             groupname = title = "工号" + logname;
-                            string body1 = body;
-                            payloadobj = "{\\\"title\\\":\\\"" + groupname + "\\\",\\\"body\\\":\\\"" + body1 + "\\\",\\\"url\\\":\\\"" + gourl + "\\\"}";
+                            payloadobj = "{\\\"title\\\":\\\"" + groupname + "\\\",\\\"body\\\":\\\"" + body + "\\\",\\\"url\\\":\\\"" + gourl + "\\\"}";
 
                             push_message = "{\"request_id\":\"" + request_id + "\",\"settings\":{\"ttl\":7200000},\"audience\":{\"cid\":[\"" + cid + "\"]}";
                             //下行到设备的通知消息体信息
-                            push_message += ",\"push_message\":{\"notification\":{\"title\":\"" + groupname + "\",\"body\":\"" + body1 + "\",\"click_type\":\"payload\",\"payload\":\"" + payloadobj + "\"}}";
+                            push_message += ",\"push_message\":{\"notification\":{\"title\":\"" + groupname + "\",\"body\":\"" + body + "\",\"click_type\":\"payload\",\"payload\":\"" + payloadobj + "\"}}";
                             //第三方所需字段channel
 
                             push_message += ",\"push_channel\":{ ";
 
-                            push_message += "\"android\":{\"ups\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body1 + "\",\"click_type\":\"startapp\"},\"options\": {\"HW\":{\"/message/android/category\": \"IM\",\"/message/android/notification/badge/class\": \"io.dcloud.PandoraEntry\",\"/message/android/notification/badge/add_num\": 1 },\"HO\":{\"/android/notification/importance\": \"NORMAL\",\"/android/notification/badge/badgeClass\": \"io.dcloud.PandoraEntry\",\"/android/notification/badge/addNum\": 1 },\"XM\":{\"/extra.channel_id\": \"127296\" },\"XMG\":{\"/extra.channel_id\": \"127296\" },\"OP\":{\"/channel_id\": \"AF826296\" },\"OPG\":{\"/channel_id\": \"AF826296\" },\"VV\":{\"/category\": \"IM\",\"/notifyType\": 4 }     }}}";
+                            push_message += "\"android\":{\"ups\":{\"notification\":{\"title\":\"" + title + "\",\"body\":\"" + body + "\",\"click_type\":\"startapp\"},\"options\": {\"HW\":{\"/message/android/category\": \"IM\",\"/message/android/notification/badge/class\": \"io.dcloud.PandoraEntry\",\"/message/android/notification/badge/add_num\": 1 },\"HO\":{\"/android/notification/importance\": \"NORMAL\",\"/android/notification/badge/badgeClass\": \"io.dcloud.PandoraEntry\",\"/android/notification/badge/addNum\": 1 },\"XM\":{\"/extra.channel_id\": \"127296\" },\"XMG\":{\"/extra.channel_id\": \"127296\" },\"OP\":{\"/channel_id\": \"AF826296\" },\"OPG\":{\"/channel_id\": \"AF826296\" },\"VV\":{\"/category\": \"IM\",\"/notifyType\": 4 }     }}}";
 
-                            push_message += ",\"harmony\":{\"notification\":{\"title\":\"" + groupname + "\",\"body\":\"" + body1 + "\",\"category\":\"IM\",\"click_type\":\"startapp\"}}";
+                            push_message += ",\"harmony\":{\"notification\":{\"title\":\"" + groupname + "\",\"body\":\"" + body + "\",\"category\":\"IM\",\"click_type\":\"startapp\"}}";
 
-                            push_message += ",\"ios\":{\"type\":\"notify\",\"payload\":\"" + payloadobj + "\",\"aps\":{\"alert\":{\"title\":\"" + groupname + "\",\"body\":\"" + body1 + "\"},\"sound\":\"default\"},\"auto_badge\":\"+1\" }";
+                            push_message += ",\"ios\":{\"type\":\"notify\",\"payload\":\"" + payloadobj + "\",\"aps\":{\"alert\":{\"title\":\"" + groupname + "\",\"body\":\"" + body + "\"},\"sound\":\"default\"},\"auto_badge\":\"+1\" }";
                             push_message += "}";//通知消息的渠道属性
                             push_message += "}";
                             if (usetype == "1")
