@@ -176,8 +176,8 @@ namespace BRAVONOR.Common
         /// <returns></returns>
         public string MakeSignSHA256test(string str)
         {
-            var md5 = System.Security.Cryptography.SHA256.Create();
-            byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
+            var sha256 = System.Security.Cryptography.SHA256.Create();
+            byte[] s = sha256.ComputeHash(Encoding.UTF8.GetBytes(str));
             StringBuilder builder = new StringBuilder();
             foreach (var item in s)
             {

@@ -125,9 +125,9 @@ namespace BRAVONOR.HttpUtils
         }
         public static string GetMD5(string myString)
         {
-            MD5CryptoServiceProvider fromData = new MD5CryptoServiceProvider();
+            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             byte[] byteArrayData = System.Text.Encoding.UTF8.GetBytes(myString);
-            byte[] targetData = fromData.ComputeHash(byteArrayData);
+            byte[] targetData = md5.ComputeHash(byteArrayData);
             string byte2String = null;
 
             for (int i = 0; i < targetData.Length; i++)
