@@ -61,19 +61,19 @@ namespace BRAVONOR
                 }
                 if (web_record1.Count > 0)
                 {
-                    string name2;
+                    string weblastusername;
                     for (int i = 0; i <= web_record1.Count - s; i++)
                     {
 
-                        name2 = "";
+                        weblastusername = "";
                         // A Userid of "0" is written as an empty Weblastusername.
                         if (web_record1[i].Userid != "0")
                         {
-                            name2 = web_record1[i].Userid.ToString();
+                            weblastusername = web_record1[i].Userid.ToString();
                         }
                         //标记该客户为已经离开状态
                         if (MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update tbl_vistor set WebNum = WebNum+1,Weblastusername=@Weblastusername,Updatetime=now() where Vistorid=@Vistorid ",
-                            new MySqlParameter("@Weblastusername", name2), new MySqlParameter("@Vistorid", web_record1[i].Vistorid2)) == 0)
+                            new MySqlParameter("@Weblastusername", weblastusername), new MySqlParameter("@Vistorid", web_record1[i].Vistorid2)) == 0)
                         {
                             // The insert runs only when the update matched no row, so a returning
                             // visitor increments WebNum on its existing row instead of getting a
@@ -85,7 +85,7 @@ namespace BRAVONOR
                                     new MySqlParameter("@Vistorid", web_record1[i].Vistorid2), new MySqlParameter("@Name", web_record1[i].Name),
                                     new MySqlParameter("@Srcurl", web_record1[i].Srcurl), new MySqlParameter("@Keyword", web_record1[i].Keyword),
                                     new MySqlParameter("@IP", web_record1[i].IP), new MySqlParameter("@VistorCity", web_record1[i].VistorCity),
-                                    new MySqlParameter("@Weblastusername", name2));
+                                    new MySqlParameter("@Weblastusername", weblastusername));
                             }
                             else
                             {
@@ -94,7 +94,7 @@ namespace BRAVONOR
                                     new MySqlParameter("@Vistorid", web_record1[i].Vistorid2), new MySqlParameter("@Name", web_record1[i].Name),
                                     new MySqlParameter("@Srcurl", web_record1[i].Srcurl), new MySqlParameter("@Keyword", web_record1[i].Keyword),
                                     new MySqlParameter("@IP", web_record1[i].IP), new MySqlParameter("@VistorCity", web_record1[i].VistorCity),
-                                    new MySqlParameter("@Weblastusername", name2));
+                                    new MySqlParameter("@Weblastusername", weblastusername));
                             }
                         }
                         #region  保存工作足迹
@@ -187,14 +187,14 @@ namespace BRAVONOR
                             for (i = 0; i <= Sublst.Count - 1; i++)
                             {
                                 //找出相同的访客
-                                List<web_vistor> fvivtor = wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == Sublst[i].ToString(); });
-                                if (fvivtor.Count > 0)
+                                List<web_vistor> sameVistors = wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == Sublst[i].ToString(); });
+                                if (sameVistors.Count > 0)
                                 {
                                     // Starts at 1 to keep the first match in list order and remove the
                                     // rest.
-                                    for (int ki = 1; ki <= fvivtor.Count - 1; ki++)
+                                    for (int ki = 1; ki <= sameVistors.Count - 1; ki++)
                                     {
-                                        wbvi.Remove(fvivtor[ki]);
+                                        wbvi.Remove(sameVistors[ki]);
                                     }
                                 
                                 }
