@@ -38,9 +38,7 @@ namespace BRAVONOR
         public DateTime FirstVistorTime { get; set; }
         public int Compare(web_vistor x, web_vistor y)
         {
-            DateTime i = x.FirstVistorTime;
-            DateTime j = y.FirstVistorTime;
-            return i.CompareTo(j);
+            return x.FirstVistorTime.CompareTo(y.FirstVistorTime);
 
 
         }
