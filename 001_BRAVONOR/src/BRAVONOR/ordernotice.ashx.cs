@@ -79,35 +79,24 @@ namespace BRAVONOR
             sql = "select Id from tbl_enterpriseu where Acount = @Acount";
 
             //内置参数
-            string a0 = context.Request["entername"].ToString();
             MySqlParameter[] param0 = new MySqlParameter[]
             {
-                new MySqlParameter("@Acount", MySqlDbType.VarChar) { Value = a0 },
+                new MySqlParameter("@Acount", MySqlDbType.VarChar) { Value = context.Request["entername"].ToString() },
             };
 
-            DBHelper dbdb0 = MyEnum.DBDB;
-            CommandType typedb0 = CommandType.Text;
-            string comtextdb0 = sql;
-            DbParameter[] paramdb0 = param0;
-            DataSet dsdb0 = dbdb0.ExecuteQuery(typedb0, comtextdb0, paramdb0);
+            DataSet dsdb0 = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql, param0);
             if (dsdb0.Tables[0] != null && dsdb0.Tables[0].Rows.Count > 0)
             {
                 sql = "select * from tbl_user where logname = @logname and password = @password";
 
                 //内置参数
-                string a1 = context.Request["logname"].ToString();
-                string a2 = context.Request["password"].ToString();
                 MySqlParameter[] param1 = new MySqlParameter[]
                 {
-                    new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = a1 },
-                    new MySqlParameter("@password", MySqlDbType.VarChar) { Value = a2 },
+                    new MySqlParameter("@logname", MySqlDbType.VarChar) { Value = context.Request["logname"].ToString() },
+                    new MySqlParameter("@password", MySqlDbType.VarChar) { Value = context.Request["password"].ToString() },
                 };
 
-                DBHelper dbdb1 = MyEnum.DBDB;
-                CommandType typedb1 = CommandType.Text;
-                string comtextdb1 = sql;
-                DbParameter[] paramdb1 = param1;
-                DataSet dsdb1 = dbdb1.ExecuteQuery(typedb1, comtextdb1, paramdb1);
+                DataSet dsdb1 = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql, param1);
                 if (dsdb1.Tables[0] != null && dsdb1.Tables[0].Rows.Count > 0)
                 {
                     string orderno= context.Request["orderno"].ToString();
@@ -120,20 +109,15 @@ namespace BRAVONOR
                         insert into tbl_ordernotice(enterid, orderno, url, `describe`)
                         values(@enterid, @orderno, @url, @describe)";
                     //内置参数
-                    string bb0 = dsdb0.Tables[0].Rows[0]["id"].ToString();
                     MySqlParameter[] parambb0 = new MySqlParameter[]
                     {
-                        new MySqlParameter("@enterid", MySqlDbType.Int32) { Value = bb0 },
+                        new MySqlParameter("@enterid", MySqlDbType.Int32) { Value = dsdb0.Tables[0].Rows[0]["id"].ToString() },
                         new MySqlParameter("@orderno", MySqlDbType.VarChar) { Value = orderno },
                         new MySqlParameter("@url", MySqlDbType.VarChar) { Value = url1 },
                         new MySqlParameter("@describe", MySqlDbType.VarChar) { Value = describe1 },
                     };
 
-                    DBHelper dbbb0 = MyEnum.DBDB;
-                    CommandType typebb0 = CommandType.Text;
-                    string comtextbb0 = sql;
-                    DbParameter[] parambb0_ = parambb0;
-                    if (dbbb0.ExecuteNonQuery(typebb0, comtextbb0, parambb0_) > 0)
+                    if (MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql, parambb0) > 0)
                     {
                         context.Response.Write("[{'state':'OK'}]");
                         context.Response.Flush();
