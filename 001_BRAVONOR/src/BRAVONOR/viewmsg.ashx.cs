@@ -36,23 +36,23 @@ namespace BRAVONOR
                 else
                 {
                     System.Text.StringBuilder sb = new StringBuilder();
-                    System.Collections.Generic.List<ChatMessage> cagt = AdminPage.chatmsg.FindAll(a =>
+                    System.Collections.Generic.List<ChatMessage> messages = AdminPage.chatmsg.FindAll(a =>
                      a.Vistorid == context.Request["vistorid"].ToString());
-                    if (cagt.Count > 0)
+                    if (messages.Count > 0)
                     {
                         sb.Append("[");
-                        for (int ihhh = 0; ihhh <= cagt.Count - 1; ihhh++)
+                        for (int i = 0; i <= messages.Count - 1; i++)
                         {
-                            sb.AppendLine("{'Id':" + cagt[ihhh].Id.ToString() + ",");
-                            sb.Append("'EnterID':" + cagt[ihhh].EnterID.ToString() + ",");
-                            sb.Append("'SessionID':" + cagt[ihhh].SessionID.ToString() + ",");
-                            sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Userid) + "',");
-                            sb.Append("'Content':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Content) + "',");
-                            sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Vistorid) + "',");
-                            sb.Append("'Chattime':'" + HttpUtility.JavaScriptStringEncode(cagt[ihhh].Chattime) + "',");
-                            sb.Append("'MsgType':'" + cagt[ihhh].MsgType.ToString() + "',");
-                            sb.Append("'RecordState':'" + cagt[ihhh].RecordState.ToString() + "'");
-                            sb.Append(ihhh < cagt.Count - 1 ? "}," : "}");
+                            sb.AppendLine("{'Id':" + messages[i].Id.ToString() + ",");
+                            sb.Append("'EnterID':" + messages[i].EnterID.ToString() + ",");
+                            sb.Append("'SessionID':" + messages[i].SessionID.ToString() + ",");
+                            sb.Append("'Userid':'" + HttpUtility.JavaScriptStringEncode(messages[i].Userid) + "',");
+                            sb.Append("'Content':'" + HttpUtility.JavaScriptStringEncode(messages[i].Content) + "',");
+                            sb.Append("'Vistorid':'" + HttpUtility.JavaScriptStringEncode(messages[i].Vistorid) + "',");
+                            sb.Append("'Chattime':'" + HttpUtility.JavaScriptStringEncode(messages[i].Chattime) + "',");
+                            sb.Append("'MsgType':'" + messages[i].MsgType.ToString() + "',");
+                            sb.Append("'RecordState':'" + messages[i].RecordState.ToString() + "'");
+                            sb.Append(i < messages.Count - 1 ? "}," : "}");
                         }
                         sb.AppendLine("]");
                         context.Response.Write(sb.ToString());
@@ -117,18 +117,18 @@ namespace BRAVONOR
             }
             if (context.Request["type"].ToString() == "2")
             {
-                System.Collections.Generic.List<tbl_evaluat> cagt = AdminPage.evaluat.FindAll(a =>
+                System.Collections.Generic.List<tbl_evaluat> ratings = AdminPage.evaluat.FindAll(a =>
                     a.Vistorid == context.Request["vistorid"].ToString());
-                if (cagt.Count > 0)
+                if (ratings.Count > 0)
                 {
                     System.Text.StringBuilder sb = new StringBuilder();
                     sb.Append("[");
-                    for (int io = 0; io <= cagt.Count - 1; io++)
+                    for (int i = 0; i <= ratings.Count - 1; i++)
                     {
-                        sb.AppendLine("{'Id':" + cagt[io].Id.ToString() + ",");
-                        sb.Append("'EnterID':" + cagt[io].EnterID.ToString() + ",");
-                        sb.Append("'SessionID':" + cagt[io].SessionID.ToString());
-                        sb.Append(io < cagt.Count - 1 ? "}," : "}");
+                        sb.AppendLine("{'Id':" + ratings[i].Id.ToString() + ",");
+                        sb.Append("'EnterID':" + ratings[i].EnterID.ToString() + ",");
+                        sb.Append("'SessionID':" + ratings[i].SessionID.ToString());
+                        sb.Append(i < ratings.Count - 1 ? "}," : "}");
                     }
                     sb.AppendLine("]");
                     context.Response.Write(sb.ToString());
