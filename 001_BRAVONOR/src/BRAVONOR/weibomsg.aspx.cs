@@ -23,24 +23,23 @@ namespace BRAVONOR
                         string postString = Encoding.UTF8.GetString(postBytes);
 
                         Newtonsoft.Json.Linq.JObject msg = Newtonsoft.Json.Linq.JObject.Parse(postString);
-                        string msgType = ((object)msg["type"]).ToString();
-                        string receiver_id = ((object)msg["receiver_id"]).ToString();
-                        string sender_id = ((object)msg["sender_id"]).ToString();
-                        string create_time = ((object)msg["created_at"]).ToString();
-                        string text = ((object)msg["text"]).ToString();
-                        string data = ((object)msg["data"]).ToString();
+                        string msgType = msg["type"].ToString();
+                        string receiver_id = msg["receiver_id"].ToString();
+                        string sender_id = msg["sender_id"].ToString();
+                        string create_time = msg["created_at"].ToString();
+                        string text = msg["text"].ToString();
+                        string data = msg["data"].ToString();
 
                         string sender_name = "";
                         string receiver_name = "";
-                        string enterid = "0";
-                        enterid= System.Configuration.ConfigurationSettings.AppSettings["enterid"].ToString();
+                        string enterid = System.Configuration.ConfigurationSettings.AppSettings["enterid"].ToString();
 
                         string sender_logname = "";
                         string sql = "";
 
-                        System.Globalization.CultureInfo cultrueUS = System.Globalization.CultureInfo.InvariantCulture;
-                        string format11 = "ddd MMM dd HH:mm:ss zzz yyyy";
-                        create_time = DateTime.ParseExact(create_time, format11, cultrueUS).ToString();
+                        System.Globalization.CultureInfo invariantCulture = System.Globalization.CultureInfo.InvariantCulture;
+                        string createdAtFormat = "ddd MMM dd HH:mm:ss zzz yyyy";
+                        create_time = DateTime.ParseExact(create_time, createdAtFormat, invariantCulture).ToString();
 
 
                         sql = string.Format("select * from tbl_weibo_friend where idstr='{0}' ", sender_id.Replace("'", "''"));
