@@ -20,11 +20,11 @@ namespace BRAVONOR
             Object note = Server.UrlDecode(Request["note"]);
             Object id=Request["guest_id"];
             Object kid = Request["kfname"];
-            string voted = ""; string easy = ""; string yourID = ""; string kf = "";
+            string voted = ""; string advice = ""; string yourID = ""; string kf = "";
             if (vote != null || note != null)
             {
                 voted = vote.ToString();
-                easy = note.ToString();
+                advice = note.ToString();
                 yourID = id.ToString();
                 kf = kid.ToString();
                 try
@@ -32,7 +32,7 @@ namespace BRAVONOR
                     MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "update TBL_evaluat set Evaluat=?,Advice=?,Time=UNIX_TIMESTAMP() where userid=? and vistorid=? order by id desc limit 1",
                         new OdbcParameter[] {
                             new OdbcParameter("@Evaluat", voted),
-                            new OdbcParameter("@Advice", easy),
+                            new OdbcParameter("@Advice", advice),
                             new OdbcParameter("@userid", kf),
                             new OdbcParameter("@vistorid", yourID)
                         });

@@ -15,15 +15,15 @@ namespace BRAVONOR
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            object voteid = Request["vote"];
-            object noteid = Server.UrlDecode(Request["note"]);
+            object voteParam = Request["vote"];
+            object noteParam = Server.UrlDecode(Request["note"]);
             object guest = Request["guest_id"];
             object kfname = Request["kfname"];
             string vote = ""; string note = ""; string guest_id = ""; string kfnameStr = "";
 
-            if (voteid != null || noteid != null)
+            if (voteParam != null || noteParam != null)
             {
-                vote = voteid.ToString(); note = noteid.ToString(); guest_id = guest.ToString(); kfnameStr = kfname.ToString();
+                vote = voteParam.ToString(); note = noteParam.ToString(); guest_id = guest.ToString(); kfnameStr = kfname.ToString();
                 try
                 {
                     MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update TBL_evaluat set Evaluat=@evaluat,Advice=@advice,Time=UNIX_TIMESTAMP() where userid=@userid"
