@@ -47,7 +47,7 @@ namespace BRAVONOR
                 if (MyEnum.DBDB.ExecuteScalar(CommandType.Text, GETTREES1, new OdbcParameter[] { }) != null)
                 {
                     dscall = MyEnum.DBDB.ExecuteQuery(CommandType.Text, GETTREES1, new OdbcParameter[] { });
-                    int EXFLAG = 0;
+                    int inCallTime = 0;
                     if (dscall.Tables[0].Rows.Count > 0)
                     {
                         int xz = 0;
@@ -71,7 +71,7 @@ namespace BRAVONOR
                                 {
                                     if (System.DateTime.Now >= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + amtime + ":00") && System.DateTime.Now <= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + amtotime + ":00"))
                                     {
-                                        EXFLAG = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                                 string pmtime = dscall.Tables[0].Rows[0]["pmtime"].ToString();
@@ -80,7 +80,7 @@ namespace BRAVONOR
                                 {
                                     if (System.DateTime.Now >= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + pmtime + ":00") && System.DateTime.Now <= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + pmtotime + ":00"))
                                     {
-                                        EXFLAG = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                             }
@@ -104,7 +104,7 @@ namespace BRAVONOR
                                 {
                                     if (System.DateTime.Now >= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + amtime1 + ":00") && System.DateTime.Now <= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + amtotime1 + ":00"))
                                     {
-                                        EXFLAG = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                                 string pmtime1 = dscall.Tables[0].Rows[0]["pmtime1"].ToString();
@@ -114,7 +114,7 @@ namespace BRAVONOR
                                 {
                                     if (System.DateTime.Now >= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + pmtime1 + ":00") && System.DateTime.Now <= System.DateTime.Parse(DateTime.Now.ToShortDateString() + " " + pmtotime1 + ":00"))
                                     {
-                                        EXFLAG = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                             }
@@ -122,10 +122,10 @@ namespace BRAVONOR
                         if (dscall.Tables[0].Rows[0]["holidayfrom"].ToString().Length > 0 && dscall.Tables[0].Rows[0]["holidayto"].ToString().Length > 0)
                         {
                             if (System.DateTime.Now >= System.DateTime.Parse(dscall.Tables[0].Rows[0]["holidayfrom"].ToString()) && System.DateTime.Now <= System.DateTime.Parse(dscall.Tables[0].Rows[0]["holidayto"].ToString()))
-                                EXFLAG = 0;
+                                inCallTime = 0;
                         }
                     }
-                    if (EXFLAG == 0)
+                    if (inCallTime == 0)
                     {
                         skf1 = "";
                     }

@@ -85,11 +85,11 @@ public class AOFAXKF1 : System.Web.UI.Page
                 dscall = MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, GETTREES1);
                 // 1 shows the form. Any matching period sets it, and the holiday range resets it
                 // to 0.
-                int ifcallt = 0;
+                int inCallTime = 0;
                 if (dscall.Tables[0].Rows.Count > 0)
                 {
                     int weekk = 0;
-                    // Working periods are checked only when isactive is "1"; otherwise ifcallt
+                    // Working periods are checked only when isactive is "1"; otherwise inCallTime
                     // stays 0.
                     if (dscall.Tables[0].Rows[0]["isactive"].ToString() == "1")
                     {
@@ -126,7 +126,7 @@ public class AOFAXKF1 : System.Web.UI.Page
                                 {
                                     if (System.DateTime.Now <= System.DateTime.Parse(System.DateTime.Now.ToShortDateString() + " " + amto + ":00"))
                                     {
-                                        ifcallt = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                             }
@@ -139,7 +139,7 @@ public class AOFAXKF1 : System.Web.UI.Page
                                 {
                                     if (System.DateTime.Now <= System.DateTime.Parse(System.DateTime.Now.ToShortDateString() + " " + pmto + ":00"))
                                     {
-                                        ifcallt = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                             }
@@ -166,7 +166,7 @@ public class AOFAXKF1 : System.Web.UI.Page
                                 {
                                     if (System.DateTime.Now <= System.DateTime.Parse(System.DateTime.Now.ToShortDateString() + " " + amto + ":00"))
                                     {
-                                        ifcallt = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                             }
@@ -179,7 +179,7 @@ public class AOFAXKF1 : System.Web.UI.Page
                                 {
                                     if (System.DateTime.Now <= System.DateTime.Parse(System.DateTime.Now.ToShortDateString() + " " + pmto + ":00"))
                                     {
-                                        ifcallt = 1;
+                                        inCallTime = 1;
                                     }
                                 }
                             }
@@ -194,11 +194,11 @@ public class AOFAXKF1 : System.Web.UI.Page
                         if (System.DateTime.Now >= System.DateTime.Parse(dscall.Tables[0].Rows[0]["holidayfrom"].ToString()) && System.DateTime.Now <= System.DateTime.Parse(dscall.Tables[0].Rows[0]["holidayto"].ToString()))
                         {
                             // A holiday overrides both schedules.
-                            ifcallt = 0;
+                            inCallTime = 0;
                         }
                     }
                 }
-                if (ifcallt == 0)
+                if (inCallTime == 0)
                 {
                     skf1 = "";
                 }
