@@ -41,27 +41,25 @@ namespace BRAVONOR
                 try
                 {
 
-                    int enteridstr = 0;
-
-                    enteridstr = System.Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, "select EnterID from TBL_User where name='" + ToUserStr.Replace("'", "''") + "'").Tables[0].Rows[0]["EnterID"]);
+                    int enterid = System.Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, "select EnterID from TBL_User where name='" + ToUserStr.Replace("'", "''") + "'").Tables[0].Rows[0]["EnterID"]);
 
 
-                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr).Count > 0)
+                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid).Count > 0)
                     {
-                        SessionIdStr = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr)[0].SessionID.ToString();
-                        ToUserStr = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr)[0].Userid;
+                        SessionIdStr = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid)[0].SessionID.ToString();
+                        ToUserStr = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid)[0].Userid;
                     }
 
 
-                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr).Count > 0)
+                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid).Count > 0)
                     {
                         if (MsgTypeInt == 1)
                         {
-                            MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update web_vistor set tempmsg='' where Vistorid2='" + MyUserStr.Replace("'", "''") + "' and Enterid=" + enteridstr + "");
+                            MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update web_vistor set tempmsg='' where Vistorid2='" + MyUserStr.Replace("'", "''") + "' and Enterid=" + enterid + "");
 
                             lock (AdminPage.wbvi)
                             {
-                                List<web_vistor> wbvii = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr);
+                                List<web_vistor> wbvii = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid);
                                 AdminPage.wbvi.Remove(wbvii[0]);
                                 wbvii[0].TempMsg = "";
                                 AdminPage.wbvi.Add(wbvii[0]);
@@ -75,7 +73,7 @@ namespace BRAVONOR
                     lock (AdminPage.chatmsg)
                     {
                         chatmessageTemp.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserStr).Count + 1;
-                        chatmessageTemp.EnterID = enteridstr;
+                        chatmessageTemp.EnterID = enterid;
                         chatmessageTemp.SessionID = SessionIdStr;
                         chatmessageTemp.Userid = ToUserStr;
                         chatmessageTemp.Vistorid = MyUserStr;

@@ -32,19 +32,18 @@ namespace BRAVONOR
                 fontcssStr = Server.UrlDecode(fontcss.ToString());
                 try
                 {
-                    int enteridstr = 0;
-                    enteridstr = Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, "select EnterID from TBL_User where name=@name", new MySqlParameter("@name", WebserviceAnser) { MySqlDbType = MySqlDbType.VarChar }).Tables[0].Rows[0]["EnterID"]);
-                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr).Count > 0)
+                    int enterid = Convert.ToInt32(MyEnum.DBDB.ExecuteQuery(System.Data.CommandType.Text, "select EnterID from TBL_User where name=@name", new MySqlParameter("@name", WebserviceAnser) { MySqlDbType = MySqlDbType.VarChar }).Tables[0].Rows[0]["EnterID"]);
+                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid).Count > 0)
                     {
-                        MysessionId = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr)[0].SessionID.ToString();
-                        WebserviceAnser = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr)[0].Userid;
+                        MysessionId = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid)[0].SessionID.ToString();
+                        WebserviceAnser = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid)[0].Userid;
                     }
-                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr).Count > 0 && MsgSendType == 1)
+                    if (AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid).Count > 0 && MsgSendType == 1)
                     {
-                        MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update web_vistor set tempmsg='' where Vistorid2=@vistorid2 and Enterid=" + enteridstr, new MySqlParameter("@vistorid2", MyUserStr) { MySqlDbType = MySqlDbType.VarChar });
+                        MyEnum.DBDB.ExecuteNonQuery(System.Data.CommandType.Text, "update web_vistor set tempmsg='' where Vistorid2=@vistorid2 and Enterid=" + enterid, new MySqlParameter("@vistorid2", MyUserStr) { MySqlDbType = MySqlDbType.VarChar });
                         lock (AdminPage.wbvi)
                         {
-                            List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enteridstr);
+                            List<web_vistor> temp = AdminPage.wbvi.FindAll(a => a.Vistorid2 == MyUserStr && a.EnterID == enterid);
                             AdminPage.wbvi.Remove(temp[0]);
                             temp[0].TempMsg = "";
                             AdminPage.wbvi.Add(temp[0]);
@@ -55,7 +54,7 @@ namespace BRAVONOR
                     {
                         ms.Id = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserStr).Count + 1;
 
-                        ms.EnterID = enteridstr;
+                        ms.EnterID = enterid;
                         ms.SessionID = MysessionId;
                         ms.Userid = WebserviceAnser;
                         ms.Vistorid = MyUserStr;
@@ -96,13 +95,12 @@ namespace BRAVONOR
                 string chan = "77777";
                 string Time = Convert.ToString(timestamp);
                 string fromdevice = "1";
-                string Content = content;
                 string cid = System.Guid.NewGuid().ToString();
                 string opetype = "add";
 
                 string ImMsgstr = "{\"type\":\"" + type + "\",\"sender\":\"" + sender + "\",\"SenderUserID\":\"" + HttpUtility.JavaScriptStringEncode(SenderUserID) + "\",\"senderNick\":\"" + senderNick + "\",\"";
                 ImMsgstr += "ToUserID\":\"" + ToUserID + "\",\"chan\":\"" + chan + "\",\"timestamp\":" + Time + ",\"fromdevice\":\"" + fromdevice + "\",";
-                ImMsgstr += "msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(Content) + "\"},\"cid\":\"" + cid + "\",\"opetype\":\"" + opetype + "\"}";
+                ImMsgstr += "msg\":{\"type\":\"text\",\"content\":\"" + HttpUtility.JavaScriptStringEncode(content) + "\"},\"cid\":\"" + cid + "\",\"opetype\":\"" + opetype + "\"}";
 
                 ImHelper.SendMemberMessage(FromUserName, ToUserID, ImMsgstr, false, fromdevice, opetype);
             }
