@@ -58,18 +58,18 @@ namespace BRAVONOR
                 }
                 lock (AdminPage.wbvi)
                 {
-                    List<web_vistor> k = AdminPage.wbvi.FindAll(delegate(web_vistor vistor) { return vistor.Type > 0 && vistor.Vistorid2 == khid; });
-                    if (k.Count > 0)
+                    List<web_vistor> invited = AdminPage.wbvi.FindAll(delegate(web_vistor vistor) { return vistor.Type > 0 && vistor.Vistorid2 == khid; });
+                    if (invited.Count > 0)
                     {
-                        stype = k[0].Type.ToString();
-                        yqcontent = k[0].Type == 2 ? HttpUtility.JavaScriptStringEncode(k[0].Userid) : k[0].content;
-                        if (yqcontent != "" && k[0].Type != 2)
+                        stype = invited[0].Type.ToString();
+                        yqcontent = invited[0].Type == 2 ? HttpUtility.JavaScriptStringEncode(invited[0].Userid) : invited[0].content;
+                        if (yqcontent != "" && invited[0].Type != 2)
                         {
                             yqcontent = CoderUtils.string2ASCII(yqcontent);
                         }
-                        AdminPage.wbvi.Remove(k[0]);
-                        k[0].Type = 0;
-                        AdminPage.wbvi.Add(k[0]);
+                        AdminPage.wbvi.Remove(invited[0]);
+                        invited[0].Type = 0;
+                        AdminPage.wbvi.Add(invited[0]);
                         Response.Write("var a = {'project':[{'name':'" + stype + "'},{'name':'" + yqcontent + "'}]};");
                     }
                     else
