@@ -146,17 +146,17 @@ namespace BRAVONOR
                     }
 
                     TreeNode Tn = new TreeNode();
-                    string[] idarr = new string[dtTemp.Rows.Count];
-                    int dept = 0;
+                    string[] deptNames = new string[dtTemp.Rows.Count];
+                    int rowIndex = 0;
                     foreach (DataRow dr in dtTemp.Rows)
                     {
-                        idarr[dept] = dr["department"].ToString();
+                        deptNames[rowIndex] = dr["department"].ToString();
                         if (dr["department"].ToString() != Tn.Text)
                         {
 
-                            if (dept > 0)
+                            if (rowIndex > 0)
                             {
-                                if (idarr[dept] != idarr[dept - 1])
+                                if (deptNames[rowIndex] != deptNames[rowIndex - 1])
                                 {
 
 
@@ -167,7 +167,7 @@ namespace BRAVONOR
 
                             Tn = new TreeNode(dr["department"].ToString());
 
-                            tempid = dept.ToString();
+                            tempid = rowIndex.ToString();
 
 
 
@@ -183,14 +183,14 @@ namespace BRAVONOR
                             skf += "<div style=\\\"float:left;width:106px;background:#fff;font-size:12px;margin:0 0 0 10px;display:inline;\\\"><div style=\\\"float:left;width:16px;height:22px;padding:0;\\\"><img style=\\\"width:8px;height:12px;\\\" src=\\\"http://kf.kfchat.example/gif/offline.gif\\\" onclick='openwindow(" + dr["id"].ToString() + ");return false;' /></div><div style=\\\"width:60px;float:left;padding:0;\\\"><div style=\\\"width:60px;white-space:nowrap; overflow:hidden;\\\"><a onclick='openwindow(" + dr["id"].ToString() + ");return false;' style=\\\"font-size:12px;color:#666; text-decoration:none;\\\" href=\\\"#df\\\"><nobr>" + CoderUtils.string2ASCII(dr["viewname"].ToString()) + "</nobr></a></div></div><div  style=\\\"float:left;padding:0;width:30px\\\"><a onclick='openwindow(" + dr["id"].ToString() + ");return false;' style=\\\"font-size:12px;color:#666; text-decoration:none;\\\" href=\\\"#df\\\"><span style=\\\"font-size:12px;color:#666; text-decoration:none;\\\">&#30041;&#35328;</span></a></div></div>";
                         }
 
-                        if (dstree.Tables[0].Rows.Count == dept + 1)
+                        if (dstree.Tables[0].Rows.Count == rowIndex + 1)
                         {
                             skf += "</div>";
 
                         }
                         else
                         {
-                            dept++;
+                            rowIndex++;
                         }
                     }
                     skf += "</div>";
@@ -208,24 +208,22 @@ namespace BRAVONOR
 
             try
             {
-                string t = "EnterID = " + com_id + " and Onlineicon <> ''";
-                if (MyEnum.DBDB.GetCount("TBL_kficon", t) > 0)
+                string condition = "EnterID = " + com_id + " and Onlineicon <> ''";
+                if (MyEnum.DBDB.GetCount("TBL_kficon", condition) > 0)
                 {
                     string sql = "select Onlineicon from TBL_kficon where EnterID = " + com_id;
-                    string onlineiconTemp = "";
-                    onlineiconTemp = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql).Tables[0].Rows[0]["Onlineicon"].ToString();
+                    string onlineiconTemp = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql).Tables[0].Rows[0]["Onlineicon"].ToString();
                     onlineicon = "http://web.kfchat.example/img/" + com_id + "/" + onlineiconTemp;
                 }
                 else
                 {
                     onlineicon = "http://kf.kfchat.example/gif/onlineicon.gif";
                 }
-                t = "EnterID = " + com_id + " and Officon <> ''";
-                if (MyEnum.DBDB.GetCount("TBL_kficon", t) > 0)
+                condition = "EnterID = " + com_id + " and Officon <> ''";
+                if (MyEnum.DBDB.GetCount("TBL_kficon", condition) > 0)
                 {
                     string sql = "select Officon from TBL_kficon where EnterID = " + com_id;
-                    string officonTemp = "";
-                    officonTemp = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql).Tables[0].Rows[0]["Officon"].ToString();
+                    string officonTemp = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql).Tables[0].Rows[0]["Officon"].ToString();
                     officon = "http://web.kfchat.example/img/" + com_id + "/" + officonTemp;
                 }
                 else
