@@ -219,18 +219,18 @@ ivtstr="<div id='acc_title' style='position:relative;overflow:hidden;background-
 + "		</div>"
 + "	</div></div>";
             }
-            Object stru = Request["u"];
-            Object selectc = Request["s"];
-            if (stru != null && selectc != null)
+            Object visitorId = Request["u"];
+            Object choice = Request["s"];
+            if (visitorId != null && choice != null)
             {
                 try
                 {
                     lock (AdminPage.wbvi)
                     {
-                        List<web_vistor> findreslut = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == stru.ToString(); });
+                        List<web_vistor> findreslut = AdminPage.wbvi.FindAll(delegate(web_vistor a) { return a.Vistorid2 == visitorId.ToString(); });
                         if (findreslut.Count > 0 )
                         {
-                            if (selectc.ToString() == "3")
+                            if (choice.ToString() == "3")
                             {
                                     AdminPage.wbvi.Remove(findreslut[0]);
                                     findreslut[0].State = 3;
