@@ -36,13 +36,12 @@ namespace BRAVONOR
                 string finallFile = savePath + "\\" + newFileName;
                 //根据路径进行存储
                 files[i].SaveAs(finallFile);
-                string str1 = "";
-                str1 = "{\"code\":0, \"msg\":\"successful\", \"data\":{\"src\":\"" + HttpUtility.JavaScriptStringEncode(finallFile) + "\"}}";
+                string json = "{\"code\":0, \"msg\":\"successful\", \"data\":{\"src\":\"" + HttpUtility.JavaScriptStringEncode(finallFile) + "\"}}";
                 
                 Response.Clear();
                 Response.ContentEncoding = Encoding.UTF8;
                 Response.ContentType = "application/json";
-                Response.Write(str1);
+                Response.Write(json);
                 HttpContext.Current.ApplicationInstance.CompleteRequest();
             }
             // Once, after the loop: a flush inside it sent each picture's answer, which the next Response.Clear cannot take back

@@ -14,11 +14,11 @@ namespace BRAVONOR
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            string aa = Request["pic_data"].Trim();
+            string picData = Request["pic_data"].Trim();
 
-            if (aa.Length > 0)
+            if (picData.Length > 0)
             {
-                string imgUrl = Base64StringToImage(aa);
+                string imgUrl = Base64StringToImage(picData);
                 //下载图片，存到目录，返回图片存储地址
                 Response.Write(imgUrl); //图片上传成功，结果
                 Response.Flush();
