@@ -130,8 +130,8 @@ namespace BRAVONOR
                                 temp[0].StartType = 1; //微信访客点击进入按钮进入并且
                                 AdminPage.wbvi.Add(temp[0]);
                             }
-                            string strmms = "编号 " + MyUserName + "与您开始对话";
-                            SendIn(WebServiceAnser, MyUserName, 1, strmms);
+                            string startMsg = "编号 " + MyUserName + "与您开始对话";
+                            SendIn(WebServiceAnser, MyUserName, 1, startMsg);
                             //会话评价记录: the conversation gets its own SessionID and a rating entry, which
                             //the sweep writes to TBL_evaluat with the conversation's messages
                             lock (AdminPage.evaluat)
