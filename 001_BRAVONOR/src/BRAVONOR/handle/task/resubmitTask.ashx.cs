@@ -24,18 +24,18 @@ namespace BRAVONOR.handle.task
 
             //数据检查开始：
 
-            string taskid = "0",
+            string taskDetailId = "0",
                 taskname,
                 uid;
 
             if (context.Request["taskdetailid"] != "" && context.Request["taskdetailid"] != null)
             {//有输入值
-                taskid = context.Request["taskdetailid"].ToString();
-                int taskdetailid;
+                taskDetailId = context.Request["taskdetailid"].ToString();
+                int iTaskdetailid;
 
-                if (int.TryParse(taskid, out taskdetailid))
+                if (int.TryParse(taskDetailId, out iTaskdetailid))
                 {//输入的值为数字
-                    if (taskdetailid <= 0)
+                    if (iTaskdetailid <= 0)
                     {//输入的值小于等于零
 
                         List<errorLogModel> loglist = new List<errorLogModel>();
@@ -100,13 +100,13 @@ namespace BRAVONOR.handle.task
             {
                 uid = context.Request["logname"]?.ToString() ?? string.Empty;
 
-                string str = "select count(id) from tbl_user where logname = ?";
+                string sql = "select count(id) from tbl_user where logname = ?";
                 MySqlParameter[] parameters = new MySqlParameter[]
                 {
                     new MySqlParameter("@LogName",uid)
                 };
 
-                object count = MyEnum.DBDB.ExecuteScalar(CommandType.Text, str, parameters);
+                object count = MyEnum.DBDB.ExecuteScalar(CommandType.Text, sql, parameters);
 
                 if (count != null && Convert.ToInt32(count) == 0)
                 {
@@ -167,8 +167,8 @@ namespace BRAVONOR.handle.task
                         WHERE d.Id = ?";
                 MySqlParameter[] parametersSelect = new MySqlParameter[]
                 {
-                    new MySqlParameter("@Param1", OdbcType.Int ){Value=taskid},
-                    new MySqlParameter("@Param2", OdbcType.Int){Value=taskid}
+                    new MySqlParameter("@Param1", OdbcType.Int ){Value=taskDetailId},
+                    new MySqlParameter("@Param2", OdbcType.Int){Value=taskDetailId}
                 };
 
                 DataSet dataSetSelect = MyEnum.DBDB.ExecuteQuery(CommandType.Text, selectSql, parametersSelect);
@@ -393,10 +393,10 @@ namespace BRAVONOR.handle.task
 
                     DataSet dataset2 = MyEnum.DBDB.ExecuteQuery(CommandType.Text, sql2, parameters2);
 
-                    int newPlayTimes = 0;
+                    int needRecallDialtime = 0;
                     if (dataset2 != null && dataset2.Tables.Count > 0 && dataset2.Tables[0].Rows.Count > 0)
                     {
-                        newPlayTimes = Convert.ToInt32(dataset2.Tables[0].Rows[0][0].ToString()) + 1;
+                        needRecallDialtime = Convert.ToInt32(dataset2.Tables[0].Rows[0][0].ToString()) + 1;
                     }
 
 
@@ -430,7 +430,7 @@ namespace BRAVONOR.handle.task
 
 
 
-                    AddMorePhoneByTask(taskId, newTaskId, seconds, type, newPlayTimes, ifhistory);
+                    AddMorePhoneByTask(taskId, newTaskId, seconds, type, needRecallDialtime, ifhistory);
                     //取当前任务下所有号码添加到号码库
 
 
@@ -548,8 +548,7 @@ namespace BRAVONOR.handle.task
             }
 
 
-            int num = MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql, parameters);
-            return num;
+            return MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql, parameters);
         }
 
 
