@@ -251,14 +251,14 @@ namespace BRAVONOR.handle.task
             }
             try
             {
-                string cc = "";
+                string taskNameRemark = "";
                 if (type == 0)
                 {
-                    cc = MyCode.gb2312_iso8859("-RP");
+                    taskNameRemark = MyCode.gb2312_iso8859("-RP");
                 }
                 else
                 {
-                    cc = MyCode.gb2312_iso8859("-FL");
+                    taskNameRemark = MyCode.gb2312_iso8859("-FL");
                 }
                 DataSet ds = null;
                 string strsql = "";
@@ -277,7 +277,7 @@ namespace BRAVONOR.handle.task
                 {
                     strsql = @"insert into tbl_autodialtask(EnterID, TaskName, startTime, endtime, ReDialQty, IntervalTime,ChannelQty
                 ,AllowVirtual, trunks, Voicepath, NoVoc, PickSet, NoIdleSet, WaitVocPath,ContentVocPath,Picksort,SubmitType,Workstatus,UserID, Addtime, LogDate,Percent,answermode,Upperlimit,Resettime,PlayTimes,CallPeriodStartTime,CallPeriodStartTime2,CallPeriodStartTime3,CallPeriodEndTime,CallPeriodEndTime2,CallPeriodEndTime3,stopKeyValueStr,roamTrunks,limitChannelRestart,outIVRProcessId)
-                select EnterID, CONCAT(TaskName,'" + cc + @"',CAST(rand()*100 AS signed)) as TaskName,startTime, endtime, ReDialQty, IntervalTime,ChannelQty,AllowVirtual, trunks, Voicepath, NoVoc, PickSet, NoIdleSet, WaitVocPath,ContentVocPath,Picksort,SubmitType,0 as Workstatus,@uid as UserID,now() as Addtime, now() as LogDate,Percent,answermode,Upperlimit,Resettime,PlayTimes,CallPeriodStartTime,CallPeriodStartTime2,CallPeriodStartTime3,CallPeriodEndTime,CallPeriodEndTime2,CallPeriodEndTime3,stopKeyValueStr,roamTrunks,limitChannelRestart,outIVRProcessId from " + _tbl_autodialtask + @" t where id=" + taskId.ToString() + ";select last_insert_id();";
+                select EnterID, CONCAT(TaskName,'" + taskNameRemark + @"',CAST(rand()*100 AS signed)) as TaskName,startTime, endtime, ReDialQty, IntervalTime,ChannelQty,AllowVirtual, trunks, Voicepath, NoVoc, PickSet, NoIdleSet, WaitVocPath,ContentVocPath,Picksort,SubmitType,0 as Workstatus,@uid as UserID,now() as Addtime, now() as LogDate,Percent,answermode,Upperlimit,Resettime,PlayTimes,CallPeriodStartTime,CallPeriodStartTime2,CallPeriodStartTime3,CallPeriodEndTime,CallPeriodEndTime2,CallPeriodEndTime3,stopKeyValueStr,roamTrunks,limitChannelRestart,outIVRProcessId from " + _tbl_autodialtask + @" t where id=" + taskId.ToString() + ";select last_insert_id();";
 
                     MySqlParameter p1 = new MySqlParameter("@uid", uid);
 
