@@ -52,11 +52,11 @@ namespace BRAVONOR.handle
             //从ip列表取出包含此访客的ip对象，通过相应的sessionid加消息到此list
             lock (AdminPage.wbvi)
             {
-                List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
+                List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
                 string sessionid = "";
-                if (vistorid2.Count > 0)
+                if (visitRecord.Count > 0)
                 {
-                    sessionid = vistorid2[0].SessionID.ToString();
+                    sessionid = visitRecord[0].SessionID.ToString();
                 }
 
                 ChatMessage chatmsg = new ChatMessage();
@@ -75,12 +75,12 @@ namespace BRAVONOR.handle
                     chatmsg.LogDate = DateTime.Now.ToShortDateString();
                     AdminPage.chatmsg.Add(chatmsg);
                 }
-                if (vistorid2.Count > 0)
+                if (visitRecord.Count > 0)
                 {
-                    AdminPage.wbvi.Remove(vistorid2[0]);
-                    vistorid2[0].Num = vistorid2[0].Num + 1;
-                    vistorid2[0].TempMsg = "";
-                    AdminPage.wbvi.Add(vistorid2[0]);
+                    AdminPage.wbvi.Remove(visitRecord[0]);
+                    visitRecord[0].Num = visitRecord[0].Num + 1;
+                    visitRecord[0].TempMsg = "";
+                    AdminPage.wbvi.Add(visitRecord[0]);
                 }
             }
             return "ok";
@@ -110,28 +110,28 @@ namespace BRAVONOR.handle
             //发送请求（2邀请，1安排服务），写入邀请信息到访客属性
             lock (AdminPage.wbvi)
             {
-                List<web_vistor> vistorid2 = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
-                if (vistorid2.Count == 0)
+                List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(a => a.Vistorid2 == vistorid);
+                if (visitRecord.Count == 0)
                 {
                     return "";
                 }
                 if (yqtype == "2")
                 {
-                    AdminPage.wbvi.Remove(vistorid2[0]);
-                    vistorid2[0].State = 1;
-                    vistorid2[0].Type = 2;
-                    vistorid2[0].Userid = name;
-                    vistorid2[0].content = content;
-                    AdminPage.wbvi.Add(vistorid2[0]);
+                    AdminPage.wbvi.Remove(visitRecord[0]);
+                    visitRecord[0].State = 1;
+                    visitRecord[0].Type = 2;
+                    visitRecord[0].Userid = name;
+                    visitRecord[0].content = content;
+                    AdminPage.wbvi.Add(visitRecord[0]);
                 }
                 else
                 {
-                    AdminPage.wbvi.Remove(vistorid2[0]);
-                    vistorid2[0].State = 100;
-                    vistorid2[0].Type = 1;
-                    vistorid2[0].Userid = name;
-                    vistorid2[0].content = content;
-                    AdminPage.wbvi.Add(vistorid2[0]);
+                    AdminPage.wbvi.Remove(visitRecord[0]);
+                    visitRecord[0].State = 100;
+                    visitRecord[0].Type = 1;
+                    visitRecord[0].Userid = name;
+                    visitRecord[0].content = content;
+                    AdminPage.wbvi.Add(visitRecord[0]);
                 }
             }
             return "ok";

@@ -50,43 +50,43 @@ namespace BRAVONOR.handle
 
             lock (AdminPage.wbvi)
             {
-                List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
+                List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(delegate (web_vistor s)
                 {
                     return s.Vistorid2 == vistorid;
                 });
 
                 string sessionid = "";
 
-                if (wodeesunior.Count > 0)
+                if (visitRecord.Count > 0)
                 {
-                    sessionid = wodeesunior[0].SessionID.ToString();
+                    sessionid = visitRecord[0].SessionID.ToString();
                 }
-                ChatMessage mycls = new ChatMessage();
+                ChatMessage chatmsg = new ChatMessage();
                 lock (AdminPage.chatmsg)
                 {
-                    mycls.Id = AdminPage.chatmsg.FindAll(delegate(ChatMessage s)
+                    chatmsg.Id = AdminPage.chatmsg.FindAll(delegate(ChatMessage s)
                     {
                         return s.Vistorid == vistorid;
                     }).Count + 1;
-                    mycls.EnterID = Convert.ToInt32(enterid);
-                    mycls.SessionID = sessionid.ToString();
-                    mycls.Userid = username;
-                    mycls.Vistorid = vistorid;
-                    mycls.MsgType = 0;
-                    mycls.Content = msg;
-                    mycls.Fontcss = fontcss;
-                    mycls.RecordState = 0;
-                    mycls.Chattime = DateTime.Now.ToString();
+                    chatmsg.EnterID = Convert.ToInt32(enterid);
+                    chatmsg.SessionID = sessionid.ToString();
+                    chatmsg.Userid = username;
+                    chatmsg.Vistorid = vistorid;
+                    chatmsg.MsgType = 0;
+                    chatmsg.Content = msg;
+                    chatmsg.Fontcss = fontcss;
+                    chatmsg.RecordState = 0;
+                    chatmsg.Chattime = DateTime.Now.ToString();
 
-                    mycls.LogDate = DateTime.Now.ToShortDateString();
-                    AdminPage.chatmsg.Add(mycls);
+                    chatmsg.LogDate = DateTime.Now.ToShortDateString();
+                    AdminPage.chatmsg.Add(chatmsg);
                 }
-                if (wodeesunior.Count > 0)
+                if (visitRecord.Count > 0)
                 {
-                    AdminPage.wbvi.Remove(wodeesunior[0]);
-                    wodeesunior[0].Num = wodeesunior[0].Num + 1;
-                    wodeesunior[0].TempMsg = "";
-                    AdminPage.wbvi.Add(wodeesunior[0]);
+                    AdminPage.wbvi.Remove(visitRecord[0]);
+                    visitRecord[0].Num = visitRecord[0].Num + 1;
+                    visitRecord[0].TempMsg = "";
+                    AdminPage.wbvi.Add(visitRecord[0]);
                 }
             }
             return "ok";
@@ -117,31 +117,31 @@ namespace BRAVONOR.handle
 
             lock (AdminPage.wbvi)
             {
-                List<web_vistor> wodeesunior = AdminPage.wbvi.FindAll(delegate (web_vistor s)
+                List<web_vistor> visitRecord = AdminPage.wbvi.FindAll(delegate (web_vistor s)
                 {
                     return s.Vistorid2 == vistorid;
                 });
-                if (wodeesunior.Count == 0)
+                if (visitRecord.Count == 0)
                 {
                     return "";
                 }
                 if (yqtype == "2")
                 {
-                    AdminPage.wbvi.Remove(wodeesunior[0]);
-                    wodeesunior[0].State = 1;
-                    wodeesunior[0].Type = 2;
-                    wodeesunior[0].Userid = username;
-                    wodeesunior[0].content = msg;
-                    AdminPage.wbvi.Add(wodeesunior[0]);
+                    AdminPage.wbvi.Remove(visitRecord[0]);
+                    visitRecord[0].State = 1;
+                    visitRecord[0].Type = 2;
+                    visitRecord[0].Userid = username;
+                    visitRecord[0].content = msg;
+                    AdminPage.wbvi.Add(visitRecord[0]);
                 }
                 else
                 {
-                    AdminPage.wbvi.Remove(wodeesunior[0]);
-                    wodeesunior[0].State = 100;
-                    wodeesunior[0].Type = 1;
-                    wodeesunior[0].Userid = username;
-                    wodeesunior[0].content = msg;
-                    AdminPage.wbvi.Add(wodeesunior[0]);
+                    AdminPage.wbvi.Remove(visitRecord[0]);
+                    visitRecord[0].State = 100;
+                    visitRecord[0].Type = 1;
+                    visitRecord[0].Userid = username;
+                    visitRecord[0].content = msg;
+                    AdminPage.wbvi.Add(visitRecord[0]);
                 }
             }
             return "ok";
