@@ -127,10 +127,10 @@ namespace BRAVONOR.im
                     return;
                 }else
                 {
-                    int tmpint = 0;
-                    int.TryParse(ly_mode, out tmpint);
-                    int tmpint1 = 0;
-                    int.TryParse(ly_object, out tmpint1);
+                    int replyMode = 0;
+                    int.TryParse(ly_mode, out replyMode);
+                    int lyObject = 0;
+                    int.TryParse(ly_object, out lyObject);
                     string sql = "insert into TBL_Message(Enterid,Vistorid,Name,Email,Subject,Content,QQ,MSN,Company,Phone,Srcurl,Keyword,Userid,Time,Webpage,IP,VistorCity,ReplyMode,LyObject,logdate) "
                         + "values(@Enterid,@Vistorid,@Name,@Email,'',@Content,@QQ,@MSN,@Company,@Phone,@Srcurl,@Keyword,@Userid,UNIX_TIMESTAMP(),@Webpage,@IP,@VistorCity,@ReplyMode,@LyObject,now())";
                     MySqlParameter[] parameters = new MySqlParameter[]{           
@@ -150,8 +150,8 @@ namespace BRAVONOR.im
                         new MySqlParameter("@Webpage", MySqlDbType.Text){Value=Webpage ?? "" },
                         new MySqlParameter("@IP", MySqlDbType.VarChar){Value=ip ?? "" },
                         new MySqlParameter("@VistorCity", MySqlDbType.VarChar){Value=VistorCity ?? "" },
-                        new MySqlParameter("@ReplyMode", MySqlDbType.Int32){Value=tmpint },
-                        new MySqlParameter("@LyObject", MySqlDbType.Int32){Value=tmpint1 }
+                        new MySqlParameter("@ReplyMode", MySqlDbType.Int32){Value=replyMode },
+                        new MySqlParameter("@LyObject", MySqlDbType.Int32){Value=lyObject }
                     };
                     MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, sql, parameters);
                     Response.Write("yes");

@@ -63,10 +63,10 @@ namespace BRAVONOR.im
                     List<tbl_evaluat> userEvaluat2 = AdminPage.evaluat.FindAll(p => p.Vistorid == MyUserStr && p.Userid == ToUserStr && p.SessionID == sessionid);//历史的sessionid
                     if (userEvaluat2.Count > 0)
                     {
-                        for (int pp = 0; pp <= userEvaluat2.Count - 1; pp++)
+                        for (int i = 0; i <= userEvaluat2.Count - 1; i++)
                         {
                             MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, "update TBL_evaluat set num=@num,EndTime=UNIX_TIMESTAMP() where enterid=@enterid and sessionid=@sessionid and userid=@userid and vistorid=@vistorid", new MySqlParameter[] {
-                                new MySqlParameter("@num", userEvaluat2[pp].Num),
+                                new MySqlParameter("@num", userEvaluat2[i].Num),
                                 new MySqlParameter("@enterid", enterid),
                                 new MySqlParameter("@sessionid", sessionid),
                                 new MySqlParameter("@userid", ToUserStr),

@@ -49,11 +49,11 @@ namespace BRAVONOR.IM
                 {
                     if (Request["serverstate"] != null && Request["serverstate"].ToString() == "viewstate" && Request["msgid"] != null)
                     {
-                        string ev = Request["msgid"].ToString();
-                        int gh = 0;
-                        if (int.TryParse(ev, out gh))
+                        string msgid = Request["msgid"].ToString();
+                        int intMsgID = 0;
+                        if (int.TryParse(msgid, out intMsgID))
                         {
-                            List<ChatMessage> list2 = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserName && a.Id == gh);
+                            List<ChatMessage> list2 = AdminPage.chatmsg.FindAll(a => a.Vistorid == MyUserName && a.Id == intMsgID);
                             if (list2.Count > 0)
                             {
                                 for (int i = 0; i <= list2.Count - 1; i++)
