@@ -58,18 +58,16 @@ namespace BRAVONOR.handle
                 string sql = "select * from tbl_user where logname='" + logname.Replace("'", "''") + "'";
                 DataSet ds = CommonMethod.ExecuteDataSet(sql);
                 string Host = context.Request.Url.Host;
-                string fol = webFolderName;
-                string fname = fileName;
 
-                string ret = AmrToMp3(fol, fname, "http://" + Host + ":8090/VoiceContent/voice?foldername=" + webFolderName + "&voicename=" + fileName.Split(new char[] { '.' })[0], "foldername=" + webFolderName + "&voicename=" + fileName.Split(new char[] { '.' })[0]);
+                string ret = AmrToMp3(webFolderName, fileName, "http://" + Host + ":8090/VoiceContent/voice?foldername=" + webFolderName + "&voicename=" + fileName.Split(new char[] { '.' })[0], "foldername=" + webFolderName + "&voicename=" + fileName.Split(new char[] { '.' })[0]);
                 //写日志
                 MyAccess.writeLogo("上传结果:", ret);
-                string ft;
+                string content;
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
                     string EnterID = ds.Tables[0].Rows[0]["EnterID"].ToString();
-                    ft = "[VOC]http://" + Host + ":8081/upfiles/" + webFolderName + "/" + fileName.Replace("amr", "mp3") + "[/VOC]";
-                    sql = "insert into  tbl_enterchatlist(EnterID,Type,MsgType,Userid,Userid1,Content,Fontcss,Chattime,LogDate,VoiceTime)values(" + EnterID + ",0,2,'" + logname.Replace("'", "''") + "','" + logname1.Replace("'", "''") + "','" + ft + "','" + MyCode.gb2312_iso8859("宋体|14|#0000FF") + "','" + DateTime.Now.ToString() + "','" + DateTime.Now.ToShortDateString() + "'," + time + ");";
+                    content = "[VOC]http://" + Host + ":8081/upfiles/" + webFolderName + "/" + fileName.Replace("amr", "mp3") + "[/VOC]";
+                    sql = "insert into  tbl_enterchatlist(EnterID,Type,MsgType,Userid,Userid1,Content,Fontcss,Chattime,LogDate,VoiceTime)values(" + EnterID + ",0,2,'" + logname.Replace("'", "''") + "','" + logname1.Replace("'", "''") + "','" + content + "','" + MyCode.gb2312_iso8859("宋体|14|#0000FF") + "','" + DateTime.Now.ToString() + "','" + DateTime.Now.ToShortDateString() + "'," + time + ");";
                     if (CommonMethod.EexcuteSql(sql) > 0)
                     {
                         context.Response.Write("ok");
@@ -91,12 +89,11 @@ namespace BRAVONOR.handle
             string ret = "";
             try
             {
-                string sParameter = url;
 
 
                 //创建一个新的WebHttpRequest对象。
 
-                HttpWebRequest myWebHttpRequest = WebRequest.Create(sParameter) as HttpWebRequest;
+                HttpWebRequest myWebHttpRequest = WebRequest.Create(url) as HttpWebRequest;
                 myWebHttpRequest.Method = "POST";
                 
                 myWebHttpRequest.ContentType = "application/x-www-form-urlencoded";
