@@ -38,7 +38,7 @@ namespace BRAVONOR.handle
             string ci = "";
             string mac = "";
             string strresult;
-            string result;
+            string mapUrl;
 
             DbParameter[] parms;
             if (context.Request["logname"] != "" && context.Request["logname"] != null)
@@ -61,13 +61,13 @@ namespace BRAVONOR.handle
 
             if (type == "0") // pc照片
             {
-                result = string.Format(Setting("AmapStaticMapUrl", "http://restapi.amap.com/v3/staticmap") + "?location={0}&zoom=17&size=750*300&markers=mid,,A:{0}&key=YOUR_AMAP_KEY", jwdstr);
-                string[] strarry=downloadimage(result);
+                mapUrl = string.Format(Setting("AmapStaticMapUrl", "http://restapi.amap.com/v3/staticmap") + "?location={0}&zoom=17&size=750*300&markers=mid,,A:{0}&key=YOUR_AMAP_KEY", jwdstr);
+                string[] strarry=downloadimage(mapUrl);
                 if (logname != "0" && logname1 != "0")
                 {
 
                     strresult = "[IMG]" + strarry[0] + "[/IMG]";
-                    string insertarrows = @"insert into tbl_enterchatlist(EnterID
+                    string insertSql = @"insert into tbl_enterchatlist(EnterID
                                               ,Type
                                               ,MsgType
                                               ,Userid
@@ -89,7 +89,7 @@ namespace BRAVONOR.handle
                                               ,?
                                               )";
                     parms = new OdbcParameter[] { new OdbcParameter("logname", logname), new OdbcParameter("userid", logname), new OdbcParameter("userid1", logname1), new OdbcParameter("content", strresult), new OdbcParameter("fontcss", "宋体|14|#0000FF"), new OdbcParameter("chattime", DateTime.Now.ToString()), new OdbcParameter("logdate", DateTime.Now.ToShortDateString()) };
-                    MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, insertarrows, parms);
+                    MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, insertSql, parms);
 
 
                     context.Response.Write(strarry[1]);
@@ -120,7 +120,7 @@ namespace BRAVONOR.handle
                     string[] strarry = downloadimage(strresult);
                     string str1 = "[IMG]" + strarry[0] + "[/IMG]";
 
-                    string insertarrows = @"insert into tbl_enterchatlist(EnterID
+                    string insertSql = @"insert into tbl_enterchatlist(EnterID
                                               ,Type
                                               ,MsgType
                                               ,Userid
@@ -142,7 +142,7 @@ namespace BRAVONOR.handle
                                               ,?
                                               )";
                     parms = new OdbcParameter[] { new OdbcParameter("logname", logname), new OdbcParameter("userid", logname), new OdbcParameter("userid1", logname1), new OdbcParameter("content", str1), new OdbcParameter("fontcss", "宋体|14|#0000FF"), new OdbcParameter("chattime", DateTime.Now.ToString()), new OdbcParameter("logdate", DateTime.Now.ToShortDateString()) };
-                    MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, insertarrows, parms);
+                    MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, insertSql, parms);
 
                     context.Response.Write(strarry[1]);
                 }
@@ -164,7 +164,7 @@ namespace BRAVONOR.handle
                     string[] strarry = downloadimage(strresult);
                     strresult = "[IMG]" + strarry[0] + "[/IMG]";
 
-                    string insertarrows = @"insert into tbl_enterchatlist(EnterID
+                    string insertSql = @"insert into tbl_enterchatlist(EnterID
                                               ,Type
                                               ,MsgType
                                               ,Userid
@@ -186,7 +186,7 @@ namespace BRAVONOR.handle
                                               ,?
                                               )";
                     parms = new OdbcParameter[] { new OdbcParameter("logname", logname), new OdbcParameter("userid", logname), new OdbcParameter("userid1", logname1), new OdbcParameter("content", strresult), new OdbcParameter("fontcss", "宋体|14|#0000FF"), new OdbcParameter("chattime", DateTime.Now.ToString()), new OdbcParameter("logdate", DateTime.Now.ToShortDateString()) };
-                    MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, insertarrows, parms);
+                    MyEnum.DBDB.ExecuteNonQuery(CommandType.Text, insertSql, parms);
                     context.Response.Write(strarry[1]);
                 }
                 else
@@ -226,11 +226,11 @@ namespace BRAVONOR.handle
                 WebResponse ws = wr.GetResponse();
                 Stream ss = ws.GetResponseStream();
                 FileStream fs = new FileStream(savePath, FileMode.OpenOrCreate, FileAccess.Write);
-                Byte[] w = new Byte[512];
-                int v = 0;
-                while ((v = ss.Read(w, 0, w.Length)) > 0)
+                Byte[] buffer = new Byte[512];
+                int size = 0;
+                while ((size = ss.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    fs.Write(w, 0, v);
+                    fs.Write(buffer, 0, size);
                 }
 
                 fs.Close();

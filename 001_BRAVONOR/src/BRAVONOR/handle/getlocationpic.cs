@@ -28,8 +28,8 @@ namespace BRAVONOR.handle
             string[] urlstr = new string[2] { "", "" };
             try
             {
-                string tt = DateTime.Now.ToString("yyyyMMdd");
-                string filepath = "/upfiles/" + tt + "/";
+                string fileTimeDirectory = DateTime.Now.ToString("yyyyMMdd");
+                string filepath = "/upfiles/" + fileTimeDirectory + "/";
 
                 string dir = HttpContext.Current.Server.MapPath(filepath);
                 if (!Directory.Exists(dir))
@@ -39,9 +39,9 @@ namespace BRAVONOR.handle
                 string filename = DateTime.Now.ToString("HHmmssffff") + ".bmp";
                 string img = Path.Combine(dir, filename);
 
-                string resulturl = "http://" + HttpContext.Current.Request.Url.Host + ":" + HttpContext.Current.Request.Url.Port.ToString() + "/upfiles/" + tt + "/" + filename;
+                string resulturl = "http://" + HttpContext.Current.Request.Url.Host + ":" + HttpContext.Current.Request.Url.Port.ToString() + "/upfiles/" + fileTimeDirectory + "/" + filename;
                 urlstr[0] = resulturl;
-                urlstr[1] = "/upfiles/" + tt + "/" + filename;
+                urlstr[1] = "/upfiles/" + fileTimeDirectory + "/" + filename;
                 WebResponse response = WebRequest.Create(url).GetResponse();
                 Stream stream = response.GetResponseStream();
                 // 创建本地文件写入流  
