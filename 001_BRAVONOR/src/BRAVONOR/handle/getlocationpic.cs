@@ -37,7 +37,7 @@ namespace BRAVONOR.handle
                     Directory.CreateDirectory(dir);
                 }
                 string filename = DateTime.Now.ToString("HHmmssffff") + ".bmp";
-                string img = Path.Combine(dir, filename);
+                string savePath = Path.Combine(dir, filename);
 
                 string resulturl = "http://" + HttpContext.Current.Request.Url.Host + ":" + HttpContext.Current.Request.Url.Port.ToString() + "/upfiles/" + fileTimeDirectory + "/" + filename;
                 urlstr[0] = resulturl;
@@ -45,7 +45,7 @@ namespace BRAVONOR.handle
                 WebResponse response = WebRequest.Create(url).GetResponse();
                 Stream stream = response.GetResponseStream();
                 // 创建本地文件写入流  
-                FileStream fs = new FileStream(img, FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream fs = new FileStream(savePath, FileMode.OpenOrCreate, FileAccess.Write);
                 byte[] bArr = new byte[512];
                 int size = 0;
                 while ((size = stream.Read(bArr, 0, bArr.Length)) > 0)

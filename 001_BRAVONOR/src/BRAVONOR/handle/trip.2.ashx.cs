@@ -56,8 +56,8 @@ namespace BRAVONOR.handle
                     return;
                 }
                 sql = string.Format("update tbl_user set Logintype={0} where logname='{1}'", stateValue, logname.Replace("'", "''"));
-                int x = CommonMethod.EexcuteSql(sql);
-                context.Response.Write(x > 0 ? "OK" : "NG");
+                int result = CommonMethod.EexcuteSql(sql);
+                context.Response.Write(result > 0 ? "OK" : "NG");
             }
             else
             {

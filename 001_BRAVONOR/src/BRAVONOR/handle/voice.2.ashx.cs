@@ -96,9 +96,9 @@ namespace BRAVONOR.handle
             {
                 System.IO.Directory.CreateDirectory(targetDir);
             }
-            string targetUrl = DateTime.Now.ToString("HHmmssffff") + ".jpg";
-            System.IO.File.WriteAllBytes(System.IO.Path.Combine(targetDir, targetUrl), photo);
-            return dir + targetUrl;
+            string fileName = DateTime.Now.ToString("HHmmssffff") + ".jpg";
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(targetDir, fileName), photo);
+            return dir + fileName;
 
 
         }

@@ -85,14 +85,14 @@ namespace BRAVONOR.handle.task
                         susscssLogModel forLogDataModel = new susscssLogModel();
                         forLogDataModel.errno = "0";
                         forLogDataModel.data = new List<TaskModel>();
-                        List<TaskModel> errorModel = new List<TaskModel>();
-                        TaskModel errorModelStr = new TaskModel();
-                        errorModelStr.taskid = datasetT.Tables[0].Rows[0]["TaskID"]?.ToString()??"";
-                        errorModelStr.taskname = MyCode.iso8859_gb2312(datasetT.Tables[0].Rows[0]["TaskName"]?.ToString()??"");
-                        errorModelStr.state = datasetT.Tables[0].Rows[0]["Workstatus"]?.ToString()??"";
-                        errorModelStr.dialtype = datasetT.Tables[0].Rows[0]["PickSet"]?.ToString()??"";
-                        errorModel.Add(errorModelStr);
-                        forLogDataModel.data = errorModel;
+                        List<TaskModel> taskModels = new List<TaskModel>();
+                        TaskModel taskModel = new TaskModel();
+                        taskModel.taskid = datasetT.Tables[0].Rows[0]["TaskID"]?.ToString()??"";
+                        taskModel.taskname = MyCode.iso8859_gb2312(datasetT.Tables[0].Rows[0]["TaskName"]?.ToString()??"");
+                        taskModel.state = datasetT.Tables[0].Rows[0]["Workstatus"]?.ToString()??"";
+                        taskModel.dialtype = datasetT.Tables[0].Rows[0]["PickSet"]?.ToString()??"";
+                        taskModels.Add(taskModel);
+                        forLogDataModel.data = taskModels;
                         forLogData.Add(forLogDataModel);
                         context.Response.Write(JsonConvert.SerializeObject(forLogData));
                     }
