@@ -96,23 +96,23 @@ namespace BRAVONOR.handle.task
                 {
                     if (ds_1.Tables[0].Rows.Count > 0)
                     {
-                        List<susscssTaskDetailLogModel> pp = new List<susscssTaskDetailLogModel>();
-                        susscssTaskDetailLogModel oo = new susscssTaskDetailLogModel();
-                        oo.errno = "0";
-                        oo.data = new List<TaskDetailModel>();
+                        List<susscssTaskDetailLogModel> list = new List<susscssTaskDetailLogModel>();
+                        susscssTaskDetailLogModel model = new susscssTaskDetailLogModel();
+                        model.errno = "0";
+                        model.data = new List<TaskDetailModel>();
 
-                        List<TaskDetailModel> ii = new List<TaskDetailModel>();
-                        TaskDetailModel uu = new TaskDetailModel();
+                        List<TaskDetailModel> tList = new List<TaskDetailModel>();
+                        TaskDetailModel tModel = new TaskDetailModel();
 
-                        uu.phone = ds_1.Tables[0].Rows[0]["Phone"]?.ToString() ?? "";
-                        uu.state = ds_1.Tables[0].Rows[0]["Status"]?.ToString() ?? "";
-                        uu.taskdetailid = ds_1.Tables[0].Rows[0]["Id"]?.ToString() ?? "";
+                        tModel.phone = ds_1.Tables[0].Rows[0]["Phone"]?.ToString() ?? "";
+                        tModel.state = ds_1.Tables[0].Rows[0]["Status"]?.ToString() ?? "";
+                        tModel.taskdetailid = ds_1.Tables[0].Rows[0]["Id"]?.ToString() ?? "";
 
-                        ii.Add(uu);
-                        oo.data = ii;
-                        pp.Add(oo);
+                        tList.Add(tModel);
+                        model.data = tList;
+                        list.Add(model);
 
-                        context.Response.Write(JsonConvert.SerializeObject(pp));
+                        context.Response.Write(JsonConvert.SerializeObject(list));
                     }
                     else
                     {

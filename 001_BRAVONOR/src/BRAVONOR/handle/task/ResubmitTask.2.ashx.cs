@@ -236,12 +236,12 @@ namespace BRAVONOR.handle.task
 
         protected string toAddAutoTask(int taskId, string uid, int seconds, int type,string taskName,int ifhistory)
         {
-            List<susscssTaskDetailLogModel2> pp = new List<susscssTaskDetailLogModel2>();
-            susscssTaskDetailLogModel2 oo = new susscssTaskDetailLogModel2();
-            oo.errno = "0";
-            oo.data = new List<TaskDetailModel2>();
+            List<susscssTaskDetailLogModel2> susscssTaskDetailLoglist = new List<susscssTaskDetailLogModel2>();
+            susscssTaskDetailLogModel2 susscssTaskDetailLog = new susscssTaskDetailLogModel2();
+            susscssTaskDetailLog.errno = "0";
+            susscssTaskDetailLog.data = new List<TaskDetailModel2>();
 
-            List<TaskDetailModel2> ii = new List<TaskDetailModel2>();
+            List<TaskDetailModel2> list = new List<TaskDetailModel2>();
             string _tbl_autodialtask = "tbl_autodialtask";
             string _tbl_autodialuser = "tbl_autodialuser";
             if(ifhistory == 1)
@@ -308,16 +308,16 @@ namespace BRAVONOR.handle.task
                     {
                         foreach (DataRow dr in ds_3.Tables[0].Rows)
                         {
-                            TaskDetailModel2 uu = new TaskDetailModel2();
+                            TaskDetailModel2 taskDetailModel = new TaskDetailModel2();
 
-                            uu.phone = dr["Phone"]?.ToString() ?? "";
-                            uu.taskdetailid = dr["Id"]?.ToString() ?? "";
+                            taskDetailModel.phone = dr["Phone"]?.ToString() ?? "";
+                            taskDetailModel.taskdetailid = dr["Id"]?.ToString() ?? "";
 
-                            ii.Add(uu);
+                            list.Add(taskDetailModel);
                         }
                         
-                        oo.data = ii;
-                        pp.Add(oo);
+                        susscssTaskDetailLog.data = list;
+                        susscssTaskDetailLoglist.Add(susscssTaskDetailLog);
                     }
                 }
             }
@@ -339,7 +339,7 @@ namespace BRAVONOR.handle.task
                 return JsonConvert.SerializeObject(mm);
             }
 
-            return JsonConvert.SerializeObject(pp);
+            return JsonConvert.SerializeObject(susscssTaskDetailLoglist);
         }
         public int AddMorePhoneByTask(int taskid, int newTaskId, int seconds, int type,int NeedRecallDialtime, int ifhistory)
         {
